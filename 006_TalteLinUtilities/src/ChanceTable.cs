@@ -9,8 +9,8 @@ namespace TalteLin.Utilities
     public class ChanceTable
     {
         /// <summary>
-        /// Holds running totals, not weights; e.g. weights 3, 0, 5 are stored as 3 and 8, with the
-        /// zero weight dropped.
+        /// Holds running totals, not weights; e.g. weights 3, 0, 5 are stored as 3, 3 and 8, so a
+        /// zero weight keeps its index but is never rolled.
         /// </summary>
         private ArrayList chances = new ArrayList();
         private int totalChances = 0;
@@ -53,13 +53,8 @@ namespace TalteLin.Utilities
         {
             if (chance < 0)
                 throw new SmartException(this, "The weight of a chance may not be negative.");
-            // A zero weight adds no entry, so the indices Roll returns count only the non-zero
-            // weights.
-            if (chance > 0)
-            {
-                this.totalChances += chance;
-                this.chances.Add(this.totalChances);
-            }
+            this.totalChances += chance;
+            this.chances.Add(this.totalChances);
         }
         /// <summary>
         /// Add the chances with the weights passed.

@@ -142,9 +142,14 @@ namespace TalteLin.Utilities.Ini
 		/// <param name="file">The file to open.</param>
 		public void AppendFile(string file)
 		{
-			// Lines are added after the existing ones, so a section name that appears twice is
-			// found through its first copy.
-			readFile(file);
+			// The new file is read on its own and its values written over these, so a repeated
+			// section or key overrides the one already here.
+			IniFile other = new IniFile();
+			other.readFile(file);
+			this.file = other.file;
+			foreach (Section sec in other.sections)
+				foreach (Key key in sec.Keys)
+					WriteValue(sec.Name, key.Name, key.Value);
 		}
 		
 		/// <summary>
@@ -172,9 +177,11 @@ namespace TalteLin.Utilities.Ini
 		/// <param name="sec">The section to remove.</param>
 		public void RemoveSection(Section sec)
 		{
-			// Only the section list changes; its header and key lines stay in lines, so Print
-			// still writes them.
+			// Its header and key lines are dropped too, so Print no longer writes them.
 			sections.Remove(sec);
+			lines.Remove(sec);
+			foreach (Key key in sec.Keys)
+				lines.Remove(key);
 			invokeSectionRemoved(sec);
 		}
 
@@ -540,6 +547,11 @@ namespace TalteLin.Utilities.Ini
 			// Inserts directly after the given line; throws through getLineIndex when that line is
 			// not in this file.
 			lines.Insert(getLineIndex(previous) + 1, line);
+		}
+
+		internal void removeLine(Line line)
+		{
+			lines.Remove(line);
 		}
 
 		internal Line[] getLinesBefore(Line line)

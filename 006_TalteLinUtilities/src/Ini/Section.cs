@@ -102,9 +102,8 @@ namespace TalteLin.Utilities.Ini
 		/// <param name="key">The key to remove.</param>
 		public void RemoveKey(Key key)
 		{
-			// Only the key list changes; the key's line stays in the file's lines and is still
-			// printed by Print.
 			keys.Remove(key);
+			ini.removeLine(key);
 			invokeKeyRemoved(key);
 		}
 

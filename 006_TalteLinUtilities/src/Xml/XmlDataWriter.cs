@@ -281,9 +281,7 @@ namespace TalteLin.Utilities.Xml
         }
         public static void WriteXmlNode(XmlDataWriter w, XmlNode n, object o)
         {
-            // The target node is first detached from its parent, and the given node is then
-            // appended under that detached node.
-            n.ParentNode.RemoveChild(n);
+            // The given node is appended under the target node.
             n.AppendChild((XmlNode) o);
         }
 

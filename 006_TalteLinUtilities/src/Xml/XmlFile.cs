@@ -179,7 +179,7 @@ namespace TalteLin.Utilities.Xml
 
         /// <summary>
         /// Returns a string from a given XPath. If the XPath was not found,
-        /// it will return an empty string.
+        /// an XmlReadException is thrown.
         /// </summary>
         /// <param name="xpath"></param>
         /// <returns></returns>
@@ -189,7 +189,7 @@ namespace TalteLin.Utilities.Xml
         }
         /// <summary>
         /// Returns an int from a given XPath. If the XPath was not found,
-        /// it will return 0.
+        /// an XmlReadException is thrown.
         /// </summary>
         /// <param name="xpath"></param>
         /// <returns></returns>
@@ -199,7 +199,7 @@ namespace TalteLin.Utilities.Xml
         }
         /// <summary>
         /// Returns a double from a given XPath. If the XPath was not found,
-        /// it will return 0.
+        /// an XmlReadException is thrown.
         /// </summary>
         /// <param name="xpath"></param>
         /// <returns></returns>
@@ -209,7 +209,7 @@ namespace TalteLin.Utilities.Xml
         }
         /// <summary>
         /// Returns a float from a given XPath. If the XPath was not found,
-        /// it will return 0.
+        /// an XmlReadException is thrown.
         /// </summary>
         /// <param name="xpath"></param>
         /// <returns></returns>
@@ -219,7 +219,7 @@ namespace TalteLin.Utilities.Xml
         }
         /// <summary>
         /// Returns a bool from a given XPath. The passed value is true if it's any
-        /// variation of "true", or false if it's "false" or not found.
+        /// variation of "true", or false if it's "false"; a missing XPath throws.
         /// </summary>
         /// <param name="xpath"></param>
         /// <returns></returns>
