@@ -189,5 +189,7 @@ namespace TalteLin.Halfling.Utilities
         /// default(Platform) still selects Win32.
         /// </summary>
         Win32 = 0,
+        Windows = Win32,
+        Undefined = Win32,
     }
 }

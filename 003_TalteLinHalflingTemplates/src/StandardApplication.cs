@@ -7,6 +7,7 @@ using TalteLin.Halfling.Animation;
 using TalteLin.Halfling.Audio;
 using TalteLin.Halfling.Control;
 using TalteLin.Halfling.Cursors;
+using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Gui;
 using TalteLin.Halfling.Graphics;
 using TalteLin.Halfling.Input;
@@ -15,7 +16,7 @@ using TalteLin.Halfling.Text;
 using TalteLin.Halfling.Time;
 using TalteLin.Halfling.Utilities;
 using TalteLin.Halfling.Windows;
-using TalteLin.Halfling.Xml;
+using TalteLin.Utilities.Xml;
 
 namespace TalteLin.Halfling.Templates
 {
@@ -113,7 +114,7 @@ namespace TalteLin.Halfling.Templates
 			XmlDataReader.AddObjectReader( AnimatedPicture.XmlObjectReader );
 			XmlDataReader.AddObjectReader( ScalingXAnimatrix.XmlObjectReader );
 			XmlDataReader.AddObjectReader( ScalingYAnimatrix.XmlObjectReader );
-			XmlDataReader.AddObjectReader( ScalingXAnimatrix.XmlObjectReader );
+			XmlDataReader.AddObjectReader( ScalingZAnimatrix.XmlObjectReader );
 			XmlDataReader.AddObjectReader( RotationXYAnimatrix.XmlObjectReader );
 			XmlDataReader.AddObjectReader( RotationXZAnimatrix.XmlObjectReader );
 			XmlDataReader.AddObjectReader( RotationYZAnimatrix.XmlObjectReader );
@@ -121,6 +122,9 @@ namespace TalteLin.Halfling.Templates
 			XmlDataReader.AddObjectReader( TranslationYAnimatrix.XmlObjectReader );
 			XmlDataReader.AddObjectReader( TranslationZAnimatrix.XmlObjectReader );
 			XmlDataReader.AddObjectReader( AnimatrixList.XmlObjectReader );
+			XmlDataReader.AddObjectReader( Angle.XmlObjectReader );
+			XmlDataReader.AddObjectReader( GuiSettings.XmlObjectReader );
+			XmlDataReader.AddObjectReader( Rect.XmlObjectReader );
 		}
 
 		protected virtual void createXmlWriter( )
@@ -133,7 +137,7 @@ namespace TalteLin.Halfling.Templates
 			XmlDataWriter.AddObjectWriter( AnimatedPicture.XmlObjectWriter );
 			XmlDataWriter.AddObjectWriter( ScalingXAnimatrix.XmlObjectWriter );
 			XmlDataWriter.AddObjectWriter( ScalingYAnimatrix.XmlObjectWriter );
-			XmlDataWriter.AddObjectWriter( ScalingXAnimatrix.XmlObjectWriter );
+			XmlDataWriter.AddObjectWriter( ScalingZAnimatrix.XmlObjectWriter );
 			XmlDataWriter.AddObjectWriter( RotationXYAnimatrix.XmlObjectWriter );
 			XmlDataWriter.AddObjectWriter( RotationXZAnimatrix.XmlObjectWriter );
 			XmlDataWriter.AddObjectWriter( RotationYZAnimatrix.XmlObjectWriter );
@@ -141,6 +145,9 @@ namespace TalteLin.Halfling.Templates
 			XmlDataWriter.AddObjectWriter( TranslationYAnimatrix.XmlObjectWriter );
 			XmlDataWriter.AddObjectWriter( TranslationZAnimatrix.XmlObjectWriter );
 			XmlDataWriter.AddObjectWriter( AnimatrixList.XmlObjectWriter );
+			XmlDataWriter.AddObjectWriter( Angle.XmlObjectWriter );
+			XmlDataWriter.AddObjectWriter( GuiSettings.XmlObjectWriter );
+			XmlDataWriter.AddObjectWriter( Rect.XmlObjectWriter );
 		}
 
 		protected virtual void createXmlFiles( )

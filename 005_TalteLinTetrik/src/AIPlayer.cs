@@ -29,12 +29,12 @@ namespace TalteLin.Tetrik
 		{
 			base.Reset();
 
-			// The AI moves at one fixed interval with no initial delay, counted in frames.
+			// The AI moves and turns at fixed intervals with no initial delay, counted in frames.
 			int initInterval = data.MoveInterval;
 			int normInterval = data.MoveInterval;
 
 			movementTicker = new Ticker(game.Runner, initInterval, normInterval);
-			rotationTicker = new Ticker(game.Runner, initInterval, normInterval);
+			rotationTicker = new Ticker(game.Runner, data.RotationInterval, data.RotationInterval);
 			targetted = false;
 		}
 

@@ -1,17 +1,13 @@
 using System;
 using TalteLin.Halfling;
 using TalteLin.Halfling.Graphics;
-using TalteLin.Halfling.Core;
 using TalteLin.Halfling.Control;
 using TalteLin.Halfling.Geometry;
-using TalteLin.Halfling.Graphics.D3D;
-using TalteLin.Halfling.Xml;
+using TalteLin.Utilities.Xml;
 using TalteLin.Halfling.Gui;
 using TalteLin.Halfling.Input;
 using TalteLin.Halfling.Utilities;
 using TalteLin.Halfling.Audio;
-using TalteLin.Halfling.Audio.OpenAL;
-using Byter=TalteLin.Utilities.Byter;
 
 namespace TalteLin.Tetrik
 {
@@ -120,7 +116,7 @@ namespace TalteLin.Tetrik
         /// </summary>
         public StringTable()
         {
-            TalteLin.Halfling.Xml.XmlFile strings = new TalteLin.Halfling.Xml.XmlFile("Strings.xml");
+            TalteLin.Utilities.Xml.XmlFile strings = new TalteLin.Utilities.Xml.XmlFile("Strings.xml");
             Game = (GameStrings)strings.FillObject("Strings/Game", Game, true, true);
             GameMenu = (GameMenuStrings)strings.FillObject("Strings/GameMenu", GameMenu, true, true);
             MainMenu = (MainMenuStrings)strings.FillObject("Strings/MainMenu", MainMenu, true, true);

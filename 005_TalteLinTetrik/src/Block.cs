@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using TalteLin.Halfling;
 using TalteLin.Halfling.Graphics;
-using TalteLin.Halfling.Xml;
+using TalteLin.Utilities.Xml;
 using TalteLin.Halfling.Geometry;
 
 namespace TalteLin.Tetrik

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using TalteLin.Halfling;
 using TalteLin.Halfling.Graphics;
-using TalteLin.Halfling.Xml;
+using TalteLin.Utilities.Xml;
 
 namespace TalteLin.Tetrik
 {
@@ -137,7 +137,7 @@ namespace TalteLin.Tetrik
             ((Block)blocks[(int)row]).Infestable = false;
         }
         /// <summary>
-        /// Team1 blocks search downward through increasing rows, and the other team searches
+        /// Top team blocks search downward through increasing rows, and the other team searches
         /// upward. The first enemy block that can still be infested this frame receives the bonus.
         /// If there is none, the bonus is spread over the patch.
         /// </summary>
@@ -146,7 +146,7 @@ namespace TalteLin.Tetrik
             Block b = (Block)blocks[(int)row];
 
             int increment;
-            if (b.Owner.Team == Team.Team1)
+            if (b.Owner.Team == Team.Top)
                 increment = 1;
             else
                 increment = -1;

@@ -1,17 +1,11 @@
 using System;
 
 using TalteLin.Halfling.Control;
-using TalteLin.Halfling.Exceptions;
 using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Graphics;
 using TalteLin.Halfling.Gui;
-using TalteLin.Halfling.Helpers;
 using TalteLin.Halfling.Input;
-using TalteLin.Halfling.Object;
-using TalteLin.Halfling.Sound;
-using TalteLin.Halfling.Sound.Music;
 using TalteLin.Utilities;
-using TalteLin.HalflingDeviceCreator;
 
 namespace TalteLin.Tetrik
 {

@@ -3,7 +3,9 @@ using TalteLin.Halfling.Audio;
 using TalteLin.Halfling.Control;
 using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Text;
-using TalteLin.Halfling.Xml;
+using TalteLin.Utilities.Xml;
+
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("TalteLin.Tests")]
 
 namespace TalteLin.Tetrik
 {
@@ -108,6 +110,9 @@ namespace TalteLin.Tetrik
 
 		public void EndGame()
 		{
+			// The controller may still run this frame's later updates on the runner; pausing keeps
+			// them from starting another round (and the music) after the end.
+			State.Paused = true;
 			App.Mouse.Untrap();
 			App.CursorManager.Show = true;
 

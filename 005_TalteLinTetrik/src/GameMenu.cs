@@ -3,13 +3,8 @@ using TalteLin.Halfling.Control;
 using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Graphics;
 using TalteLin.Halfling.Gui;
-using TalteLin.Halfling.Helpers;
 using TalteLin.Halfling.Input;
-using TalteLin.Halfling.Object;
-using TalteLin.Halfling.Sound;
-using TalteLin.Halfling.Sound.Music;
 using TalteLin.Utilities;
-using TalteLin.HalflingDeviceCreator;
 
 namespace TalteLin.Tetrik
 {
@@ -100,7 +95,9 @@ namespace TalteLin.Tetrik
 
     private void onExit(Button button)
     {
-      // Exit ends the game without hiding this popup or restoring the mouse and music.
+      // The popup is hidden first, so that ending the game replaces the game's call set beneath
+      // it with the main menu; EndGame frees the mouse and stops the music.
+      HidePopup(game.App.Controller);
       game.EndGame();
     }
 

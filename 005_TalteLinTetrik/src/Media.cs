@@ -2,7 +2,7 @@ using System.Drawing;
 using TalteLin.Halfling.Audio;
 using TalteLin.Halfling.Graphics;
 using TalteLin.Halfling.Time;
-using TalteLin.Halfling.Xml;
+using TalteLin.Utilities.Xml;
 
 namespace TalteLin.Tetrik
 {

@@ -144,5 +144,75 @@ namespace TalteLin.Tetrik
 			fip.FadeOutDuration = game.Media.EvaporateOutDuration;
 			ps1.AddParticle(fip);
 		}
+
+		private void addTieParticle(Block b)
+		{
+			RectF r = new RectF();
+			r.Left = b.Column.Index * game.Rules.BlockSize.Width;
+			r.Right = (b.Column.Index + 1) * game.Rules.BlockSize.Width;
+			r.Top = b.Top;
+			r.Bottom = b.Bottom;
+
+			// With no victor there is no edge to wave from, so every block evaporates at once.
+			FadingImageParticle fip = new FadingImageParticle(game.App.Renderer, game.App.Timer);
+			fip.Picture.Image = game.Media.BlockImage;
+			fip.Picture.Source = game.Media.BlockImage.SourceRect;
+			fip.Color1 = b.Owner.Color;
+			fip.Color2 = Color.Gray;
+			fip.Color3 = Color.Transparent;
+			fip.Position = r;
+			fip.FadeInDuration = game.Media.EvaporateInDuration;
+			fip.InDuration = 0;
+			fip.FadeOutDuration = game.Media.EvaporateOutDuration;
+			ps1.AddParticle(fip);
+		}
+
+		/// <summary>
+		/// Leaves a small fading spot in the owner's colour at the block's centre; added each frame
+		/// for a controlled patch, the spots trail behind it under the patches.
+		/// </summary>
+		public void AddThrustParticle(Block b)
+		{
+			RectF r = new RectF(new PointF(
+				(b.Column.Index + 0.5F) * game.Rules.BlockSize.Width - game.Media.ParticleSize.Width / 2,
+				b.Middle - game.Media.ParticleSize.Height / 2), game.Media.ParticleSize);
+
+			FadingImageParticle fip = new FadingImageParticle(game.App.Renderer, game.App.Timer);
+			fip.Picture.Image = game.Media.ParticleImage;
+			fip.Picture.Source = game.Media.ParticleImage.SourceRect;
+			fip.Color1 = b.Owner.Color;
+			fip.Color2 = b.Owner.Color;
+			fip.Color3 = Color.Transparent;
+			fip.Position = r;
+			fip.FadeInDuration = 0;
+			fip.InDuration = 0;
+			fip.FadeOutDuration = 400;
+			ps1.AddParticle(fip);
+		}
+
+		/// <summary>
+		/// A block of a completed row flashes from its owner's colour to the vaporize colour and
+		/// fades out where it stood.
+		/// </summary>
+		public void AddVaporizedParticle(Block b)
+		{
+			RectF r = new RectF();
+			r.Left = b.Column.Index * game.Rules.BlockSize.Width;
+			r.Right = (b.Column.Index + 1) * game.Rules.BlockSize.Width;
+			r.Top = b.Top;
+			r.Bottom = b.Bottom;
+
+			FadingImageParticle fip = new FadingImageParticle(game.App.Renderer, game.App.Timer);
+			fip.Picture.Image = game.Media.BlockImage;
+			fip.Picture.Source = game.Media.BlockImage.SourceRect;
+			fip.Color1 = b.Owner.Color;
+			fip.Color2 = game.Media.VaporizeColor;
+			fip.Color3 = Color.Transparent;
+			fip.Position = r;
+			fip.FadeInDuration = game.Media.EvaporateInDuration;
+			fip.InDuration = 0;
+			fip.FadeOutDuration = game.Media.EvaporateOutDuration;
+			ps1.AddParticle(fip);
+		}
 	}
 }

@@ -1,17 +1,11 @@
 using System.Collections;
 using TalteLin.Halfling;
 using TalteLin.Halfling.Control;
-using TalteLin.Halfling.Events;
-using TalteLin.Halfling.Exceptions;
 using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Graphics;
-using TalteLin.Halfling.Helpers;
 using TalteLin.Halfling.Input;
-using TalteLin.Halfling.Object;
-using TalteLin.Halfling.Sound.Music;
 using TalteLin.Utilities;
 using TalteLin.Utilities.Xml;
-using TalteLin.HalflingDeviceCreator;
 
 namespace TalteLin.Tetrik
 {

@@ -11,7 +11,7 @@ namespace TalteLin.Tetrik
 	/// </summary>
 	internal class PlayerSettings : Form
 	{
-		readonly Color[] colors;
+		readonly Color[] colors = { Color.Red, Color.Blue, Color.Yellow, Color.Green, Color.Orange, Color.Purple, Color.Cyan, Color.Pink };
 		App app;
 		NewGameMenu menu;
 		Team team;

@@ -1,5 +1,5 @@
 using System.Xml;
-using TalteLin.Halfling.Xml;
+using TalteLin.Utilities.Xml;
 
 namespace TalteLin.Tetrik
 {

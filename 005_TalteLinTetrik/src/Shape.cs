@@ -2,17 +2,11 @@ using System.Drawing;
 using System.Xml;
 using TalteLin.Halfling;
 using TalteLin.Halfling.Control;
-using TalteLin.Halfling.Events;
-using TalteLin.Halfling.Exceptions;
 using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Graphics;
-using TalteLin.Halfling.Helpers;
 using TalteLin.Halfling.Input;
-using TalteLin.Halfling.Object;
-using TalteLin.Halfling.Sound.Music;
 using TalteLin.Utilities;
 using TalteLin.Utilities.Xml;
-using TalteLin.HalflingDeviceCreator;
 
 namespace TalteLin.Tetrik
 {
@@ -140,6 +134,42 @@ namespace TalteLin.Tetrik
       // Rotation 0 keeps the array read from the data unchanged, so it is shared, not copied.
       patterns[0] = basePattern;
       centers[0] = baseCenter;
+    }
+
+    private void loadPattern1(bool[,] basePattern, PointF baseCenter)
+    {
+      loadTurnedPattern(1);
+    }
+
+    private void loadPattern2(bool[,] basePattern, PointF baseCenter)
+    {
+      loadTurnedPattern(2);
+    }
+
+    private void loadPattern3(bool[,] basePattern, PointF baseCenter)
+    {
+      loadTurnedPattern(3);
+    }
+
+    /// <summary>
+    /// Turns rotation i - 1 a quarter turn the way Patch.Rotate(+1) does, (x, y) to (-y, x) about
+    /// the centre, then shifts it so the cells start at index 0; the centre moves alike.
+    /// </summary>
+    private void loadTurnedPattern(int i)
+    {
+      bool[,] pattern = patterns[i - 1];
+      int width = pattern.GetLength(0);
+      int height = pattern.GetLength(1);
+
+      patterns[i] = new bool[height, width];
+      for (int x = 0; x < width; x++)
+      {
+        for (int y = 0; y < height; y++)
+        {
+          patterns[i][height - 1 - y, x] = pattern[x, y];
+        }
+      }
+      centers[i] = new PointF(height - 1 - centers[i - 1].Y, centers[i - 1].X);
     }
 
   }

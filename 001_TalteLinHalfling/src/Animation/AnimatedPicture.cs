@@ -1,7 +1,7 @@
 namespace TalteLin.Halfling.Animation
 {
 	using System;
-	using Utilities.Xml;
+	using TalteLin.Utilities.Xml;
 	using System.Xml;
 	using Halfling.Graphics;
 

@@ -53,20 +53,19 @@ namespace TalteLin.Halfling.Audio
 		/// <param name="track">The sound to remove.</param>
 		public void RemoveTrack(Sound track)
 		{
+			// The handler is unsubscribed, so a removed track no longer drives the playlist.
+			track.Stopped -= new SoundDelegate(onTrackFinished);
+
 			// If the track being removed is the current one, playback moves on to another track
 			// before it is taken out of the list.
 			if (currentTrack == track)
 			{
 				playNextTrack();
-				currentTrack = null;
 			}
 
 			tracks.Remove(track);
 			
 			squawker.StopSound(track);
-			
-			// The handler is unsubscribed, so a removed track no longer drives the playlist.
-			track.Stopped -= new SoundDelegate(onTrackFinished);
 		}
 
 #region Public Methods
@@ -301,7 +300,7 @@ namespace TalteLin.Halfling.Audio
 			{
 				while (newTrack == currentTrack)
 				{
-					int j = Utilities.Rand.Default.Roll( 0, tracks.Count-1 );
+					int j = TalteLin.Utilities.Rand.Default.Roll( 0, tracks.Count-1 );
 					newTrack = (Sound)tracks[j];
 				}
 			}

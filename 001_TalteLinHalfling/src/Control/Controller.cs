@@ -103,6 +103,7 @@ namespace TalteLin.Halfling.Control
 			this.keyboard = keyboard;
 			this.timer = timer;
 			this.terp = terp;
+			this.updateInterval = updateInterval;
 			if (terp != null)
 			{
 				terp.FrameInterval = updateInterval;

@@ -37,6 +37,16 @@ namespace TalteLin.Halfling.Cursors
 		}
 
 		/// <summary>
+		/// Initializes a 32 by 32 untinted cursor with its hot spot at the upper-left corner and
+		/// no image yet.
+		/// </summary>
+		public Cursor()
+		{
+			Picture.Color = Color.White;
+			Picture.Size = new SizeF(32, 32);
+		}
+
+		/// <summary>
 		/// Draws the cursor.
 		/// </summary>
 		public void Draw(Point loc, IRenderer ren)
@@ -120,8 +130,6 @@ namespace TalteLin.Halfling.Cursors
 		private static object xmlRead(XmlDataReader r,
 			System.Xml.XmlNode n, Type t)
 		{
-			// A parameterless constructor is used here, which is not declared in this part of the
-			// partial class.
 			Cursor c = new Cursor();
 			c.Picture = (Picture) r.ReadObject(n, "Picture", typeof(Picture));
 			c.Angle = (Angle) r.ReadObject(n, "Angle", typeof(Angle));

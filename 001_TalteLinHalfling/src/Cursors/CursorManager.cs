@@ -35,6 +35,18 @@ namespace TalteLin.Halfling.Cursors
 
 		#endregion
 
+		/// <summary>
+		/// Initializes the new object with the cursor shown.
+		/// </summary>
+		/// <param name="ren">The renderer to draw the cursor with.</param>
+		/// <param name="refresher">The refresher to mark the cursor areas in, or null.</param>
+		public CursorManager(IRenderer ren, Refresher refresher)
+		{
+			this.ren = ren;
+			this.refresher = refresher;
+			this.show = true;
+		}
+
 		#region IRenderable
 
 		/// <summary>

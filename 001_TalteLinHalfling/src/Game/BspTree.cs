@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Drawing;
 
-using TalteLin.Halfling.Collections;
 using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Graphics;
 

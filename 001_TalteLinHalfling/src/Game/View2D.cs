@@ -10,6 +10,12 @@ namespace TalteLin.Halfling.Game
 	/// </summary>
 	public class View2D
 	{
+		public View2D(IViewSettingsProvider vsp)
+		{
+			this.vsp = vsp;
+			Reset();
+		}
+		
 		/// <summary>
 		/// Resets the view to its initial state.
 		/// </summary>

@@ -884,7 +884,7 @@ namespace TalteLin.Halfling.Geometry
 		/// <summary>
 		/// Gets an identity <see cref="Matrix"/>.
 		/// </summary>
-		public static readonly Matrix Identity;
+		public static readonly Matrix Identity = new Matrix(1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1);
 		
 		/// <summary>
 		/// Gets or sets the value of the element in row 0, column 0 of this <see cref="Matrix"/>.

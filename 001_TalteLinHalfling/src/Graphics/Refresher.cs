@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Drawing;
 using TalteLin.Halfling.Geometry;
 
 namespace TalteLin.Halfling.Graphics {

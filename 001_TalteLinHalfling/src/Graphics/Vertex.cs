@@ -93,10 +93,8 @@ namespace TalteLin.Halfling.Graphics {
 			v.Pos.Y = (float)r.ReadObject(n, "Y", typeof(float));
 			v.Pos.Z = (float)r.ReadObject(n, "Z", typeof(float));
 			v.Col = (Color)r.ReadObject(n, "C", typeof(Color));
-			// U and V are read back as int, so any fractional texture coordinates are dropped on a
-			// save and load round trip.
-			v.Tex.X = (int)r.ReadObject(n, "U", typeof(int));
-			v.Tex.Y = (int)r.ReadObject(n, "V", typeof(int));
+			v.Tex.X = (float)r.ReadObject(n, "U", typeof(float));
+			v.Tex.Y = (float)r.ReadObject(n, "V", typeof(float));
 			return v;
 		}
 
@@ -113,8 +111,6 @@ namespace TalteLin.Halfling.Graphics {
 			w.WriteObject(n, "Y", v.Pos.Y);
 			w.WriteObject(n, "Z", v.Pos.Z);
 			w.WriteObject(n, "C", v.Col);
-			// Tex.X is written as whatever type it holds, while xmlRead reads it back as int, so
-			// the two must stay in step.
 			w.WriteObject(n, "U", v.Tex.X);
 			w.WriteObject(n, "V", v.Tex.Y);
 		}

@@ -3,7 +3,7 @@ using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Graphics;
 using TalteLin.Halfling.Text;
 
-using TalteLin.Halfling.Xml;
+using TalteLin.Utilities.Xml;
 
 namespace TalteLin.Halfling.Gui {
 	/// <summary>
@@ -16,6 +16,18 @@ namespace TalteLin.Halfling.Gui {
 		/// </summary>
 		protected bool movingToBack;
 		#endregion
+
+		/// <summary>
+		/// Constructor; the background covers its parent's client area, draws only its picture and
+		/// lets input pass through.
+		/// </summary>
+		/// <param name="gs">GuiSettings.</param>
+		public Background(GuiSettings gs) : base(gs) {
+			pos = new RectF(0, 0, gs.Scale.Width, gs.Scale.Height);
+			drawFlags = DrawFlags.None;
+			drawStatic = true;
+			inputTransparent = true;
+		}
 
 		#region public properties
 		/// <summary>

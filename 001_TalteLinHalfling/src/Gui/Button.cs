@@ -124,9 +124,9 @@ namespace TalteLin.Halfling.Gui {
 		}
 
 		protected override void inputStateChange() {
-			// Hotkeys apply only to a passive, enabled button whose parent is not disabled;
+			// Hotkeys apply only to an active, enabled button whose parent is not disabled;
 			// otherwise normal mouse handling runs.
-			if(mode == Mode.Passive && lastState != State.Disabled && (parent == null || parent.InheritableState != State.Disabled) && hotKeyCombo != null && hotKeyCombo.Length > 0) {
+			if(mode == Mode.Active && lastState != State.Disabled && (parent == null || parent.InheritableState != State.Disabled) && hotKeyCombo != null && hotKeyCombo.Length > 0) {
 				if(holdable == true) {
 					if(gs.Keyboard.KeysDown(hotKeyCombo)) {
 						// While a holdable hotkey is held, the ticker paces repeated clicks

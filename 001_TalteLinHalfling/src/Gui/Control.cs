@@ -10,7 +10,7 @@ using TalteLin.Halfling.Graphics;
 using TalteLin.Halfling.Input;
 using TalteLin.Halfling.Text;
 using TalteLin.Halfling.Time;
-using TalteLin.Halfling.Xml;
+using TalteLin.Utilities.Xml;
 
 namespace TalteLin.Halfling.Gui {
 	/// <summary>

@@ -147,6 +147,23 @@ namespace TalteLin.Halfling.Gui {
 		#endregion
 		#region Methods
 
+		/// <summary>
+		/// Creates a form with a title bar and a close button made from the window close settings.
+		/// </summary>
+		/// <param name="gs">The settings to use.</param>
+		public Form(GuiSettings gs) : base(gs) {
+			enableDrawTitleBar = true;
+			buttonClose = new PictureButton(gs.WindowCloseGuiSettings);
+			buttonClose.Picture = gs.WindowClosePicture;
+			buttonClose.Text = gs.WindowCloseText;
+			buttonClose.DrawFlags = gs.WindowCloseDrawFlags;
+			// Its position is set relative to the client area, in pixels, by calcButtonPositions.
+			buttonClose.UseAbsoluteCoordinates = true;
+			buttonClose.Parent = this;
+			buttonClose.Clicked += new ButtonDelegate(onClose);
+			createTextRenderers();
+		}
+
 		public override void Input() {
 			// Move and resize run before the normal input pass so a drag in progress keeps going
 			// regardless of what children do this frame.

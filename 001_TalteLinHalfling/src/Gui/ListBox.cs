@@ -10,7 +10,7 @@ namespace TalteLin.Halfling.Gui  {
 	/// <summary>
 	/// Represents a ListBox in a GUI.
 	/// </summary>
-	public class ListBox : ControlEx, IList, IEnumerable 	{
+	public class ListBox : ControlEx, IList, IParent, IEnumerable 	{
 		/// <summary>
 		/// Event that is invoked when an item was added to the list.
 		/// </summary>

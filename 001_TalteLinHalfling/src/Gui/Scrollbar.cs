@@ -322,8 +322,7 @@ namespace TalteLin.Halfling.Gui {
 			}
 
 			if (paddleState == State.Down || paddleState == State.Over) {
-				// Uses the vertical paddle cursor for every orientation.
-				setCursor(gs.VerticalScrollbarPaddleCursor);
+				setCursor(this is HorizontalScrollbar ? gs.HorizontalScrollbarPaddleCursor : gs.VerticalScrollbarPaddleCursor);
 			}
 
 			if (drawStaticPaddle) {
@@ -363,9 +362,7 @@ namespace TalteLin.Halfling.Gui {
 				calcPaddlePosition();
 			}
 
-			// Draws with the vertical paddle picture set whatever the orientation; the horizontal
-			// paddle picture is never used here.
-			gs.Renderer.DrawQuad(paddlePos, gs.VerticalScrollbarPaddlePicture[paddleStateIndex]);
+			gs.Renderer.DrawQuad(paddlePos, (this is HorizontalScrollbar ? gs.HorizontalScrollbarPaddlePicture : gs.VerticalScrollbarPaddlePicture)[paddleStateIndex]);
 
 			if (drawValueText) {
 				// Draw the text

@@ -19,6 +19,15 @@ namespace TalteLin.Halfling.Particles {
 
 		/// <summary>The renderer used to draw the image.</summary>
 		private IRenderer ren;
+
+		/// <summary>Initializes the image.</summary>
+		/// <param name="ren">The renderer used to draw the image.</param>
+		/// <param name="tp">
+		/// The tickprovider to get the current time.
+		/// </param>
+		public FadingImageParticle(IRenderer ren, ITickProvider tp) : base(tp) {
+			this.ren = ren;
+		}
 		
 		/// <summary>Draw the image.</summary>
 		public override void Draw() {

@@ -1,6 +1,7 @@
 using System.Drawing;
 using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Graphics;
+using TalteLin.Halfling.Interpolation;
 using TalteLin.Halfling.Text;
 using TalteLin.Halfling.Time;
 
@@ -12,6 +13,15 @@ namespace TalteLin.Halfling.Particles {
 
 		/// <summary>The renderer used to draw the image.</summary>
 		private IRenderer ren;
+
+		/// <summary>Initializes the image.</summary>
+		/// <param name="ren">The renderer used to draw the image.</param>
+		/// <param name="terp">
+		/// The interpolator used to give time to the particle.
+		/// </param>
+		public ImageParticle(IRenderer ren, Interpolator terp) : base(terp) {
+			this.ren = ren;
+		}
 		
 		/// <summary>Draw the image.</summary>
 		public override void Draw() {

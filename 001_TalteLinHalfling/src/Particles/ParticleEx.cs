@@ -47,6 +47,16 @@ namespace TalteLin.Halfling.Particles {
 		/// <summary>The amount to damped VA.</summary>
 		public float DA;
 
+		/// <summary>Initializes the particle.</summary>
+		/// <param name="terp">
+		/// The interpolator used to give time to the particle.
+		/// </param>
+		public ParticleEx(Interpolator terp) {
+			Position = new TerpRectF(terp);
+			Rot = new TerpAngle(terp);
+			Alpha = new TerpFloat(terp);
+		}
+
 		/// <summary>Changes the particle 1 frame.</summary>
 		public override void Update() {
 			// Time counts down once per update. Once it goes below 0, movement stops, but the

@@ -358,6 +358,17 @@ namespace TalteLin.Halfling.Text
 		}
 
 		/// <summary>
+		/// Sets size to the smallest power-of-two square, from 32 by 32 up, that holds every
+		/// glyph.
+		/// </summary>
+		private void calcImageSize()
+		{
+			this.size = new Size( 32, 32 );
+			while ( !this.checkImageSize( this.size ) )
+				this.size = new Size( this.size.Width*2, this.size.Height*2 );
+		}
+
+		/// <summary>
 		/// Runs the same layout as createFont without drawing. It returns false instead of throwing
 		/// when the glyphs would not fit in s.
 		/// </summary>
@@ -365,7 +376,7 @@ namespace TalteLin.Halfling.Text
 		{
 			Rect loc = new Rect( 0,0,0,0 );
 
-			Bitmap map = new Bitmap( size.Width, size.Height );
+			Bitmap map = new Bitmap( s.Width, s.Height );
 			System.Drawing.Graphics g = System.Drawing.Graphics.FromImage( map );
 
 			this.height = font.Height;

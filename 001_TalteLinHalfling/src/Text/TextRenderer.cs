@@ -57,6 +57,31 @@ namespace TalteLin.Halfling.Text
 		private TriangleBuffer tbUnder;
 		#endregion
 
+		#region Constructors.
+		/// <summary>
+		/// Makes a text renderer that draws empty text at scale 1 with the specified font.
+		/// </summary>
+		/// <param name="ren">The renderer to draw with.</param>
+		/// <param name="font">The font to draw with; it can be set later.</param>
+		public TextRenderer(IRenderer ren, FontRenderer font)
+		{
+			this.ren = ren;
+			this.font = font;
+			this.text = "";
+			this.xScale = 1.0f;
+			this.yScale = 1.0f;
+			this.xYRatio = 1.0f;
+		}
+
+		/// <summary>
+		/// Makes a text renderer with no font yet.
+		/// </summary>
+		/// <param name="ren">The renderer to draw with.</param>
+		public TextRenderer(IRenderer ren) : this(ren, null)
+		{
+		}
+		#endregion
+
 		#region Interface implementations.
 		/// <summary>
 		/// Renders the string using the specified font. The position of the string is set by setting
@@ -669,7 +694,7 @@ namespace TalteLin.Halfling.Text
 					{
 						// Removes the width of the last character of the previous word, normally
 						// its trailing space, so that space does not count toward alignment.
-						tline.Width -= this.font.GetCharWidth(((Word)(tline.Words[tline.Words.Count-1])).Text[((Word)(tline.Words[tline.Words.Count-1])).Text.Length-1]);
+						tline.Width -= this.font.GetCharWidth(((Word)(tline.Words[tline.Words.Count-1])).Text[((Word)(tline.Words[tline.Words.Count-1])).Text.Length-1])*this.xScale;
 						lines.Add(tline);
 						tline = new Line();
 						tline.Words = new ArrayList();

@@ -1,7 +1,6 @@
 using System;
 using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Windows;
-using TalteLin.Halfling.Sound;
 using Dx = Microsoft.DirectX;
 using Drw = System.Drawing;
 using Df = Microsoft.DirectX.Direct3D.Format;

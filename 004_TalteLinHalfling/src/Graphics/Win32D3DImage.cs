@@ -51,6 +51,31 @@ namespace TalteLin.Halfling.Graphics
 		}
 
 		/// <summary>
+		/// Creates a new instance of the Win32D3DImage class from an image file.
+		/// </summary>
+		/// <param name="filename">The file to load</param>
+		/// <param name="colorKey">Pixels of this color (alpha aside) get zero alpha</param>
+		/// <param name="dev">The device which this image will reference.</param>
+		public Win32D3DImage(string filename, Color colorKey, Device dev) :
+			base(filename, colorKey)
+		{
+			Bitmap bmp = new Bitmap(filename);
+			createFromBitmap(bmp, true, dev);
+			bmp.Dispose();
+		}
+
+		/// <summary>
+		/// Creates a new instance of the Win32D3DImage class from a bitmap, keeping its alpha.
+		/// </summary>
+		/// <param name="bmp">The bitmap to copy</param>
+		/// <param name="dev">The device which this image will reference.</param>
+		public Win32D3DImage(Bitmap bmp, Device dev) :
+			base("", Color.FromArgb(0, 0, 0, 0))
+		{
+			createFromBitmap(bmp, false, dev);
+		}
+
+		/// <summary>
 		/// Reads a pixel from the texture.
 		/// </summary>
 		/// <param name="x">X-coordinate of pixel</param>
@@ -68,7 +93,7 @@ namespace TalteLin.Halfling.Graphics
 				// Rows are pitch bytes apart, which may be more than Width * 4, and each pixel is
 				// 4 bytes of A8R8G8B8. For x=3, y=2 and pitch=512, the offset is 2*512 + 3*4 =
 				// 1036. Coordinates are not checked against the texture size.
-				c = *((int*)((int)gs.InternalDataPointer + (y * pitch) + (x * 4)));
+				c = *((int*)((byte*)gs.InternalDataPointer + (y * pitch) + (x * 4)));
 			}
 			return Color.FromArgb(c);
 		}
@@ -85,7 +110,7 @@ namespace TalteLin.Halfling.Graphics
 
 			unsafe
 			{
-				*((int*)((int)gs.InternalDataPointer + (y * pitch) + (x * 4))) = col.ToArgb();
+				*((int*)((byte*)gs.InternalDataPointer + (y * pitch) + (x * 4))) = col.ToArgb();
 			}
 		}
 
@@ -147,6 +172,30 @@ namespace TalteLin.Halfling.Graphics
 			}
 		}
 
+
+		/// <summary>
+		/// Makes the padded texture for the bitmap's size and copies the bitmap into its corner.
+		/// With useKey, pixels of the color key get zero alpha.
+		/// </summary>
+		private void createFromBitmap(Bitmap bmp, bool useKey, Device dev)
+		{
+			originalSize = bmp.Size;
+			size = new Size(makePow2(bmp.Width), makePow2(bmp.Height));
+			this.dev = dev;
+			texture = new Texture(dev, size.Width, size.Height, 0, 0, Format.A8R8G8B8, Pool.Managed);
+			for (int x = 0; x < bmp.Width; x ++)
+			{
+				for (int y = 0; y < bmp.Height; y ++)
+				{
+					Color col = bmp.GetPixel(x, y);
+					if (useKey && col.R == colorKey.R && col.G == colorKey.G && col.B == colorKey.B)
+						col = Color.FromArgb(0, col);
+					WritePixel(x, y, col);
+				}
+			}
+			// Unlocking sets HasAlpha from the pixels just written.
+			PrepareForRendering();
+		}
 
 		/// <summary>
 		/// Returns the smallest power of two greater than or equal to

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using Microsoft.DirectX.DirectInput;
 
 namespace TalteLin.Halfling.Input
@@ -33,9 +32,6 @@ namespace TalteLin.Halfling.Input
 
 		private readonly Key[] keyValues = (Key[])Enum.GetValues(typeof(Key));
 
-		[DllImport("user32.dll")]
-		private static extern short GetKeyState(int keyCode);
-
 		public Win32DIKeyboard()
 		{
 			dev1 = new Device(SystemGuid.Keyboard);
@@ -59,11 +55,10 @@ namespace TalteLin.Halfling.Input
 			wasScrollLock = scrollLock;
 			wasNumLock = numLock;
 
-			// The low bit of GetKeyState is the toggle state, so these flags show whether each
-			// lock is on, not whether the key is held.
-			capsLock = ((GetKeyState(0x14) & 1) == 1) ? true : false;
-			scrollLock = ((GetKeyState(0x91) & 1) == 1) ? true : false;
-			numLock = ((GetKeyState(0x90) & 1) == 1) ? true : false;
+			// These flags show whether each lock is on, not whether the key is held.
+			capsLock = System.Windows.Forms.Control.IsKeyLocked(System.Windows.Forms.Keys.CapsLock);
+			scrollLock = System.Windows.Forms.Control.IsKeyLocked(System.Windows.Forms.Keys.Scroll);
+			numLock = System.Windows.Forms.Control.IsKeyLocked(System.Windows.Forms.Keys.NumLock);
 
 			// The cached key sets belong to the last snapshot, so they are cleared on every poll
 			// and rebuilt on first access.
@@ -282,7 +277,8 @@ namespace TalteLin.Halfling.Input
 			// by hcKeyToDiKey or this throws.
 			foreach (Key k in keyValues)
 			{
-				if (k != Key.Null && func(k)) list.Add(k);
+				// Aliases such as Enter and Return repeat a value, which is listed once.
+				if (k != Key.Null && func(k) && !list.Contains(k)) list.Add(k);
 			}
 			return (Key[])list.ToArray(typeof(Key));
 		}

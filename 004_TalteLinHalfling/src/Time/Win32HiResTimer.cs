@@ -1,13 +1,8 @@
 using HTimer = TalteLin.Halfling.Time.Timer;
-using System.Runtime.InteropServices;
+using System.Diagnostics;
 
 namespace TalteLin.Halfling.Time {
     public class Win32HiResTimer : HTimer {
-        [DllImport("kernel32", EntryPoint="QueryPerformanceFrequency")]
-        private static extern bool QueryPerformanceFrequency(ref long frequency);
-        [DllImport("kernel32", EntryPoint="QueryPerformanceCounter")]
-        private static extern bool QueryPerformanceCounter(ref long counter);
-
         /// <summary>
         /// Counter ticks per second, read once for all timers.
         /// </summary>
@@ -56,14 +51,10 @@ namespace TalteLin.Halfling.Time {
         }
 
         private static long getPerformanceFrequency() {
-            long ret = 0;
-            QueryPerformanceFrequency(ref ret);      // ... that's how Microsoft wanted it.
-            return ret;
+            return Stopwatch.Frequency;
         }
         private static long getPerformanceCounter() {
-            long ret = 0;
-            QueryPerformanceCounter(ref ret);      // ... that's how Microsoft wanted it.
-            return ret;
+            return Stopwatch.GetTimestamp();
         }
     }
 }

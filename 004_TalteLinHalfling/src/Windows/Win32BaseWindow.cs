@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 namespace TalteLin.Halfling.Windows
 {
+	using Control = System.Windows.Forms.Control;
 	/// <summary>
 	/// Base class for windows in win32 platforms
 	/// </summary>

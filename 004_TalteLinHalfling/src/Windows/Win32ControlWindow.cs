@@ -7,6 +7,7 @@ using TalteLin.Halfling.Geometry;
 
 namespace TalteLin.Halfling.Windows
 {
+	using Control = System.Windows.Forms.Control;
 	/// <summary>
 	/// Wraps any Control; form-only features (caption, closing, activation, maximize, border) do
 	/// nothing or return defaults unless the control is a Form.

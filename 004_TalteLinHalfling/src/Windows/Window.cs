@@ -5,6 +5,7 @@ using System.ComponentModel;
 using HRect = TalteLin.Halfling.Geometry.Rect;
 
 namespace TalteLin.Halfling.Windows {
+    using Control = System.Windows.Forms.Control;
     /// <summary>
     /// Wraps a Windows Forms Form and forwards its events to the engine's window events.
     /// </summary>

@@ -1,0 +1,7 @@
+namespace TalteLin.Halfling.Cursors
+{
+	/// <summary>
+	/// The delegate of the cursor manager events.
+	/// </summary>
+	public delegate void CursorManagerDelegate(CursorManager cm);
+}

@@ -1,0 +1,9 @@
+namespace TalteLin.Halfling.Gui {
+	/// <summary>
+	/// How a ListBox is scrolled.
+	/// </summary>
+	public enum ScrollMode {
+		Vertical,
+		Horizontal
+	}
+}

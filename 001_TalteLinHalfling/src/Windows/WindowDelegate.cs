@@ -1,0 +1,5 @@
+namespace TalteLin.Halfling.Windows
+{
+	/// <summary>Handler of a window event.</summary>
+	public delegate void WindowDelegate(Window window);
+}

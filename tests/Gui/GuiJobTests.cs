@@ -1,0 +1,231 @@
+using System;
+using System.Drawing;
+using TalteLin.Halfling.Control;
+using TalteLin.Halfling.Geometry;
+using TalteLin.Halfling.Gui;
+using TalteLin.Halfling.Input;
+using Xunit;
+using Keys = System.Windows.Forms.Keys;
+
+namespace TalteLin.Tests.Gui
+{
+    /// <summary>
+    /// Job 22: the Gui on a menu screen run by the controller, with the settings the game reads
+    /// from Data/Gui.xml and input through the window.
+    /// </summary>
+    [Collection("Gui")]
+    public class GuiJobTests
+    {
+        private readonly GuiFixture fx;
+        private readonly ScriptScreen s;
+
+        public GuiJobTests(GuiFixture fx)
+        {
+            this.fx = fx;
+            s = new ScriptScreen(fx);
+        }
+
+        /// <summary>The grey of a pixel of the shot, or -1 when it is not grey.</summary>
+        private static int grey(Bitmap b, int x, int y)
+        {
+            Color c = b.GetPixel(x, y);
+            return c.R == c.G && c.G == c.B ? c.R : -1;
+        }
+
+        private static Action Do(Action a)
+        {
+            return a;
+        }
+
+        private T add<T>(T gui, float x, float y, float w, float h) where T : ControlEx
+        {
+            gui.Position = new RectF(x, y, w, h);
+            s.AddGui(gui);
+            return gui;
+        }
+
+        [Fact]
+        public void MenuScreenDrawsItsControlsWithThePicturesOfGuiXml()
+        {
+            Button button = add(new Button(s.Gs), 50, 50, 250, 100);
+            CheckButton check = add(new CheckButton(s.Gs), 50, 200, 250, 100);
+            Label label = add(new Label(s.Gs), 50, 350, 250, 100);
+            label.TextRenderer.Text = "Label";
+            ListDropper dropper = add(new ListDropper(s.Gs), 350, 50, 250, 100);
+            ListBox list = new ListBox(s.Gs);
+            list.AutoShrink = true;
+            s.AddGui(list);
+            ListItem first = new ListItem(s.Gs), second = new ListItem(s.Gs);
+            list.AddItems(first, second);
+            dropper.TargetListBox = list;
+            first.Select();
+            dropper.Show = true;
+            HorizontalScrollbar bar = add(new HorizontalScrollbar(s.Gs), 350, 350, 300, 80);
+            bar.MaxValue = 10;
+            Form form = add(new Form(s.Gs), 50, 500, 400, 300);
+            Bitmap shot = null;
+            s.Run(new Action(delegate { shot = s.Shot(); }));
+
+            Assert.Equal(1000f, s.Gs.Scale.Width);
+            Assert.Equal(0x60, grey(shot, 41, 31));     // button border
+            Assert.Equal(0xC8, grey(shot, 46, 36));     // button face
+            Assert.Equal(0xF0, grey(shot, 60, 150));    // check box, not checked
+            bool text = false;
+            for (int x = 40; x < 240; x++) text |= grey(shot, x, 240) == 0;
+            Assert.True(text);                          // label text
+            Assert.Equal(0x98, grey(shot, 450, 60));    // dropper's hide picture
+            Assert.Equal(0x98, grey(shot, 300, 100));   // selected list item
+            Assert.Equal(0xC8, grey(shot, 300, 135));   // other list item
+            Assert.Equal(0xD8, grey(shot, 333, 234));   // scrollbar paddle
+            Assert.Equal(0xC8, grey(shot, 450, 234));   // scrollbar track
+            Assert.Equal(0x50, grey(shot, 60, 310));    // form title bar
+            Assert.Equal(0xC8, grey(shot, 100, 400));   // form client
+        }
+
+        [Fact]
+        public void ButtonClicksByMouseAndByItsHotkey()
+        {
+            Button b = add(new Button(s.Gs), 50, 50, 250, 100);
+            b.Hotkey = Key.B;
+            int clicks = 0;
+            b.Clicked += delegate { clicks++; };
+            s.Run(s.Click(ScriptScreen.In(b, 20, 20)), Do(() => Assert.Equal(1, clicks)),
+                s.At(new Point(590, 430)), s.Key(Keys.B, true), Do(() => Assert.Equal(1, clicks)),
+                s.Key(Keys.B, false), Do(() => Assert.Equal(2, clicks)));
+        }
+
+        [Fact]
+        public void CheckButtonTogglesAndAnItemGroupKeepsOneSelected()
+        {
+            CheckButton one = add(new CheckButton(s.Gs), 50, 50, 250, 100);
+            CheckButton two = add(new CheckButton(s.Gs), 50, 200, 250, 100);
+            Bitmap shot = null;
+            s.Run(s.Click(ScriptScreen.In(one, 80, 20)), Do(() => { Assert.True(one.Selected); shot = s.Shot(); }),
+                s.Click(ScriptScreen.In(one, 80, 20)), Do(() => Assert.False(one.Selected)));
+            Assert.Equal(0x40, grey(shot, 60, 60));     // the box shows the check
+
+            ItemGroup group = new ItemGroup();
+            group.AddItem(one);
+            group.AddItem(two);
+            s.Run(s.Click(ScriptScreen.In(one, 80, 20)), s.Click(ScriptScreen.In(two, 80, 20)), Do(delegate { }));
+            Assert.Equal(new IItem[] { two }, group.SelectedItems);
+            Assert.False(one.Selected);
+        }
+
+        [Fact]
+        public void ListDropperShowsTheItemChosenFromItsList()
+        {
+            ListDropper dropper = add(new ListDropper(s.Gs), 350, 50, 250, 100);
+            ListBox list = new ListBox(s.Gs);
+            s.AddGui(list);
+            ListItem alpha = new ListItem(s.Gs), beta = new ListItem(s.Gs);
+            alpha.Text = "Alpha";
+            beta.Text = "Beta";
+            list.AddItems(alpha, beta);
+            dropper.TargetListBox = list;
+            int changes = 0;
+            list.SelectionChanged += delegate { changes++; };
+            s.Run(s.Click(ScriptScreen.In(dropper, 20, 20)), Do(() => Assert.True(dropper.Show)),
+                Do(() => s.Move(ScriptScreen.In(beta, 20, 10))), s.Press(), s.Release(), Do(delegate
+                {
+                    Assert.Equal(1, changes);
+                    Assert.True(beta.Selected);
+                    Assert.Equal("Beta", dropper.Text);
+                    Assert.False(dropper.Show);
+                }));
+        }
+
+        [Fact]
+        public void ScrollbarButtonsStepTheValueShownByTheCallback()
+        {
+            HorizontalScrollbar bar = add(new HorizontalScrollbar(s.Gs), 350, 350, 300, 80);
+            bar.MinValue = 2;
+            bar.MaxValue = 8;
+            bar.Value = 4;
+            bar.DrawValueText = true;
+            bar.DisplayTextCallback += v => (v * 4).ToString();
+            Rect r = bar.AbsolutePosition;
+            Func<string> text = () => ((TalteLin.Halfling.Text.TextRenderer[])ScriptScreen.Field(bar, "tr"))[0].Text;
+            s.Run(s.Click(new Point(r.Right - 10, r.Top + 10)), Do(delegate
+                {
+                    Assert.Equal(5, bar.Value);
+                    Assert.Equal("20", text());
+                }),
+                s.Click(new Point(r.Left + 10, r.Top + 10)), s.Press(), s.Release(), Do(delegate
+                {
+                    Assert.Equal(3, bar.Value);
+                    Assert.Equal("12", text());
+                }));
+        }
+
+        [Fact]
+        public void PopupPushesACallSetThatTakesTheInputAndHidingPopsIt()
+        {
+            Button open = add(new Button(s.Gs), 50, 50, 250, 100);
+            Frame popup = new Frame(s.Gs);
+            popup.Position = new RectF(400, 400, 400, 300);
+            Button close = new Button(s.Gs);
+            close.Position = new RectF(100, 100, 800, 400);
+            popup.AddChild(close);
+            int opened = 0;
+            open.Clicked += delegate { opened++; popup.ShowPopup(s.Con); };
+            close.Clicked += delegate { popup.HidePopup(s.Con); };
+            CallSet screen = null;
+            s.Run(Do(() => screen = s.Con.PeekCallSet()), s.Click(ScriptScreen.In(open, 20, 20)),
+                Do(() => Assert.NotSame(screen, s.Con.PeekCallSet())), s.Click(ScriptScreen.In(open, 20, 20)),
+                s.Click(ScriptScreen.In(close, 20, 20)), Do(delegate
+                {
+                    Assert.Equal(1, opened);
+                    Assert.Same(screen, s.Con.PeekCallSet());
+                }));
+        }
+
+        [Fact]
+        public void FormMovesResizesAndCloses()
+        {
+            Form form = add(new Form(s.Gs), 100, 300, 400, 300);
+            form.Movable = true;
+            form.Sizable = true;
+            Rect r = form.AbsolutePosition;
+            int moved = 0, resized = 0, closed = 0;
+            form.Moved += delegate { moved++; };
+            form.Resized += delegate { resized++; };
+            form.Closing += f => true;
+            form.Closed += delegate { closed++; };
+            s.Run(s.At(new Point(r.Left + 30, r.Top + 10)), s.Press(), s.At(new Point(r.Left + 70, r.Top + 40)),
+                s.Release(), Do(delegate
+                {
+                    Assert.Equal(new Point(r.Left + 40, r.Top + 30), form.AbsolutePosition.Location);
+                    Assert.Equal(r.Size, form.AbsolutePosition.Size);
+                    Assert.Equal(0, resized);
+                    r = form.AbsolutePosition;
+                    s.Move(new Point(r.Right - 2, r.Top + 60));
+                }), s.Press(), Do(() => s.Move(new Point(r.Right + 48, r.Top + 90))), s.Release(), Do(delegate
+                {
+                    Assert.Equal(r.Location, form.AbsolutePosition.Location);
+                    Assert.InRange(form.AbsolutePosition.Width, r.Width + 49, r.Width + 51);
+                    Assert.True(resized > 0);
+                    s.Move(ScriptScreen.In((IItem)ScriptScreen.Field(form, "buttonClose"), 5, 5));
+                }), s.Press(), s.Release(), Do(delegate { }));
+            Assert.True(moved > 0);
+            Assert.Equal(1, closed);
+            Assert.Equal(Mode.Invisible, form.Mode);
+        }
+
+        [Fact]
+        public void GuiSettingsClonesTakeTheSectionsOfGuiXmlOverTheDefaults()
+        {
+            GuiSettings form = fx.App.Form;
+            Assert.EndsWith("gui panel.bmp", form.TilePicture[0, 4].Image.Filename);
+            Assert.EndsWith("gui face.bmp", s.Gs.TilePicture[0, 4].Image.Filename);
+            Assert.EndsWith("gui track.bmp", fx.App.Scrollbar.TilePicture[0, 4].Image.Filename);
+            Assert.Equal(new SizeF(200, 24), fx.App.ModeList.ListBoxItemSize);
+            Assert.Equal(new SizeF(300, 50), s.Gs.ListBoxItemSize);
+            Assert.Equal(Color.White, form.TextColor[0]);
+            Assert.Equal(Color.Black, s.Gs.TextColor[0]);
+            Assert.Equal(s.Gs.WindowTitleBarHeight, form.WindowTitleBarHeight);
+            Assert.Same(s.Gs.Renderer, form.Renderer);
+            Assert.Same(s.Gs.TextFont[0], form.TextFont[0]);
+        }
+    }
+}

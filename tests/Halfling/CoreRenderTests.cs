@@ -1,0 +1,71 @@
+using System;
+using System.Drawing;
+using System.IO;
+using TalteLin.Halfling;
+using TalteLin.Halfling.Geometry;
+using TalteLin.Halfling.Graphics;
+using Xunit;
+using Image = TalteLin.Halfling.Graphics.Image;
+
+namespace TalteLin.Tests.Halfling
+{
+    [Collection("Core display")]
+    public class CoreRenderTests
+    {
+        private readonly CoreDisplayFixture fx;
+
+        public CoreRenderTests(CoreDisplayFixture fx)
+        {
+            this.fx = fx;
+        }
+
+        // Job 15: the AutoBatcher draws a coloured quad and a bitmap file's image, whose colour
+        // key pixels stay transparent, and the display's screenshot shows them.
+        [Fact]
+        public void BatcherDrawsQuadsAndColorKeyedImage()
+        {
+            string fn = Path.Combine(Path.GetTempPath(), "CoreKey" + Guid.NewGuid().ToString("N") + ".bmp");
+            using (Bitmap b = new Bitmap(16, 16))
+            {
+                for (int x = 0; x < 16; x++)
+                    for (int y = 0; y < 16; y++)
+                        b.SetPixel(x, y, x < 8 ? Color.Magenta : Color.Lime);
+                b.Save(fn, System.Drawing.Imaging.ImageFormat.Bmp);
+            }
+            Image img = fx.Display.CreateImage(fn, Color.Magenta);
+            File.Delete(fn);
+            Bitmap shot = fx.Shoot(delegate
+            {
+                fx.Renderer.DrawQuad(new RectF(10, 10, 50, 50), null, Color.Red);
+                fx.Renderer.DrawQuad(new RectF(100, 10, 64, 64), img, Color.White);
+            });
+            Assert.Equal(new Size(320, 240), shot.Size);
+            Assert.Equal(2500, CoreDisplayFixture.Count(shot, new Rectangle(0, 0, 90, 90), Color.Red));
+            Assert.Equal(0, CoreDisplayFixture.Count(shot, new Rectangle(100, 10, 32, 64), Color.Magenta));
+            Assert.Equal(32 * 64, CoreDisplayFixture.Count(shot, new Rectangle(100, 0, 100, 100), Color.Lime));
+        }
+
+        // A pushed state's view moves what is drawn and its clipper cuts it; popping restores the
+        // earlier state, and popping more than was pushed throws.
+        [Fact]
+        public void PushedStateMovesAndClipsUntilPopped()
+        {
+            BaseRenderer ren = fx.Renderer;
+            Bitmap shot = fx.Shoot(delegate
+            {
+                ren.PushState();
+                ren.State.View = Matrix.Translation(100, 50, 0);
+                ren.DrawQuad(new RectF(10, 10, 20, 20), null, Color.Red);
+                ren.State.Clipper = new Rect(0, 0, 115, 240);
+                ren.DrawQuad(new RectF(10, 100, 20, 20), null, Color.Lime);
+                ren.PopState();
+                ren.DrawQuad(new RectF(10, 10, 20, 20), null, Color.Blue);
+            });
+            Assert.Equal(400, CoreDisplayFixture.Count(shot, new Rectangle(110, 60, 20, 20), Color.Red));
+            Assert.Equal(5 * 20, CoreDisplayFixture.Count(shot, new Rectangle(0, 0, 320, 240), Color.Lime));
+            Assert.Equal(5 * 20, CoreDisplayFixture.Count(shot, new Rectangle(110, 150, 5, 20), Color.Lime));
+            Assert.Equal(400, CoreDisplayFixture.Count(shot, new Rectangle(10, 10, 20, 20), Color.Blue));
+            Assert.Throws<HalflingException>(() => ren.PopState());
+        }
+    }
+}
