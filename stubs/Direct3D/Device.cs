@@ -558,7 +558,6 @@ namespace Microsoft.DirectX.Direct3D
 			int p = x * y + 128;
 			return (p + (p >> 8)) >> 8;
 		}
-
 		#endregion
 	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for Managed DirectX: DirectInput keyboard and mouse devices. They read no hardware:
-// a message filter on the Windows Forms message loop records key, button and wheel messages of
-// the application's windows, and the devices hand out snapshots of them.
+// a message filter on the Windows Forms message loop (it runs during Application.DoEvents)
+// records the key, mouse button and wheel messages of the application's windows, and the devices
+// hand out snapshots of them; a mouse's movement is the cursor's movement between its reads.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -107,7 +108,6 @@ namespace Microsoft.DirectX.DirectInput
 				return state;
 			}
 		}
-
 	}
 
 	/// <summary>

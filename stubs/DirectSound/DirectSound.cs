@@ -44,7 +44,6 @@ namespace Microsoft.DirectX.DirectSound
 		public void SetCooperativeLevel(Control owner, CooperativeLevel level)
 		{
 		}
-
 	}
 
 	/// <summary>

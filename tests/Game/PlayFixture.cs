@@ -15,7 +15,7 @@ namespace TalteLin.Tests.Game
     /// (copied beside the tests from the game's project). The game reads its files from Data, the
     /// working directory, while it runs, so the tests keep that directory until they end.
     /// </summary>
-    [CollectionDefinition("Tetrik")]
+    [CollectionDefinition("Tetrik", DisableParallelization = true)]
     public class PlayCollection : ICollectionFixture<PlayFixture> { }
 
     public class PlayFixture : IDisposable
@@ -75,6 +75,15 @@ namespace TalteLin.Tests.Game
                 cs.InvokeInput(game.App.Controller);
                 cs.InvokeUpdate(game.App.Controller);
             }
+        }
+
+        /// <summary>One drawn frame, as the controller draws it.</summary>
+        public static void Draw(TalteLin.Tetrik.Game game)
+        {
+            game.App.Display.BeginFrame();
+            game.GetCallSet().InvokeDraw(game.App.Controller);
+            game.App.Renderer.Flush();
+            game.App.Display.EndFrame();
         }
 
         public static Patch Add(TalteLin.Tetrik.Game game, Player owner, int shape, int rot, int column, float y, float force)

@@ -66,11 +66,7 @@ namespace TalteLin.Tests.Game
             }
             Assert.True(owners.Contains(top));
             Assert.True(owners.Contains(bottom));
-
-            fx.App.Display.BeginFrame();
-            game.GetCallSet().InvokeDraw(fx.App.Controller);
-            fx.App.Renderer.Flush();
-            fx.App.Display.EndFrame();
+            Play.Draw(game);
         }
 
         [Fact]

@@ -55,10 +55,11 @@ namespace TalteLin.Tests.Game
             game.PatchManager.AddPatch(p);
             p.AddBlock(top, 0, 0, 3);
             for (int c = 0; c < 4; c++) p.AddBlock(top, c, 1, 3);
-            p.AddBlock(bottom, 0, 2, -5);
+            p.AddBlock(bottom, 0, 2, -8);
             p.AddBlock(bottom, 3, 3, -20);
 
             p.PerformRowCompletions();
+            Play.Draw(game);
 
             Assert.Equal(3, game.PatchManager.Patches.Length);
             Hashtable owners = new Hashtable();
@@ -104,6 +105,8 @@ namespace TalteLin.Tests.Game
             Play.Frames(game, 1);
             Assert.True(game.State.RoundOver && game.State.WasTie);
             Assert.Equal(2, game.State.Round);
+            Play.Frames(game, 1);
+            Play.Draw(game);
         }
 
         [Fact]
@@ -183,6 +186,7 @@ namespace TalteLin.Tests.Game
                 step(game, kb, ms);
                 Patch p = Assert.Single(game.PatchManager.Patches);
                 Assert.Same(human, p.ControllingPlayer);
+                Play.Draw(game);
 
                 int left = p.ColLeft;
                 if (mouse) ms.MoveX = -(int)game.Rules.BlockSize.Width; else kb.Down.Add(Key.Left);

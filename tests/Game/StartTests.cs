@@ -18,13 +18,14 @@ namespace TalteLin.Tests.Game
     /// The program as Main builds it, started in a copy of its folder (Settings.xml, Data,
     /// Screenshots) and run by its own loop. At the end of each frame the next step of a script
     /// runs; input goes through window messages and the real cursor, as a user's would. An empty
-    /// script stops the loop (StoppedByScript), so a job that should end the program keeps a last
-    /// step that never runs if it does.
+    /// script stops the loop (StoppedByScript), so a job that should end the program keeps a last,
+    /// empty step for the frame in which the program ends it.
     /// </summary>
     internal class ScriptedApp : App
     {
         public readonly string Folder;
         public bool StoppedByScript;
+        private bool again;
         private readonly Queue steps = new Queue();
         private readonly string cwd;
         private static readonly Type msg = typeof(Keys).Assembly.GetType("System.Windows.Forms.Msg");
@@ -60,6 +61,17 @@ namespace TalteLin.Tests.Game
             return this;
         }
 
+        /// <summary>Frames go by until the check holds (at most 100).</summary>
+        public ScriptedApp Until(Func<ScriptedApp, bool> check)
+        {
+            int n = 0;
+            return Then(a =>
+            {
+                if (!check(a)) again = true;
+                Assert.True(++n < 100, "The program never got there.");
+            });
+        }
+
         /// <summary>A key pressed in one frame and let go in the next.</summary>
         public ScriptedApp Key(Keys k)
         {
@@ -90,7 +102,16 @@ namespace TalteLin.Tests.Game
             {
                 try { typeof(StandardApplication).GetMethod("run", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, null); }
                 catch (TargetInvocationException e) { throw e.InnerException; }
-                finally { Directory.SetCurrentDirectory(cwd); }
+                finally
+                {
+                    Directory.SetCurrentDirectory(cwd);
+                    // Programs in one process share the first one's sounds (the default XML
+                    // reader keeps its resource readers), so a game left running keeps its music
+                    // playing into the next program's: it is stopped here.
+                    foreach (CallSet c in Controller.GetType().GetField("callSetStack", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Controller) as Stack)
+                        if (c.Update != null && c.Update.Target is Runner)
+                            ((TalteLin.Tetrik.Game)typeof(Runner).GetField("game", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c.Update.Target)).PlayList.Stop();
+                }
             }
         }
 
@@ -106,7 +127,7 @@ namespace TalteLin.Tests.Game
             return d;
         }
 
-        /// <summary>The object whose method the top call set draws with (menu, popup or runner).</summary>
+        /// <summary>The object that takes the input of the top call set (menu, popup or runner).</summary>
         public object Top
         {
             get { return Controller.PeekCallSet().Input.Target; }
@@ -121,17 +142,19 @@ namespace TalteLin.Tests.Game
 
         private void step(Controller con)
         {
-            // The script follows whatever call set the program puts on top.
-            CallSet top = con.PeekCallSet();
-            if (top.EndFrame == null || Array.IndexOf(top.EndFrame.GetInvocationList(), new ControllerDelegate(step)) < 0)
-                top.EndFrame += step;
             if (steps.Count == 0)
             {
                 StoppedByScript = true;
                 con.Exit();
                 return;
             }
-            ((Action<ScriptedApp>)steps.Dequeue())(this);
+            ((Action<ScriptedApp>)steps.Peek())(this);
+            if (!again) steps.Dequeue();
+            again = false;
+            // The script follows whatever call set the program (or the step) puts on top.
+            CallSet top = con.PeekCallSet();
+            if (top.EndFrame == null || Array.IndexOf(top.EndFrame.GetInvocationList(), new ControllerDelegate(step)) < 0)
+                top.EndFrame += step;
         }
     }
 

@@ -173,6 +173,26 @@ namespace TalteLin.Tests.Gui
             finally { File.Delete(file); }
         }
 
+        /// <summary>Places a control on the screen (in the 1000 x 1000 scale).</summary>
+        public T Add<T>(T gui, float x, float y, float w, float h) where T : ControlEx
+        {
+            gui.Position = new RectF(x, y, w, h);
+            AddGui(gui);
+            return gui;
+        }
+
+        public static Action Do(Action a)
+        {
+            return a;
+        }
+
+        /// <summary>The grey of a pixel of the shot, or -1 when it is not grey.</summary>
+        public static int Grey(Bitmap b, int x, int y)
+        {
+            Color c = b.GetPixel(x, y);
+            return c.R == c.G && c.G == c.B ? c.R : -1;
+        }
+
         public static object Field(object o, string name)
         {
             return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);

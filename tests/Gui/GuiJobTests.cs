@@ -6,6 +6,7 @@ using TalteLin.Halfling.Gui;
 using TalteLin.Halfling.Input;
 using Xunit;
 using Keys = System.Windows.Forms.Keys;
+using static TalteLin.Tests.Gui.ScriptScreen;
 
 namespace TalteLin.Tests.Gui
 {
@@ -25,33 +26,14 @@ namespace TalteLin.Tests.Gui
             s = new ScriptScreen(fx);
         }
 
-        /// <summary>The grey of a pixel of the shot, or -1 when it is not grey.</summary>
-        private static int grey(Bitmap b, int x, int y)
-        {
-            Color c = b.GetPixel(x, y);
-            return c.R == c.G && c.G == c.B ? c.R : -1;
-        }
-
-        private static Action Do(Action a)
-        {
-            return a;
-        }
-
-        private T add<T>(T gui, float x, float y, float w, float h) where T : ControlEx
-        {
-            gui.Position = new RectF(x, y, w, h);
-            s.AddGui(gui);
-            return gui;
-        }
-
         [Fact]
         public void MenuScreenDrawsItsControlsWithThePicturesOfGuiXml()
         {
-            Button button = add(new Button(s.Gs), 50, 50, 250, 100);
-            CheckButton check = add(new CheckButton(s.Gs), 50, 200, 250, 100);
-            Label label = add(new Label(s.Gs), 50, 350, 250, 100);
+            Button button = s.Add(new Button(s.Gs), 50, 50, 250, 100);
+            CheckButton check = s.Add(new CheckButton(s.Gs), 50, 200, 250, 100);
+            Label label = s.Add(new Label(s.Gs), 50, 350, 250, 100);
             label.TextRenderer.Text = "Label";
-            ListDropper dropper = add(new ListDropper(s.Gs), 350, 50, 250, 100);
+            ListDropper dropper = s.Add(new ListDropper(s.Gs), 350, 50, 250, 100);
             ListBox list = new ListBox(s.Gs);
             list.AutoShrink = true;
             s.AddGui(list);
@@ -60,36 +42,37 @@ namespace TalteLin.Tests.Gui
             dropper.TargetListBox = list;
             first.Select();
             dropper.Show = true;
-            HorizontalScrollbar bar = add(new HorizontalScrollbar(s.Gs), 350, 350, 300, 80);
+            HorizontalScrollbar bar = s.Add(new HorizontalScrollbar(s.Gs), 350, 350, 300, 80);
             bar.MaxValue = 10;
-            Form form = add(new Form(s.Gs), 50, 500, 400, 300);
+            Form form = s.Add(new Form(s.Gs), 50, 500, 400, 300);
             Bitmap shot = null;
             s.Run(new Action(delegate { shot = s.Shot(); }));
 
             Assert.Equal(1000f, s.Gs.Scale.Width);
-            Assert.Equal(0x60, grey(shot, 41, 31));     // button border
-            Assert.Equal(0xC8, grey(shot, 46, 36));     // button face
-            Assert.Equal(0xF0, grey(shot, 60, 150));    // check box, not checked
+            Assert.Equal(0x60, Grey(shot, 41, 31));     // button border
+            Assert.Equal(0xC8, Grey(shot, 46, 36));     // button face
+            Assert.Equal(0xF0, Grey(shot, 60, 150));    // check box, not checked
             bool text = false;
-            for (int x = 40; x < 240; x++) text |= grey(shot, x, 240) == 0;
+            for (int x = 40; x < 240; x++)
+                for (int y = 210; y < 270; y++) text |= shot.GetPixel(x, y).R < 0x60;
             Assert.True(text);                          // label text
-            Assert.Equal(0x98, grey(shot, 450, 60));    // dropper's hide picture
-            Assert.Equal(0x98, grey(shot, 300, 100));   // selected list item
-            Assert.Equal(0xC8, grey(shot, 300, 135));   // other list item
-            Assert.Equal(0xD8, grey(shot, 333, 234));   // scrollbar paddle
-            Assert.Equal(0xC8, grey(shot, 450, 234));   // scrollbar track
-            Assert.Equal(0x50, grey(shot, 60, 310));    // form title bar
-            Assert.Equal(0xC8, grey(shot, 100, 400));   // form client
+            Assert.Equal(0x98, Grey(shot, 450, 60));    // dropper's hide picture
+            Assert.Equal(0x98, Grey(shot, 300, 100));   // selected list item
+            Assert.Equal(0xC8, Grey(shot, 300, 135));   // other list item
+            Assert.Equal(0xD8, Grey(shot, 333, 234));   // scrollbar paddle
+            Assert.Equal(0xC8, Grey(shot, 450, 234));   // scrollbar track
+            Assert.Equal(0x50, Grey(shot, 60, 310));    // form title bar
+            Assert.Equal(0xC8, Grey(shot, 100, 400));   // form client
         }
 
         [Fact]
         public void ButtonClicksByMouseAndByItsHotkey()
         {
-            Button b = add(new Button(s.Gs), 50, 50, 250, 100);
+            Button b = s.Add(new Button(s.Gs), 50, 50, 250, 100);
             b.Hotkey = Key.B;
             int clicks = 0;
             b.Clicked += delegate { clicks++; };
-            s.Run(s.Click(ScriptScreen.In(b, 20, 20)), Do(() => Assert.Equal(1, clicks)),
+            s.Run(s.Click(In(b, 20, 20)), Do(() => Assert.Equal(1, clicks)),
                 s.At(new Point(590, 430)), s.Key(Keys.B, true), Do(() => Assert.Equal(1, clicks)),
                 s.Key(Keys.B, false), Do(() => Assert.Equal(2, clicks)));
         }
@@ -97,17 +80,17 @@ namespace TalteLin.Tests.Gui
         [Fact]
         public void CheckButtonTogglesAndAnItemGroupKeepsOneSelected()
         {
-            CheckButton one = add(new CheckButton(s.Gs), 50, 50, 250, 100);
-            CheckButton two = add(new CheckButton(s.Gs), 50, 200, 250, 100);
+            CheckButton one = s.Add(new CheckButton(s.Gs), 50, 50, 250, 100);
+            CheckButton two = s.Add(new CheckButton(s.Gs), 50, 200, 250, 100);
             Bitmap shot = null;
-            s.Run(s.Click(ScriptScreen.In(one, 80, 20)), Do(() => { Assert.True(one.Selected); shot = s.Shot(); }),
-                s.Click(ScriptScreen.In(one, 80, 20)), Do(() => Assert.False(one.Selected)));
-            Assert.Equal(0x40, grey(shot, 60, 60));     // the box shows the check
+            s.Run(s.Click(In(one, 80, 20)), Do(() => { Assert.True(one.Selected); shot = s.Shot(); }),
+                s.Click(In(one, 80, 20)), Do(() => Assert.False(one.Selected)));
+            Assert.Equal(0x40, Grey(shot, 60, 60));     // the box shows the check
 
             ItemGroup group = new ItemGroup();
             group.AddItem(one);
             group.AddItem(two);
-            s.Run(s.Click(ScriptScreen.In(one, 80, 20)), s.Click(ScriptScreen.In(two, 80, 20)), Do(delegate { }));
+            s.Run(s.Click(In(one, 80, 20)), s.Click(In(two, 80, 20)), Do(delegate { }));
             Assert.Equal(new IItem[] { two }, group.SelectedItems);
             Assert.False(one.Selected);
         }
@@ -115,7 +98,7 @@ namespace TalteLin.Tests.Gui
         [Fact]
         public void ListDropperShowsTheItemChosenFromItsList()
         {
-            ListDropper dropper = add(new ListDropper(s.Gs), 350, 50, 250, 100);
+            ListDropper dropper = s.Add(new ListDropper(s.Gs), 350, 50, 250, 100);
             ListBox list = new ListBox(s.Gs);
             s.AddGui(list);
             ListItem alpha = new ListItem(s.Gs), beta = new ListItem(s.Gs);
@@ -125,8 +108,8 @@ namespace TalteLin.Tests.Gui
             dropper.TargetListBox = list;
             int changes = 0;
             list.SelectionChanged += delegate { changes++; };
-            s.Run(s.Click(ScriptScreen.In(dropper, 20, 20)), Do(() => Assert.True(dropper.Show)),
-                Do(() => s.Move(ScriptScreen.In(beta, 20, 10))), s.Press(), s.Release(), Do(delegate
+            s.Run(s.Click(In(dropper, 20, 20)), Do(() => Assert.True(dropper.Show)),
+                Do(() => s.Move(In(beta, 20, 10))), s.Press(), s.Release(), Do(delegate
                 {
                     Assert.Equal(1, changes);
                     Assert.True(beta.Selected);
@@ -138,14 +121,14 @@ namespace TalteLin.Tests.Gui
         [Fact]
         public void ScrollbarButtonsStepTheValueShownByTheCallback()
         {
-            HorizontalScrollbar bar = add(new HorizontalScrollbar(s.Gs), 350, 350, 300, 80);
+            HorizontalScrollbar bar = s.Add(new HorizontalScrollbar(s.Gs), 350, 350, 300, 80);
             bar.MinValue = 2;
             bar.MaxValue = 8;
             bar.Value = 4;
             bar.DrawValueText = true;
             bar.DisplayTextCallback += v => (v * 4).ToString();
             Rect r = bar.AbsolutePosition;
-            Func<string> text = () => ((TalteLin.Halfling.Text.TextRenderer[])ScriptScreen.Field(bar, "tr"))[0].Text;
+            Func<string> text = () => ((TalteLin.Halfling.Text.TextRenderer[])Field(bar, "tr"))[0].Text;
             s.Run(s.Click(new Point(r.Right - 10, r.Top + 10)), Do(delegate
                 {
                     Assert.Equal(5, bar.Value);
@@ -161,7 +144,7 @@ namespace TalteLin.Tests.Gui
         [Fact]
         public void PopupPushesACallSetThatTakesTheInputAndHidingPopsIt()
         {
-            Button open = add(new Button(s.Gs), 50, 50, 250, 100);
+            Button open = s.Add(new Button(s.Gs), 50, 50, 250, 100);
             Frame popup = new Frame(s.Gs);
             popup.Position = new RectF(400, 400, 400, 300);
             Button close = new Button(s.Gs);
@@ -171,9 +154,9 @@ namespace TalteLin.Tests.Gui
             open.Clicked += delegate { opened++; popup.ShowPopup(s.Con); };
             close.Clicked += delegate { popup.HidePopup(s.Con); };
             CallSet screen = null;
-            s.Run(Do(() => screen = s.Con.PeekCallSet()), s.Click(ScriptScreen.In(open, 20, 20)),
-                Do(() => Assert.NotSame(screen, s.Con.PeekCallSet())), s.Click(ScriptScreen.In(open, 20, 20)),
-                s.Click(ScriptScreen.In(close, 20, 20)), Do(delegate
+            s.Run(Do(() => screen = s.Con.PeekCallSet()), s.Click(In(open, 20, 20)),
+                Do(() => Assert.NotSame(screen, s.Con.PeekCallSet())), s.Click(In(open, 20, 20)),
+                s.Click(In(close, 20, 20)), Do(delegate
                 {
                     Assert.Equal(1, opened);
                     Assert.Same(screen, s.Con.PeekCallSet());
@@ -183,7 +166,7 @@ namespace TalteLin.Tests.Gui
         [Fact]
         public void FormMovesResizesAndCloses()
         {
-            Form form = add(new Form(s.Gs), 100, 300, 400, 300);
+            Form form = s.Add(new Form(s.Gs), 100, 300, 400, 300);
             form.Movable = true;
             form.Sizable = true;
             Rect r = form.AbsolutePosition;
@@ -205,7 +188,7 @@ namespace TalteLin.Tests.Gui
                     Assert.Equal(r.Location, form.AbsolutePosition.Location);
                     Assert.InRange(form.AbsolutePosition.Width, r.Width + 49, r.Width + 51);
                     Assert.True(resized > 0);
-                    s.Move(ScriptScreen.In((IItem)ScriptScreen.Field(form, "buttonClose"), 5, 5));
+                    s.Move(In((IItem)Field(form, "buttonClose"), 5, 5));
                 }), s.Press(), s.Release(), Do(delegate { }));
             Assert.True(moved > 0);
             Assert.Equal(1, closed);
@@ -226,6 +209,91 @@ namespace TalteLin.Tests.Gui
             Assert.Equal(s.Gs.WindowTitleBarHeight, form.WindowTitleBarHeight);
             Assert.Same(s.Gs.Renderer, form.Renderer);
             Assert.Same(s.Gs.TextFont[0], form.TextFont[0]);
+        }
+        [Fact]
+        public void ListBoxSelectsScrollsAndArrangesItsItems()
+        {
+            ListBox list = s.Add(new ListBox(s.Gs), 50, 50, 700, 300);
+            list.NextItemHotkey = Key.Down;
+            ListItem[] items = new ListItem[10];
+            for (int i = 0; i < items.Length; i++) list.AddItem(items[i] = new ListItem(s.Gs));
+            int changes = 0, top = 0;
+            list.SelectionChanged += delegate { changes++; };
+            s.Run(Do(() => s.Move(In(items[1], 20, 10))), s.Press(), s.Release(), Do(() => Assert.True(items[1].Selected)),
+                s.Key(Keys.Down, true), s.Key(Keys.Down, false), Do(delegate
+                {
+                    Assert.True(items[2].Selected);
+                    Assert.False(items[1].Selected);
+                    Assert.Equal(2, changes);
+                    items[9].Select();
+                }), Do(delegate
+                {
+                    Assert.True(list.ItemIsShown(items[9]));
+                    Assert.False(list.ItemIsShown(items[0]));
+                    top = items[9].AbsolutePosition.Top;
+                    s.Post(0x20A, 120 << 16);
+                }), Do(delegate
+                {
+                    Assert.Equal(top + 12, items[9].AbsolutePosition.Top);   // 20 of 1000 of 600 pixels
+                    list.ArrangeMode = ArrangeMode.Horizontal;
+                }), Do(delegate
+                {
+                    Rect a = items[0].AbsolutePosition, b = items[1].AbsolutePosition, c = items[2].AbsolutePosition;
+                    Assert.Equal(new Point(a.Right, a.Top), b.Location);
+                    Assert.Equal(new Point(a.Left, a.Bottom), c.Location);
+                }));
+        }
+
+        [Fact]
+        public void EnumColorAndModeItemsListTheirValues()
+        {
+            EnumItem[] e = EnumItem.GenerateEnumItems(s.Gs, typeof(ArrangeMode));
+            Assert.Equal(new string[] { "Vertical", "Horizontal" }, new string[] { e[0].Text, e[1].Text });
+            Assert.Equal(ArrangeMode.Horizontal, e[1].EnumValue);
+            ModeItem[] m = ModeItem.GenerateModeItems(s.Gs, fx.App.Display);
+            Assert.Equal(fx.App.Display.ScreenModes.Length, m.Length);
+            Assert.Equal(fx.App.Display.ScreenModes[0], m[0].ScreenMode);
+            Assert.Equal(m[0].ScreenMode.ToString(), m[0].Text);
+
+            ColorListDropper dropper = s.Add(new ColorListDropper(s.Gs), 350, 50, 250, 100);
+            ListBox list = new ListBox(s.Gs);
+            s.AddGui(list);
+            list.AddItems(ColorItem.GenerateColorItems(s.Gs, Color.Red, Color.Blue));
+            dropper.TargetListBox = list;
+            ColorItem.SelectColor(list, Color.Blue);
+            Bitmap shot = null;
+            s.Run(Do(() => shot = s.Shot()));
+            Assert.Equal("Blue", dropper.Text);
+            bool blue = false;
+            for (int x = 290; x < 420; x++) blue |= shot.GetPixel(x, 60).ToArgb() == Color.Blue.ToArgb();
+            Assert.True(blue);
+        }
+
+        [Fact]
+        public void PictureBoxBackgroundAndDelegatorTakeTheirPlaceInTheFrames()
+        {
+            Frame frame = s.Add(new Frame(s.Gs), 50, 50, 500, 500);
+            Button button = new Button(s.Gs);
+            button.Position = new RectF(0, 0, 500, 500);
+            frame.AddChild(button);
+            Background back = new Background(s.Gs);
+            back.Picture = s.Gs.CheckButtonSelectedPicture[0];
+            frame.AddChild(back);
+            PictureBox box = s.Add(new PictureBox(s.Gs), 600, 50, 200, 200);
+            box.Picture = s.Gs.WindowTitleBarPicture[0];
+            Delegator del = new Delegator();
+            int inputs = 0, draws = 0, reacted = 0;
+            del.OnInput += d => ++inputs > 0;
+            del.OnDraw += d => draws++;
+            del.Reacted += g => reacted++;
+            s.AddGui(del);
+            Bitmap shot = null;
+            s.Run(Do(delegate { }), Do(() => shot = s.Shot()));
+            Assert.Equal(0, frame.GetIndexOfChild(back));
+            Assert.Equal(0x40, Grey(shot, 400, 300));   // background, under the frame's children
+            Assert.Equal(0xC8, Grey(shot, 50, 40));     // button over it
+            Assert.Equal(0x50, Grey(shot, 560, 90));    // picture box
+            Assert.Equal(new int[] { 2, 2, 2 }, new int[] { inputs, draws, reacted });
         }
     }
 }

@@ -78,7 +78,7 @@ namespace TalteLin.Tests.Halfling
         }
     }
 
-    [CollectionDefinition("Core display")]
+    [CollectionDefinition("Core display", DisableParallelization = true)]
     public class CoreDisplayCollection : ICollectionFixture<CoreDisplayFixture>
     {
     }

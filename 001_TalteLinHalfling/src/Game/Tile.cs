@@ -281,9 +281,12 @@ namespace TalteLin.Halfling.Game {
 							this.child2.DrawType(r, tt, index);
 							
 						// Indices left between child1's High and child2's Low belong to the tiles
-						// this node keeps itself.
-						if (this.child1.typeDrawIndices[index].High + 1 < this.child2.typeDrawIndices[index].Low)
-							tt.DrawStatic(this.child1.typeDrawIndices[index].High + 1, this.child2.typeDrawIndices[index].Low - 1);
+						// this node keeps itself; a child without tiles of this type leaves the
+						// node's own Low or High as that bound.
+						int low = this.child1.typeDrawIndices[index].DoRender ? this.child1.typeDrawIndices[index].High + 1 : this.typeDrawIndices[index].Low;
+						int high = this.child2.typeDrawIndices[index].DoRender ? this.child2.typeDrawIndices[index].Low - 1 : this.typeDrawIndices[index].High;
+						if (low <= high)
+							tt.DrawStatic(low, high);
 					}
 				}
 				else
