@@ -147,24 +147,8 @@ namespace TalteLin.Tetrik
 
 		private void addTieParticle(Block b)
 		{
-			RectF r = new RectF();
-			r.Left = b.Column.Index * game.Rules.BlockSize.Width;
-			r.Right = (b.Column.Index + 1) * game.Rules.BlockSize.Width;
-			r.Top = b.Top;
-			r.Bottom = b.Bottom;
-
 			// With no victor there is no edge to wave from, so every block evaporates at once.
-			FadingImageParticle fip = new FadingImageParticle(game.App.Renderer, game.App.Timer);
-			fip.Picture.Image = game.Media.BlockImage;
-			fip.Picture.Source = game.Media.BlockImage.SourceRect;
-			fip.Color1 = b.Owner.Color;
-			fip.Color2 = Color.Gray;
-			fip.Color3 = Color.Transparent;
-			fip.Position = r;
-			fip.FadeInDuration = game.Media.EvaporateInDuration;
-			fip.InDuration = 0;
-			fip.FadeOutDuration = game.Media.EvaporateOutDuration;
-			ps1.AddParticle(fip);
+			addEvaporatingParticle(b, Color.Gray);
 		}
 
 		/// <summary>
@@ -196,6 +180,14 @@ namespace TalteLin.Tetrik
 		/// </summary>
 		public void AddVaporizedParticle(Block b)
 		{
+			addEvaporatingParticle(b, game.Media.VaporizeColor);
+		}
+
+		/// <summary>
+		/// The block fades in from its owner's colour to the given colour, then out, where it stood.
+		/// </summary>
+		private void addEvaporatingParticle(Block b, Color flash)
+		{
 			RectF r = new RectF();
 			r.Left = b.Column.Index * game.Rules.BlockSize.Width;
 			r.Right = (b.Column.Index + 1) * game.Rules.BlockSize.Width;
@@ -206,7 +198,7 @@ namespace TalteLin.Tetrik
 			fip.Picture.Image = game.Media.BlockImage;
 			fip.Picture.Source = game.Media.BlockImage.SourceRect;
 			fip.Color1 = b.Owner.Color;
-			fip.Color2 = game.Media.VaporizeColor;
+			fip.Color2 = flash;
 			fip.Color3 = Color.Transparent;
 			fip.Position = r;
 			fip.FadeInDuration = game.Media.EvaporateInDuration;

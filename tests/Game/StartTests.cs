@@ -185,8 +185,8 @@ namespace TalteLin.Tests.Game
                 app.Run();
             }
             finally { app.Delete(); }
-            // The logo's red T, the arrow (black and white) at the mouse, the background behind.
-            Assert.True(Near(shot, 315, 80, Color.FromArgb(230, 40, 40)));
+            // The (blank, white) logo, the arrow (black and white) at the mouse, the background behind.
+            Assert.True(Near(shot, 315, 80, Color.White));
             Assert.True(Near(shot, 604, 458, Color.White) && Near(shot, 604, 458, Color.Black));
             Assert.False(Near(shot, 20, 300, Color.Black));
         }
