@@ -101,6 +101,22 @@ namespace TalteLin.Tests.Gui
                 }));
         }
 
+        // Items that fit start at the list's top left corner with no scrollbar, whichever way
+        // they are arranged.
+        [Theory]
+        [InlineData(ArrangeMode.Vertical)]
+        [InlineData(ArrangeMode.Horizontal)]
+        public void ListBoxItemsThatFitStartAtItsCorner(ArrangeMode arrange)
+        {
+            ListBox list = s.Add(new ListBox(s.Gs), 50, 50, 700, 600);
+            list.ArrangeMode = arrange;
+            ListItem first = new ListItem(s.Gs);
+            list.AddItems(first, new ListItem(s.Gs));
+            s.Run(Do(delegate { }));
+            Assert.Equal(In(list, 3, 2), first.AbsolutePosition.Location);
+            Assert.Equal(Mode.Invisible, ((Scrollbar)Field(list, "scrollbar")).Mode);
+        }
+
         // Values are held to the range whether set, stepped or left outside by a new bound;
         // only a real change is reported.
         [Fact]

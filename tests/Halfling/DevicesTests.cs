@@ -20,8 +20,9 @@ namespace TalteLin.Tests.Halfling
     public class DevicesTests
     {
         // Job 25: the device creator hosts the engine in a panel of a form: its display draws into
-        // the panel at the panel's size, its mouse reads places within the panel, and it makes the
-        // keyboard, timer, sound and a window of its own; another platform makes nothing.
+        // the panel at the panel's size and resets when the panel is resized, its mouse reads
+        // places within the panel, and it makes the keyboard, timer, sound and a window of its
+        // own; another platform makes nothing.
         [Fact]
         public void CreatorHostsTheEngineInAPanel()
         {
@@ -54,6 +55,12 @@ namespace TalteLin.Tests.Halfling
                     Assert.Equal(2000, CoreDisplayFixture.Count(shot, new Rectangle(0, 0, 200, 150), Color.Red));
                 }
                 File.Delete(fn);
+                int resets = 0;
+                dis.AfterReset += delegate { resets++; };
+                panel.Size = new Size(240, 160);
+                dis.BeginFrame();
+                dis.EndFrame();
+                Assert.Equal(1, resets);
                 TalteLin.Halfling.Input.Mouse m = dc.CreateMouse(cw, false);
                 System.Windows.Forms.Cursor.Position = panel.PointToScreen(new Point(30, 20));
                 cw.DoEvents();

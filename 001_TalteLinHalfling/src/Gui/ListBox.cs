@@ -773,6 +773,7 @@ namespace TalteLin.Halfling.Gui  {
 				scrollbar = new HorizontalScrollbar (gs.ListBoxScrollbarGuiSettings);
 
 			scrollbar.Parent = this;
+			scrollbar.Mode = Mode.Invisible;
 			scrollbar.DrawFlags = gs.ListBoxScrollbarDrawFlags;
 			scrollbar.Holdable = gs.ListBoxScrollbarHoldable;
 			scrollbar.UseAbsoluteCoordinates = UseAbsoluteCoordinates;
@@ -1222,11 +1223,11 @@ namespace TalteLin.Halfling.Gui  {
 		protected virtual void calcScrollbarMaxValue () {
 			if (items.Count != 0) {
 				// The maximum is the content extent measured from the first item minus the visible
-				// extent. It can be negative when the content fits.
+				// extent, and 0 when the content fits.
 				if (scrollMode == ScrollMode.Vertical)
-					scrollbar.MaxValue = bottommostItemPos - ((IItem)items[0]).AbsolutePosition.Top - clientPos.Height;
+					scrollbar.MaxValue = Math.Max (0, bottommostItemPos - ((IItem)items[0]).AbsolutePosition.Top - clientPos.Height);
 				else
-					scrollbar.MaxValue = rightmostItemPos - ((IItem)items[0]).AbsolutePosition.Left - clientPos.Width;
+					scrollbar.MaxValue = Math.Max (0, rightmostItemPos - ((IItem)items[0]).AbsolutePosition.Left - clientPos.Width);
 			}
 			else
 				scrollbar.MaxValue = 0;

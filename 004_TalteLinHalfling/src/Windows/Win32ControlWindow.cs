@@ -67,8 +67,8 @@ namespace TalteLin.Halfling.Windows
 		#region Subclass Properties
 		public override bool Windowed
 		{
-			// Fullscreen is signalled by a borderless form; a plain control is never windowed.
-			get{return (form!=null && form.FormBorderStyle!=FormBorderStyle.None);}
+			// Fullscreen is signalled by a borderless form; a plain control is always windowed.
+			get{return (form==null || form.FormBorderStyle!=FormBorderStyle.None);}
 			set
 			{
 				if(form != null)
