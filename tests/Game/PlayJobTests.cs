@@ -24,6 +24,10 @@ namespace TalteLin.Tests.Game
             ((ListItem)Play.Field(player3, "typeHumanItem")).Select();
             Assert.Equal(Mode.Both, ((ControlEx)Play.Field(player3, "inputDropper")).Mode);
             Assert.Equal(Mode.DrawOnly, ((ControlEx)Play.Field(player3, "diffDropper")).Mode);
+            ListDropper typeDropper = (ListDropper)Play.Field(player3, "typeDropper");
+            typeDropper.Show = true;
+            menu.GetCallSet().InvokeDraw(fx.App.Controller);
+            Assert.Equal(typeDropper.AbsolutePosition.Height, ((ListItem)Play.Field(player3, "typeHumanItem")).AbsolutePosition.Height);
             ((Scrollbar)Play.Field(menu, "mapWidthScrollbar")).Value = 8;
             ((Scrollbar)Play.Field(menu, "roundsScrollbar")).Value = 0;
 

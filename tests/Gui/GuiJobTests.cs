@@ -202,7 +202,7 @@ namespace TalteLin.Tests.Gui
             Assert.EndsWith("gui panel.bmp", form.TilePicture[0, 4].Image.Filename);
             Assert.EndsWith("gui face.bmp", s.Gs.TilePicture[0, 4].Image.Filename);
             Assert.EndsWith("gui track.bmp", fx.App.Scrollbar.TilePicture[0, 4].Image.Filename);
-            Assert.Equal(new SizeF(200, 24), fx.App.ModeList.ListBoxItemSize);
+            Assert.Equal(new SizeF(200, 30), fx.App.ModeList.ListBoxItemSize);
             Assert.Equal(new SizeF(300, 50), s.Gs.ListBoxItemSize);
             Assert.Equal(Color.White, form.TextColor[0]);
             Assert.Equal(Color.Black, s.Gs.TextColor[0]);
