@@ -55,7 +55,6 @@ namespace Microsoft.DirectX.DirectSound
 		private int frequency;
 		private int blockAlign;
 		private int length;
-		private int volume;
 		private bool playing;
 		private bool looping;
 		private double position;
@@ -115,11 +114,11 @@ namespace Microsoft.DirectX.DirectSound
 		}
 
 		/// <summary>
-		/// Attenuation in hundredths of a decibel (kept; nothing is heard).
+		/// Attenuation in hundredths of a decibel (nothing is heard).
 		/// </summary>
 		public int Volume
 		{
-			set { volume = value; }
+			set { }
 		}
 
 		/// <summary>

@@ -5,9 +5,5 @@ namespace TalteLin.Halfling.Audio
 	/// </summary>
 	public interface ISoundCreator
 	{
-		/// <summary>
-		/// Creates a sound from a file.
-		/// </summary>
-		Sound CreateSound(string filename);
 	}
 }

@@ -157,20 +157,10 @@ namespace TalteLin.Halfling.Geometry
         public PointF Location
         {
             get { return new PointF(x, y); }
-            set
-            {
-                x = value.X;
-                y = value.Y;
-            }
         }
         public SizeF Size
         {
             get { return new SizeF(width, height); }
-            set
-            {
-                width = value.Width;
-                height = value.Height;
-            }
         }
         public PointF Center
         {

@@ -13,8 +13,8 @@ namespace TalteLin.Halfling.Graphics
         Size Size { get; }
 
         /// <summary>
-        /// Gets or sets the specified pixel.
+        /// Sets the specified pixel.
         /// </summary>
-        Color this[int x, int y] { get; set; }
+        Color this[int x, int y] { set; }
     }
 }

@@ -52,19 +52,9 @@ namespace TalteLin.Halfling.Graphics
         void ClearZBuffer(float zBufferDepth);
 
         /// <summary>
-        /// Gets the next renderer in the renderer chain being used.
-        /// </summary>
-        IRenderer NextRenderer { get; }
-
-        /// <summary>
         /// Gets the Display at the end of the renderer chain.
         /// </summary>
         Display Display { get; }
-
-        /// <summary>
-        /// Raised when the state of the renderer changes.
-        /// </summary>
-        event RendererDelegate StateChanged;
 
         /// <summary>
         /// Gets/sets the state of the renderer.

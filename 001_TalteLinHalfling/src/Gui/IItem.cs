@@ -8,7 +8,7 @@ namespace TalteLin.Halfling.Gui {
 		/// <summary>
 		/// List the item is held in.
 		/// </summary>
-		IList ParentList { get; set; }
+		IList ParentList { set; }
 
 		/// <summary>
 		/// Absolute outer position.
