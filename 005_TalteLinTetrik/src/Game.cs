@@ -5,8 +5,6 @@ using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Text;
 using TalteLin.Utilities.Xml;
 
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("TalteLin.Tests")]
-
 namespace TalteLin.Tetrik
 {
 	internal class AIData
