@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using TalteLin.Halfling.Control;
 using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Graphics;
@@ -17,15 +16,9 @@ namespace TalteLin.Tests.Game
     [Collection("Tetrik program")]
     public class MenuTests
     {
-        private static object F(object o, string name)
-        {
-            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-        }
-
         private static int Depth(ScriptedApp a)
         {
-            return ((Stack)typeof(Controller).GetField("callSetStack", BindingFlags.Instance | BindingFlags.NonPublic)
-                .GetValue(a.Controller)).Count;
+            return ((Stack)Play.Field(a.Controller, "callSetStack")).Count;
         }
 
         /// <summary>Hotseat, then Start: the default game of two computer players.</summary>
@@ -46,12 +39,12 @@ namespace TalteLin.Tests.Game
                 StartGame(app).Then(a =>
                 {
                     runner = (Runner)a.Top;
-                    game = (TalteLin.Tetrik.Game)F(runner, "game");
+                    game = (TalteLin.Tetrik.Game)Play.Field(runner, "game");
                 }).Key(Keys.Escape).Then(a =>
                 {
                     Assert.IsType<GameMenu>(a.Top);
                     Assert.True(a.CursorManager.Show);
-                    Assert.False((bool)F(game.PlayList, "playing"));
+                    Assert.False((bool)Play.Field(game.PlayList, "playing"));
                     frame = runner.Frame;
                 })
                 .Key(Keys.G).Then(a => Assert.IsType<GameOptionsMenu>(a.Top)).Key(Keys.Escape)
@@ -61,7 +54,7 @@ namespace TalteLin.Tests.Game
                 {
                     Assert.Same(runner, a.Top);
                     Assert.False(a.CursorManager.Show);
-                    Assert.True((bool)F(game.PlayList, "playing"));
+                    Assert.True((bool)Play.Field(game.PlayList, "playing"));
                 }).Until(a => runner.Frame > frame)
                 .Key(Keys.Escape).Key(Keys.E).Then(a =>
                 {
@@ -88,7 +81,7 @@ namespace TalteLin.Tests.Game
                 app.Then(a => a.Display.AfterReset += d => resets++)
                     .Key(Keys.OemPipe).Key(Keys.W).Key(Keys.Down).Key(Keys.Return).Then(a =>
                     {
-                        ListBox modes = (ListBox)F(a.Top, "displayModeList");
+                        ListBox modes = (ListBox)Play.Field(a.Top, "displayModeList");
                         ModeItem last = (ModeItem)modes[modes.NumItems - 1];
                         last.Select();
                         mode = last.ScreenMode;
@@ -102,7 +95,7 @@ namespace TalteLin.Tests.Game
                         Assert.Equal(mode, a.Display.Screen.FullscreenMode);
                         Assert.Equal(mode.Size, a.Display.ScreenSize);
                     })
-                    .Key(Keys.OemPipe).Then(a => ((ListItem)F(a.Top, "windowModeWindowedItem")).Select())
+                    .Key(Keys.OemPipe).Then(a => ((ListItem)Play.Field(a.Top, "windowModeWindowedItem")).Select())
                     .Key(Keys.V).Key(Keys.C).Then(a => { })
                     .Then(a =>
                     {
@@ -128,7 +121,7 @@ namespace TalteLin.Tests.Game
                 // The arrow is kept away from the corner.
                 app.Then(a => a.Mouse.Location = new Point(600, 450)).Key(Keys.Divide).Then(a =>
                 {
-                    ((ListItem)F(a.Top, "debugModeCornerItem")).Select();
+                    ((ListItem)Play.Field(a.Top, "debugModeCornerItem")).Select();
                     Assert.Equal(DebugMode.Corner, a.Controller.DebugMode);
                 }).Then(a => corner = Shot(a)).Key(Keys.Escape)
                 .Then(a => { Assert.Equal(DebugMode.None, a.Controller.DebugMode); none = Shot(a); })

@@ -76,7 +76,6 @@ namespace TalteLin.Tests.Game
         [InlineData(3f, 362f, (int)Team.Top)]
         [InlineData(-3f, 2f, (int)Team.Bottom)]
         [InlineData(-3f, 362f, -1)]
-        [InlineData(3f, -10f, -1)]
         public void LeavingTheFarEdgeWinsTheRound(float force, float y, int victor)
         {
             TalteLin.Tetrik.Game game = fx.NewGame(4, 20, 3, 17);

@@ -8,6 +8,7 @@ using System.Xml;
 using TalteLin.Halfling.Control;
 using TalteLin.Halfling.Templates;
 using TalteLin.Halfling.Windows;
+using TalteLin.Tests.Halfling;
 using TalteLin.Tetrik;
 using Xunit;
 using Keys = System.Windows.Forms.Keys;
@@ -28,10 +29,6 @@ namespace TalteLin.Tests.Game
         private bool again;
         private readonly Queue steps = new Queue();
         private readonly string cwd;
-        private static readonly Type msg = typeof(Keys).Assembly.GetType("System.Windows.Forms.Msg");
-        private static readonly MethodInfo post = typeof(Keys).Assembly.GetType("System.Windows.Forms.XplatUI")
-            .GetMethod("PostMessage", BindingFlags.Static | BindingFlags.NonPublic, null,
-                new Type[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null);
 
         private ScriptedApp(string folder, string cwd)
         {
@@ -88,8 +85,7 @@ namespace TalteLin.Tests.Game
 
         public void Post(int message, int wParam)
         {
-            post.Invoke(null, new object[] { ((Win32BaseWindow)Window).Handle, Enum.ToObject(msg, message),
-                (IntPtr)wParam, IntPtr.Zero });
+            PlatformMessages.Post((Win32BaseWindow)Window, message, wParam);
         }
 
         /// <summary>
@@ -108,9 +104,9 @@ namespace TalteLin.Tests.Game
                     // Programs in one process share the first one's sounds (the default XML
                     // reader keeps its resource readers), so a game left running keeps its music
                     // playing into the next program's: it is stopped here.
-                    foreach (CallSet c in Controller.GetType().GetField("callSetStack", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Controller) as Stack)
+                    foreach (CallSet c in (Stack)Play.Field(Controller, "callSetStack"))
                         if (c.Update != null && c.Update.Target is Runner)
-                            ((TalteLin.Tetrik.Game)typeof(Runner).GetField("game", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c.Update.Target)).PlayList.Stop();
+                            ((TalteLin.Tetrik.Game)Play.Field(c.Update.Target, "game")).PlayList.Stop();
                 }
             }
         }

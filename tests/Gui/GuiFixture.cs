@@ -2,12 +2,14 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using TalteLin.Halfling.Control;
 using TalteLin.Halfling.Geometry;
+using TalteLin.Halfling.Graphics;
 using TalteLin.Halfling.Gui;
-using TalteLin.Halfling.Templates;
 using TalteLin.Halfling.Windows;
+using TalteLin.Tests.Game;
+using TalteLin.Tests.Halfling;
+using TalteLin.Tetrik;
 using Xunit;
 using Keys = System.Windows.Forms.Keys;
 using SWCursor = System.Windows.Forms.Cursor;
@@ -15,63 +17,12 @@ using SWCursor = System.Windows.Forms.Cursor;
 namespace TalteLin.Tests.Gui
 {
     /// <summary>
-    /// The engine as StandardApplication builds it in the game's folder: its Settings.xml,
-    /// Data/Fonts.xml and Data/Gui.xml, the window, the display, the Win32DI mouse and keyboard
-    /// and the controller.
-    /// </summary>
-    public class GuiApp : StandardApplication
-    {
-        internal static string Folder;
-        public GuiSettings Form, Scrollbar, ModeList;
-
-        protected override void createAppPath()
-        {
-            AppPath = Folder;
-        }
-
-        protected override string getDataPath()
-        {
-            return "Data";
-        }
-
-        /// <summary>The game's three variants: clones with a section of Gui.xml laid over.</summary>
-        protected override void createGuiSettings()
-        {
-            base.createGuiSettings();
-            Form = GuiSettings.Clone();
-            GuiSettingsFile.FillObject("GuiSettings/Form", Form, false, false);
-            Scrollbar = GuiSettings.Clone();
-            GuiSettingsFile.FillObject("GuiSettings/Scrollbar", Scrollbar, false, false);
-            ModeList = GuiSettings.Clone();
-            GuiSettingsFile.FillObject("GuiSettings/ModeList", ModeList, false, false);
-        }
-    }
-
-    /// <summary>
-    /// The window input (cursor, posted messages) is the whole program's, so these tests run
-    /// alone.
+    /// The game's own program (its Settings.xml, Data/Fonts.xml and Data/Gui.xml, window,
+    /// display, mouse, keyboard and controller), started as the play tests start it. The window
+    /// input (cursor, posted messages) is the whole program's, so these tests run alone.
     /// </summary>
     [CollectionDefinition("Gui", DisableParallelization = true)]
-    public class GuiCollection : ICollectionFixture<GuiFixture> { }
-
-    public class GuiFixture : IDisposable
-    {
-        public readonly GuiApp App;
-
-        public GuiFixture()
-        {
-            string cwd = Directory.GetCurrentDirectory();
-            string bin = Path.GetDirectoryName(new Uri(typeof(GuiFixture).Assembly.CodeBase).LocalPath);
-            GuiApp.Folder = Path.GetFullPath(Path.Combine(bin, "../../../005_TalteLinTetrik"));
-            try { App = new GuiApp(); }
-            finally { Directory.SetCurrentDirectory(cwd); }
-        }
-
-        public void Dispose()
-        {
-            App.Window.Close();
-        }
-    }
+    public class GuiCollection : ICollectionFixture<PlayFixture> { }
 
     /// <summary>
     /// A menu screen on a white screen whose frames run a script: at the end of each frame the
@@ -80,15 +31,10 @@ namespace TalteLin.Tests.Gui
     /// </summary>
     public class ScriptScreen : MenuScreen
     {
-        private readonly GuiApp app;
+        private readonly App app;
         private readonly Queue steps = new Queue();
-        private const int LButtonDown = 0x201, LButtonUp = 0x202, KeyDown = 0x100, KeyUp = 0x101;
-        private static readonly Type msg = typeof(Keys).Assembly.GetType("System.Windows.Forms.Msg");
-        private static readonly MethodInfo post = typeof(Keys).Assembly.GetType("System.Windows.Forms.XplatUI")
-            .GetMethod("PostMessage", BindingFlags.Static | BindingFlags.NonPublic, null,
-                new Type[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null);
 
-        public ScriptScreen(GuiFixture fx) : base(fx.App.Controller, fx.App.GuiSettings)
+        public ScriptScreen(PlayFixture fx) : base(fx.App.Controller, fx.App.GuiSettings)
         {
             app = fx.App;
         }
@@ -138,14 +84,14 @@ namespace TalteLin.Tests.Gui
 
         public void Post(int m, int wParam)
         {
-            post.Invoke(null, new object[] { ((Win32BaseWindow)app.Window).Handle, Enum.ToObject(msg, m), (IntPtr)wParam, IntPtr.Zero });
+            PlatformMessages.Post((Win32BaseWindow)app.Window, m, wParam);
         }
 
-        public Action Press() { return delegate { Post(LButtonDown, 1); }; }
+        public Action Press() { return delegate { Post(PlatformMessages.LButtonDown, 1); }; }
 
-        public Action Release() { return delegate { Post(LButtonUp, 0); }; }
+        public Action Release() { return delegate { Post(PlatformMessages.LButtonUp, 0); }; }
 
-        public Action Key(Keys k, bool down) { return delegate { Post(down ? KeyDown : KeyUp, (int)k); }; }
+        public Action Key(Keys k, bool down) { return delegate { Post(down ? PlatformMessages.KeyDown : PlatformMessages.KeyUp, (int)k); }; }
 
         public Action At(Point p) { return delegate { Move(p); }; }
 
@@ -193,9 +139,10 @@ namespace TalteLin.Tests.Gui
             return c.R == c.G && c.G == c.B ? c.R : -1;
         }
 
-        public static object Field(object o, string name)
+        /// <summary>The grey of the picture's (plain) image file, read from the game's Data.</summary>
+        public static int Grey(IPicture p)
         {
-            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+            using (Bitmap b = new Bitmap(p.Image.Filename)) return Grey(b, 0, 0);
         }
     }
 }

@@ -2,8 +2,10 @@ using System;
 using System.Drawing;
 using TalteLin.Halfling.Control;
 using TalteLin.Halfling.Geometry;
+using TalteLin.Halfling.Graphics;
 using TalteLin.Halfling.Gui;
 using TalteLin.Halfling.Input;
+using TalteLin.Tests.Game;
 using Xunit;
 using Keys = System.Windows.Forms.Keys;
 using static TalteLin.Tests.Gui.ScriptScreen;
@@ -17,10 +19,10 @@ namespace TalteLin.Tests.Gui
     [Collection("Gui")]
     public class GuiJobTests
     {
-        private readonly GuiFixture fx;
+        private readonly PlayFixture fx;
         private readonly ScriptScreen s;
 
-        public GuiJobTests(GuiFixture fx)
+        public GuiJobTests(PlayFixture fx)
         {
             this.fx = fx;
             s = new ScriptScreen(fx);
@@ -48,21 +50,21 @@ namespace TalteLin.Tests.Gui
             Bitmap shot = null;
             s.Run(new Action(delegate { shot = s.Shot(); }));
 
-            Assert.Equal(1000f, s.Gs.Scale.Width);
-            Assert.Equal(0x60, Grey(shot, 41, 31));     // button border
-            Assert.Equal(0xC8, Grey(shot, 46, 36));     // button face
-            Assert.Equal(0xF0, Grey(shot, 60, 150));    // check box, not checked
+            IPicture[,] tile = s.Gs.TilePicture;
+            Assert.Equal(Grey(tile[0, 0]), Grey(shot, 41, 31));                             // button border
+            Assert.Equal(Grey(tile[0, 4]), Grey(shot, 46, 36));                             // button face
+            Assert.Equal(Grey(s.Gs.CheckButtonDeselectedPicture[0]), Grey(shot, 60, 150));  // check box, not checked
             bool text = false;
             for (int x = 40; x < 240; x++)
                 for (int y = 210; y < 270; y++) text |= shot.GetPixel(x, y).R < 0x60;
             Assert.True(text);                          // label text
-            Assert.Equal(0x98, Grey(shot, 450, 60));    // dropper's hide picture
-            Assert.Equal(0x98, Grey(shot, 300, 100));   // selected list item
-            Assert.Equal(0xC8, Grey(shot, 300, 135));   // other list item
-            Assert.Equal(0xD8, Grey(shot, 333, 234));   // scrollbar paddle
-            Assert.Equal(0xC8, Grey(shot, 450, 234));   // scrollbar track
-            Assert.Equal(0x50, Grey(shot, 60, 310));    // form title bar
-            Assert.Equal(0xC8, Grey(shot, 100, 400));   // form client
+            Assert.Equal(Grey(s.Gs.ListDropperButtonHidePicture[0]), Grey(shot, 450, 60));  // dropper's hide picture
+            Assert.Equal(Grey(tile[2, 4]), Grey(shot, 300, 100));                           // selected list item
+            Assert.Equal(Grey(tile[0, 4]), Grey(shot, 300, 135));                           // other list item
+            Assert.Equal(Grey(s.Gs.HorizontalScrollbarPaddlePicture[0]), Grey(shot, 333, 234)); // scrollbar paddle
+            Assert.Equal(Grey(tile[0, 4]), Grey(shot, 450, 234));                           // scrollbar track
+            Assert.Equal(Grey(s.Gs.WindowTitleBarPicture[0]), Grey(shot, 60, 310));        // form title bar
+            Assert.Equal(Grey(tile[0, 4]), Grey(shot, 100, 400));                           // form client
         }
 
         [Fact]
@@ -85,7 +87,7 @@ namespace TalteLin.Tests.Gui
             Bitmap shot = null;
             s.Run(s.Click(In(one, 80, 20)), Do(() => { Assert.True(one.Selected); shot = s.Shot(); }),
                 s.Click(In(one, 80, 20)), Do(() => Assert.False(one.Selected)));
-            Assert.Equal(0x40, Grey(shot, 60, 60));     // the box shows the check
+            Assert.Equal(Grey(s.Gs.CheckButtonSelectedPicture[0]), Grey(shot, 60, 60));    // the box shows the check
 
             ItemGroup group = new ItemGroup();
             group.AddItem(one);
@@ -128,7 +130,7 @@ namespace TalteLin.Tests.Gui
             bar.DrawValueText = true;
             bar.DisplayTextCallback += v => (v * 4).ToString();
             Rect r = bar.AbsolutePosition;
-            Func<string> text = () => ((TalteLin.Halfling.Text.TextRenderer[])Field(bar, "tr"))[0].Text;
+            Func<string> text = () => ((TalteLin.Halfling.Text.TextRenderer[])Play.Field(bar, "tr"))[0].Text;
             s.Run(s.Click(new Point(r.Right - 10, r.Top + 10)), Do(delegate
                 {
                     Assert.Equal(5, bar.Value);
@@ -188,7 +190,7 @@ namespace TalteLin.Tests.Gui
                     Assert.Equal(r.Location, form.AbsolutePosition.Location);
                     Assert.InRange(form.AbsolutePosition.Width, r.Width + 49, r.Width + 51);
                     Assert.True(resized > 0);
-                    s.Move(In((IItem)Field(form, "buttonClose"), 5, 5));
+                    s.Move(In((IItem)Play.Field(form, "buttonClose"), 5, 5));
                 }), s.Press(), s.Release(), Do(delegate { }));
             Assert.True(moved > 0);
             Assert.Equal(1, closed);
@@ -198,11 +200,11 @@ namespace TalteLin.Tests.Gui
         [Fact]
         public void GuiSettingsClonesTakeTheSectionsOfGuiXmlOverTheDefaults()
         {
-            GuiSettings form = fx.App.Form;
+            GuiSettings form = fx.App.GuiFormSettings;
             Assert.EndsWith("gui panel.bmp", form.TilePicture[0, 4].Image.Filename);
             Assert.EndsWith("gui face.bmp", s.Gs.TilePicture[0, 4].Image.Filename);
-            Assert.EndsWith("gui track.bmp", fx.App.Scrollbar.TilePicture[0, 4].Image.Filename);
-            Assert.Equal(new SizeF(200, 24), fx.App.ModeList.ListBoxItemSize);
+            Assert.EndsWith("gui track.bmp", fx.App.GuiScrollbarSettings.TilePicture[0, 4].Image.Filename);
+            Assert.Equal(new SizeF(200, 24), fx.App.GuiModeListSettings.ListBoxItemSize);
             Assert.Equal(new SizeF(300, 50), s.Gs.ListBoxItemSize);
             Assert.Equal(Color.White, form.TextColor[0]);
             Assert.Equal(Color.Black, s.Gs.TextColor[0]);
@@ -248,8 +250,8 @@ namespace TalteLin.Tests.Gui
         public void EnumColorAndModeItemsListTheirValues()
         {
             EnumItem[] e = EnumItem.GenerateEnumItems(s.Gs, typeof(ArrangeMode));
-            Assert.Equal(new string[] { "Vertical", "Horizontal" }, new string[] { e[0].Text, e[1].Text });
-            Assert.Equal(ArrangeMode.Horizontal, e[1].EnumValue);
+            Assert.Equal(Enum.GetNames(typeof(ArrangeMode)), Array.ConvertAll(e, i => i.Text));
+            Assert.Equal(e[1].Text, e[1].EnumValue.ToString());
             ModeItem[] m = ModeItem.GenerateModeItems(s.Gs, fx.App.Display);
             Assert.Equal(fx.App.Display.ScreenModes.Length, m.Length);
             Assert.Equal(fx.App.Display.ScreenModes[0], m[0].ScreenMode);
@@ -290,9 +292,9 @@ namespace TalteLin.Tests.Gui
             Bitmap shot = null;
             s.Run(Do(delegate { }), Do(() => shot = s.Shot()));
             Assert.Equal(0, frame.GetIndexOfChild(back));
-            Assert.Equal(0x40, Grey(shot, 400, 300));   // background, under the frame's children
-            Assert.Equal(0xC8, Grey(shot, 50, 40));     // button over it
-            Assert.Equal(0x50, Grey(shot, 560, 90));    // picture box
+            Assert.Equal(Grey(back.Picture), Grey(shot, 400, 300));    // background, under the frame's children
+            Assert.Equal(Grey(s.Gs.TilePicture[0, 4]), Grey(shot, 50, 40));   // button over it
+            Assert.Equal(Grey(box.Picture), Grey(shot, 560, 90));     // picture box
             Assert.Equal(new int[] { 2, 2, 2 }, new int[] { inputs, draws, reacted });
         }
     }

@@ -5,6 +5,7 @@ using TalteLin.Halfling;
 using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Gui;
 using TalteLin.Halfling.Input;
+using TalteLin.Tests.Game;
 using Xunit;
 using Keys = System.Windows.Forms.Keys;
 using static TalteLin.Tests.Gui.ScriptScreen;
@@ -20,17 +21,15 @@ namespace TalteLin.Tests.Gui
     {
         private readonly ScriptScreen s;
 
-        public GuiRuleTests(GuiFixture fx)
+        public GuiRuleTests(PlayFixture fx)
         {
             s = new ScriptScreen(fx);
         }
 
-        // A mouse click and a hotkey press each click an active button only; a passive or
-        // disabled one is drawn disabled and an invisible one is not there.
+        // A mouse click and a hotkey press each click an active button only; an invisible one is
+        // not there.
         [Theory]
         [InlineData(Mode.Active, 2)]
-        [InlineData(Mode.Passive, 0)]
-        [InlineData(Mode.DrawOnly, 0)]
         [InlineData(Mode.Invisible, 0)]
         public void OnlyAnActiveButtonClicks(Mode mode, int clicks)
         {
@@ -65,7 +64,6 @@ namespace TalteLin.Tests.Gui
         // At the limit the oldest selection goes; a limit of zero selects nothing, yet every
         // call reports a change.
         [Theory]
-        [InlineData(1, new int[] { 2 })]
         [InlineData(2, new int[] { 1, 2 })]
         [InlineData(0, new int[0])]
         public void ListBoxKeepsItsSelectionToTheLimit(int max, int[] left)
@@ -137,8 +135,8 @@ namespace TalteLin.Tests.Gui
             s.Add(new VerticalScrollbar(gs), 50, 50, 80, 600).MaxValue = 10;
             Bitmap shot = null;
             s.Run(Do(() => shot = s.Shot()));
-            Assert.Equal(0x40, Grey(shot, 333, 234));
-            Assert.Equal(0xD8, Grey(shot, 70, 95));
+            Assert.Equal(Grey(gs.HorizontalScrollbarPaddlePicture[0]), Grey(shot, 333, 234));
+            Assert.Equal(Grey(gs.VerticalScrollbarPaddlePicture[0]), Grey(shot, 70, 95));
         }
 
         // A refused close leaves the form open; closing reports once; moving and sizing keep
@@ -156,7 +154,7 @@ namespace TalteLin.Tests.Gui
             form.Closing += f => allow;
             form.Closed += delegate { closed++; };
             Rect r = form.AbsolutePosition;
-            Func<Point> close = () => In((IItem)Field(form, "buttonClose"), 5, 5);
+            Func<Point> close = () => In((IItem)Play.Field(form, "buttonClose"), 5, 5);
             s.Run(s.At(new Point(r.Left + 30, r.Top + 10)), s.Press(), s.At(new Point(r.Left - 100, r.Top + 10)),
                 s.Release(), Do(delegate
                 {

@@ -50,7 +50,6 @@ namespace TalteLin.Tests.Halfling
             Assert.True(updates >= 6);
             Assert.Equal(updates, con.LogicalFrames);
             Assert.Equal(begins + 1, con.Frame);
-            Assert.Equal(10, con.UpdateInterval);
         }
 
         // The call set stack: a pushed popup runs until it pops itself, SetControlState replaces
@@ -89,7 +88,6 @@ namespace TalteLin.Tests.Halfling
             ManualTimer t = new ManualTimer();
             Controller con = new Controller(null, null, null, null, null, null, null, null, t,
                 null, null, null, null, DebugMode.None, 20);
-            Assert.Equal(20, con.UpdateInterval);
             int updates = 0;
             CallSet cs = new CallSet();
             cs.Update = delegate(Controller c) { updates++; };

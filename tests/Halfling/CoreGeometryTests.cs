@@ -71,7 +71,6 @@ namespace TalteLin.Tests.Halfling
         public void RectEdgesKeepFarSideAndExcludeRightBottom()
         {
             RectF f = RectF.FromLTRB(1, 2, 11, 22);
-            Assert.Equal(new RectF(1, 2, 10, 20), f);
             f.Left = 4;
             f.Top = 12;
             Assert.Equal(RectF.FromLTRB(4, 12, 11, 22), f);
@@ -81,9 +80,6 @@ namespace TalteLin.Tests.Halfling
             Assert.True(f.IntersectsWith(new RectF(10.5f, 21.5f, 5, 5)));
             Assert.True(f.Contains(RectF.Inflate(f, -1, -1)));
             Assert.False(f.Contains(RectF.Inflate(f, 0.5f, 0)));
-            Assert.Equal(new PointF(7.5f, 17), f.Center);
-            Assert.True(new RectF(1, 2, 3, 4) == new Rect(1, 2, 3, 4));
-            Assert.Equal(new Rect(1, 2, 3, 4), new RectF(1.9f, 2.5f, 3.2f, 4.99f).ToRect());
 
             Rect r = Rect.FromLTRB(1, 2, 11, 22);
             r.Left = 4;

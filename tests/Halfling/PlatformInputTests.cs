@@ -69,8 +69,8 @@ namespace TalteLin.Tests.Halfling
                 frame();
                 Assert.True(kb.KeysPressed(Key.Alt, Key.S));
                 Assert.False(kb.KeyPressed(Key.LeftMenu));
-                Assert.Equal(new Key[] { Key.Alt, Key.S, Key.LeftMenu, Key.LeftAlt }, kb.KeyDownSet);
-                Assert.Equal(new Key[] { Key.Alt, Key.LeftMenu, Key.LeftAlt }, kb.KeyWasDownSet);
+                Assert.Equivalent(new Key[] { Key.Alt, Key.S, Key.LeftMenu, Key.LeftAlt }, kb.KeyDownSet, true);
+                Assert.Equivalent(new Key[] { Key.Alt, Key.LeftMenu, Key.LeftAlt }, kb.KeyWasDownSet, true);
                 frame();
                 Assert.True(kb.KeysDown(Key.Alt, Key.S));
                 Assert.True(kb.KeysWereDown(Key.Alt, Key.S));
@@ -125,13 +125,13 @@ namespace TalteLin.Tests.Halfling
             {
                 PlatformMessages.Keys(win, PlatformMessages.KeyDown, Keys.Return, Keys.Add, Keys.Divide);
                 frame();
-                Assert.Equal(new Key[] { Key.Return, Key.Divide, Key.NumPadSlash, Key.Add, Key.NumPadPlus }, kb.KeyDownSet);
+                Assert.Equivalent(new Key[] { Key.Return, Key.Divide, Key.NumPadSlash, Key.Add, Key.NumPadPlus }, kb.KeyDownSet, true);
                 Assert.True(kb.KeysPressed(Key.Enter, Key.Plus_Keypad, Key.Slash_Keypad));
                 Assert.True(kb.KeysDown(Key.NumPadPlus, Key.NumPadSlash));
                 PlatformMessages.Keys(win, PlatformMessages.KeyUp, Keys.Return, Keys.Add, Keys.Divide);
                 frame();
                 Assert.Empty(kb.KeyDownSet);
-                Assert.Equal(new Key[] { Key.Return, Key.Divide, Key.NumPadSlash, Key.Add, Key.NumPadPlus }, kb.KeyWasDownSet);
+                Assert.Equivalent(new Key[] { Key.Return, Key.Divide, Key.NumPadSlash, Key.Add, Key.NumPadPlus }, kb.KeyWasDownSet, true);
                 Assert.True(kb.KeyReleased(Key.Enter));
             }
             finally

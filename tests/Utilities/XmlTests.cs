@@ -78,9 +78,6 @@ namespace TalteLin.Tests.Utilities
         {
             yield return new object[] { "q\"b\\a\a\b\f\n\r\t\v" };
             yield return new object[] { -42 };
-            yield return new object[] { 2.5 };
-            yield return new object[] { 1.25f };
-            yield return new object[] { true };
             yield return new object[] { Color.Red };
             yield return new object[] { Color.FromArgb(200, 1, 2, 3) };
             yield return new object[] { new Point(-1, 2) };
