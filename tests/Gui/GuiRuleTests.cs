@@ -112,7 +112,7 @@ namespace TalteLin.Tests.Gui
             list.AddItems(first, new ListItem(s.Gs));
             s.Run(Do(delegate { }));
             Assert.Equal(In(list, 3, 2), first.AbsolutePosition.Location);
-            Assert.Equal(Mode.Invisible, ((Scrollbar)Field(list, "scrollbar")).Mode);
+            Assert.Equal(Mode.Invisible, ((Scrollbar)Play.Field(list, "scrollbar")).Mode);
         }
 
         // Values are held to the range whether set, stepped or left outside by a new bound;
