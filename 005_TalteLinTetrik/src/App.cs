@@ -31,7 +31,7 @@ namespace TalteLin.Tetrik
             Settings = new Settings(this);
             Strings = new StringTable();
             // StringTable loads Strings.xml straight away, so a missing or malformed file fails
-            // here, before any window exists.
+            // here, once the window is open.
             Background = new Background(this);
         }
         protected override string getDataPath()

@@ -101,6 +101,7 @@ namespace TalteLin.Tests.Game
                         Assert.True(a.Display.Screen.VerticalSync);
                         Assert.Equal(mode, a.Display.Screen.FullscreenMode);
                         Assert.Equal(mode.Size, a.Display.ScreenSize);
+                        Assert.Equal(mode.Size, a.Window.Size);
                     })
                     .Key(Keys.OemPipe).Then(a => ((ListItem)F(a.Top, "windowModeWindowedItem")).Select())
                     .Key(Keys.V).Key(Keys.C).Then(a => { })

@@ -191,20 +191,34 @@ namespace TalteLin.Tests.Game
             Assert.False(Near(shot, 20, 300, Color.Black));
         }
 
-        [Fact]
-        public void StartUpFailureShowsTheErrorBox()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void StartUpFailureShowsTheErrorBox(bool brokenStrings)
         {
-            // A folder without Data: Main cannot build the program and reports why.
+            // A folder without Data, or one whose Strings.xml (read once the window is open) is cut
+            // short: Main cannot build the program and reports why until the box is closed.
             string folder = Path.Combine(Path.GetTempPath(), "Tetrik" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
+            if (brokenStrings)
+            {
+                string bin = Path.GetDirectoryName(new Uri(typeof(App).Assembly.CodeBase).LocalPath);
+                Directory.CreateDirectory(Path.Combine(folder, "Data"));
+                File.Copy(Path.Combine(bin, "Settings.xml"), Path.Combine(folder, "Settings.xml"));
+                foreach (string f in Directory.GetFiles(Path.Combine(bin, "Data")))
+                    File.Copy(f, Path.Combine(folder, "Data", Path.GetFileName(f)));
+                File.WriteAllText(Path.Combine(folder, "Data", "Strings.xml"), "<Strings>");
+            }
             string cwd = Directory.GetCurrentDirectory();
             string shown = null;
+            int ticks = 0;
             System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
             t.Interval = 100;
             t.Tick += delegate
             {
+                // The box is closed (as by OK) once it has stayed up for a second.
                 foreach (System.Windows.Forms.Form f in System.Windows.Forms.Application.OpenForms)
-                    if (f is TalteLin.Utilities.ErrorBox) { shown = f.Text; f.BeginInvoke(new Action(f.Close)); }
+                    if (f is TalteLin.Utilities.ErrorBox && ++ticks == 10) { shown = f.Text; f.BeginInvoke(new Action(f.Close)); }
             };
             t.Start();
             try
@@ -215,6 +229,9 @@ namespace TalteLin.Tests.Game
             finally
             {
                 t.Dispose();
+                // The window Main left open (the program's process would have ended) is closed.
+                foreach (System.Windows.Forms.Form f in new ArrayList(System.Windows.Forms.Application.OpenForms))
+                    if (f.Text == "Tetrik") f.Close();
                 Directory.SetCurrentDirectory(cwd);
                 Directory.Delete(folder, true);
             }

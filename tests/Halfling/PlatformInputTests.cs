@@ -56,7 +56,8 @@ namespace TalteLin.Tests.Halfling
 
         // Job 18: keys and buttons sent to the window read as down, pressed and released over the
         // frames, alone and in combinations; lock keys give their lock, not the key held; the
-        // mouse gives its place in the window, its movement, wheel turns and buttons.
+        // mouse gives its place in the window, its movement, wheel turns and buttons, and stays in
+        // the window while trapped.
         [Fact]
         public void KeyboardAndMouseFollowTheWindowsInput()
         {
@@ -107,6 +108,14 @@ namespace TalteLin.Tests.Halfling
                 Assert.Equal(0, ms.RelativeWheelPos);
                 Assert.True(ms.ButtonReleased(MouseButton.Left));
                 Assert.False(ms.ButtonPressed(MouseButton.Left));
+                ms.Trap();
+                Cursor.Position = new Point(at.X + 600, at.Y);
+                frame();
+                Assert.Equal(new Point(319, 30), ms.Location);
+                ms.Untrap();
+                Cursor.Position = new Point(at.X + 600, at.Y);
+                frame();
+                Assert.Equal(new Point(640, 30), ms.Location);
             }
             finally
             {

@@ -663,6 +663,9 @@ namespace TalteLin.Halfling.Control
 		/// </summary>
 		private void onPaint(Window win, Rect r)
 		{
+			// Nothing is drawn before the frame loop has set a call set.
+			if (curCallSet == null) { return; }
+
 			// Begin a new frame.
 			if (display != null) { display.BeginFrame(); }
 

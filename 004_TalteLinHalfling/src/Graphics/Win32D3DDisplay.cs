@@ -539,6 +539,8 @@ namespace TalteLin.Halfling.Graphics {
       if(!screen.Windowed && !window.Windowed)
         dev.Reset(new D3d.PresentParameters[] {pp});
       if(!screen.Windowed) {
+        // The border goes first, so removing it cannot change the client size.
+        window.Windowed = false;
         window.WindowState = System.Windows.Forms.FormWindowState.Normal;
         window.Size = screen.FullscreenMode.Size;
       }

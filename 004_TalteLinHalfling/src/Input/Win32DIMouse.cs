@@ -25,13 +25,13 @@ namespace TalteLin.Halfling.Input {
         private bool hideCursor, hidden = false;
         private MouseState ms, lastMs;
         private Point loc, sloc;
-        private HRect untrapArea;
+        private HRect untrapArea, clip;
 
         public Win32DIMouse(Win32BaseWindow window, bool hideCursor) : base() {
             this.window = window;
             this.hideCursor = hideCursor;
             // Starting clip, restored if Untrap runs before any Trap.
-            untrapArea = SWCursor.Clip;
+            clip = untrapArea = SWCursor.Clip;
 
             dev = new Device(SystemGuid.Mouse);
             dev.Acquire();
@@ -40,6 +40,12 @@ namespace TalteLin.Halfling.Input {
         public override void Poll() {
             // The previous state is kept so pressed and released edges can be found.
             lastMs = ms;
+            // Mono ignores Cursor.Clip under X11, so a cursor outside the clip is put back inside
+            // it before the motion is read.
+            sloc = SWCursor.Position;
+            if (!clip.Contains(sloc))
+                SWCursor.Position = new Point(System.Math.Min(System.Math.Max(sloc.X, clip.Left), clip.Right - 1),
+                                              System.Math.Min(System.Math.Max(sloc.Y, clip.Top), clip.Bottom - 1));
             ms = dev.CurrentMouseState;
             sloc = SWCursor.Position;
             loc = window.Control.PointToClient(sloc);
@@ -99,10 +105,10 @@ namespace TalteLin.Halfling.Input {
             // The area is in client coordinates; only its corner is moved to the screen, and its
             // size stays.
             area.Location = window.ClientToScreen(area.Location);
-            SWCursor.Clip = area;
+            SWCursor.Clip = clip = area;
         }
         public override void Untrap() {
-            SWCursor.Clip = untrapArea;
+            SWCursor.Clip = clip = untrapArea;
         }
 
         public override Point Location {
