@@ -125,6 +125,7 @@ namespace TalteLin.Halfling.Templates
 			XmlDataReader.AddObjectReader( Angle.XmlObjectReader );
 			XmlDataReader.AddObjectReader( GuiSettings.XmlObjectReader );
 			XmlDataReader.AddObjectReader( Rect.XmlObjectReader );
+			XmlDataReader.AddObjectReader( RectF.XmlObjectReader );
 		}
 
 		protected virtual void createXmlWriter( )
@@ -148,6 +149,7 @@ namespace TalteLin.Halfling.Templates
 			XmlDataWriter.AddObjectWriter( Angle.XmlObjectWriter );
 			XmlDataWriter.AddObjectWriter( GuiSettings.XmlObjectWriter );
 			XmlDataWriter.AddObjectWriter( Rect.XmlObjectWriter );
+			XmlDataWriter.AddObjectWriter( RectF.XmlObjectWriter );
 		}
 
 		protected virtual void createXmlFiles( )
@@ -219,7 +221,7 @@ namespace TalteLin.Halfling.Templates
 
 		protected virtual void createDepthCounter( )
 		{
-			DepthCounter = new DepthCounter( 0, DepthMode.LowerFinalDepth );
+			DepthCounter = new DepthCounter( 1, DepthMode.LowerFinalDepth );
 		}
 
 		protected virtual void createRefresher( )

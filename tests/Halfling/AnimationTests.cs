@@ -64,6 +64,7 @@ namespace TalteLin.Tests.Halfling
             Picture[] frames = new Picture[3];
             for (int i = 0; i < 3; i++)
                 frames[i].Color = Color.FromArgb(255, i * 100, 0, 0);
+            frames[1].Source = new RectF(1, 2, 3, 4);
             f.WriteObject("Anim/Picture", new AnimatedPicture(frames, 100));
             AnimatedPicture pic = (AnimatedPicture)f.ReadObject("Anim/Picture", typeof(AnimatedPicture));
             ManualTimer t = new ManualTimer();
@@ -74,6 +75,7 @@ namespace TalteLin.Tests.Halfling
             blend.SetTransform(Matrix.Translation(30, 0, 0), 200);
             t.Time = 1150;
             Assert.Equal(100, sprite.Color.R);
+            Assert.Equal(new RectF(1, 2, 3, 4), sprite.Source);
             Assert.Equal(back.ComputeMatrix(150), moving.GetMatrix());
             Assert.Equal(25f, blend.GetMatrix().XW, 3);
             t.Time = 1350;

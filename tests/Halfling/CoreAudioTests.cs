@@ -50,7 +50,8 @@ namespace TalteLin.Tests.Halfling
         }
 
         // Job 19: the play list plays its tracks in order, going on to the next when one ends
-        // and back to the first after the last; pause resumes the same track, stop starts over.
+        // and back to the first after the last; pause resumes the same track, stop starts over;
+        // a new speed or volume leaves a paused or stopped list as it was.
         [Fact]
         public void PlayListGoesOnToTheNextTrack()
         {
@@ -66,9 +67,10 @@ namespace TalteLin.Tests.Halfling
             pl.Speed = 2.0;
             Assert.Same(a, pl.CurrentTrack);
             pl.Stop();
+            pl.Volume = 0.5;
             Assert.Null(pl.CurrentTrack);
             pl.Play();
-            Assert.Equal("abaaa", played);
+            Assert.Equal("abaa", played);
             Assert.Same(a, pl.CurrentTrack);
             pl.Stop();
         }

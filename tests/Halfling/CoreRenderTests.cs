@@ -4,11 +4,22 @@ using System.IO;
 using TalteLin.Halfling;
 using TalteLin.Halfling.Geometry;
 using TalteLin.Halfling.Graphics;
+using TalteLin.Halfling.Templates;
+using TalteLin.Halfling.Utilities;
 using Xunit;
 using Image = TalteLin.Halfling.Graphics.Image;
 
 namespace TalteLin.Tests.Halfling
 {
+    /// <summary>A program on the template that builds only its depth counter.</summary>
+    public class DepthApp : StandardApplication
+    {
+        protected override void createProject()
+        {
+            createDepthCounter();
+        }
+    }
+
     [Collection("Core display")]
     public class CoreRenderTests
     {
@@ -43,6 +54,37 @@ namespace TalteLin.Tests.Halfling
             Assert.Equal(2500, CoreDisplayFixture.Count(shot, new Rectangle(0, 0, 90, 90), Color.Red));
             Assert.Equal(0, CoreDisplayFixture.Count(shot, new Rectangle(100, 10, 32, 64), Color.Magenta));
             Assert.Equal(32 * 64, CoreDisplayFixture.Count(shot, new Rectangle(100, 0, 100, 100), Color.Lime));
+        }
+
+        // A clear after switching to a render target clears the target, which then draws as an
+        // image; the template's depth counter puts each later quad in front of the earlier ones;
+        // numbered screenshots in any format take the next free number.
+        [Fact]
+        public void TargetsDepthCounterAndNumberedShots()
+        {
+            RenderTarget rt = fx.Display.CreateRenderTarget(new Size(32, 32));
+            DepthCounter dc = new DepthApp().DepthCounter;
+            BaseRenderer ren = fx.Renderer;
+            Bitmap shot = fx.Shoot(delegate
+            {
+                ren.State.RenderTarget = rt;
+                ren.Clear(Color.Red, 1f);
+                ren.State.RenderTarget = null;
+                ren.DrawQuad(new RectF(10, 10, 32, 32), rt, Color.White);
+                float back = dc.Next();
+                ren.DrawQuad(new RectF(100, 10, 40, 40), dc.Next(), 0, 0, 0, new PointF(0.5f, 0.5f), Color.Lime, null, RectF.Empty);
+                ren.DrawQuad(new RectF(120, 30, 40, 40), back, 0, 0, 0, new PointF(0.5f, 0.5f), Color.Blue, null, RectF.Empty);
+            });
+            Rectangle all = new Rectangle(0, 0, 320, 240);
+            Assert.Equal(32 * 32, CoreDisplayFixture.Count(shot, all, Color.Red));
+            Assert.Equal(1600, CoreDisplayFixture.Count(shot, all, Color.Lime));
+            Assert.Equal(1200, CoreDisplayFixture.Count(shot, all, Color.Blue));
+            string format = Path.Combine(Path.GetTempPath(), "CoreNum" + Guid.NewGuid().ToString("N") + "{0}.png");
+            string first = fx.Display.SaveNumberedScreenShot(format), second = fx.Display.SaveNumberedScreenShot(format);
+            Assert.NotEqual(first, second);
+            Assert.True(File.Exists(first) && File.Exists(second));
+            File.Delete(first);
+            File.Delete(second);
         }
 
         // A pushed state's view moves what is drawn and its clipper cuts it; popping restores the

@@ -33,12 +33,13 @@ namespace TalteLin.Tests.Halfling
             RectF drawn = RectF.Empty;
             Bitmap shot = fx.Shoot(delegate
             {
-                drawn = fx.Font.DrawString("ABC", new PointF(10, 20), 2, 2, 0, Color.Yellow,
+                drawn = fx.Font.DrawString("ABC\u00ff", new PointF(10, 20), 2, 2, 0, Color.Yellow,
                     Color.Transparent, false, false, true);
                 tr.Draw();
             });
             Assert.Equal(2 * fx.Font.FontHeight, drawn.Height, 3);
-            Rectangle abc = new Rectangle(10, 20, 2 * (fx.Font.GetCharWidth('A') + fx.Font.GetCharWidth('B') + fx.Font.GetCharWidth('C')), 2 * fx.Font.FontHeight);
+            Rectangle abc = new Rectangle(10, 20, 2 * (fx.Font.GetCharWidth('A') + fx.Font.GetCharWidth('B') + fx.Font.GetCharWidth('C') + fx.Font.GetCharWidth('\u00ff')), 2 * fx.Font.FontHeight);
+            Assert.Equal(abc.Width, drawn.Width, 3);
             Rectangle text = Rectangle.Ceiling(new RectangleF(b.X, b.Y, b.Width, b.Height));
             Assert.True(CoreDisplayFixture.Count(shot, abc, Color.Yellow) > 100);
             Assert.True(CoreDisplayFixture.Count(shot, text, Color.White) > 50);
@@ -71,6 +72,22 @@ namespace TalteLin.Tests.Halfling
             tr.Wrap = false;
             Assert.Equal(w / 2 - (8 * a + 2 * sp + 4 * f.GetCharWidth('b')) / 2, tr.BoundingRect.Left, 3);
             Assert.Equal(f.FontHeight, tr.BoundingRect.Height, 3);
+        }
+
+        // With Clip on, text wider than its position is cut at the position's edges, though the
+        // renderer has no clipper of its own.
+        [Fact]
+        public void ClippedTextStaysInItsPosition()
+        {
+            TextRenderer tr = new TextRenderer(fx.Renderer, fx.Font);
+            tr.Text = "Halfling Halfling";
+            tr.Color = Color.White;
+            tr.Clip = true;
+            tr.UseOrthogonalTransforms = true;
+            tr.Position = new RectF(0, 100, 30, 40);
+            Bitmap shot = fx.Shoot(tr.Draw);
+            Assert.True(CoreDisplayFixture.Count(shot, new Rectangle(0, 100, 30, 40), Color.White) > 0);
+            Assert.Equal(0, CoreDisplayFixture.Count(shot, new Rectangle(30, 0, 290, 240), Color.White));
         }
 
         // Auto-scale shrinks or grows the text until it just fits the position.

@@ -53,12 +53,12 @@ namespace TalteLin.Tests.Utilities
         [Fact]
         public void RemovedSectionsAndKeysAreNotSaved()
         {
-            string path = write("r.ini", "[A]", "a=1", "b=2", "[B]", "c=3");
+            string path = write("r.ini", "[A]", "a=1", "b=2", "[B]", "; about c", "c=3", "", "[C]", "d=4");
             IniFile ini = new IniFile(path);
             ini.GetSection("A").RemoveKey("b");
             ini.RemoveSection("B");
             ini.Save();
-            Assert.Equal(new[] { "[A]", "a=1" }, File.ReadAllLines(path));
+            Assert.Equal(new[] { "[A]", "a=1", "[C]", "d=4" }, File.ReadAllLines(path));
         }
     }
 }

@@ -77,6 +77,7 @@ namespace TalteLin.Tests.Utilities
         public static IEnumerable<object[]> Values()
         {
             yield return new object[] { "q\"b\\a\a\b\f\n\r\t\v" };
+            yield return new object[] { "Tom & Jerry <3" };
             yield return new object[] { -42 };
             yield return new object[] { 2.5 };
             yield return new object[] { 1.25f };
@@ -150,8 +151,10 @@ namespace TalteLin.Tests.Utilities
             XmlDocument doc = new XmlDocument();
             doc.LoadXml("<Root><Holder/></Root>");
             XmlDataWriter.WriteXmlNode(XmlDataWriter.DefaultXmlWriter, doc.SelectSingleNode("Root/Holder"), doc.CreateElement("Item"));
+            XmlDataWriter.DefaultXmlWriter.WriteObject(doc, "Root/Holder", doc.CreateElement("Other"));
             XmlNode back = (XmlNode)XmlDataReader.DefaultXmlReader.ReadObject(doc, "Root/Holder", typeof(XmlNode));
             Assert.NotNull(back.SelectSingleNode("Item"));
+            Assert.NotNull(back.SelectSingleNode("Other"));
         }
     }
 }

@@ -193,9 +193,9 @@ namespace TalteLin.Halfling.Audio
 			}
 			set
 			{
-				// The sound is paused and played again so the new volume is passed to the
-				// squawker. This also starts playback even if the list was stopped.
-				if (autoApply)
+				// A playing sound is paused and played again so the new volume is passed to the
+				// squawker. A paused or stopped list stays as it is.
+				if (autoApply && playing)
 				{
 					Pause();
 					volume = value;
@@ -220,9 +220,9 @@ namespace TalteLin.Halfling.Audio
 			}
 			set
 			{
-				// The sound is paused and played again so the new speed is passed to the squawker.
-				// This also starts playback even if the list was stopped.
-				if (autoApply)
+				// A playing sound is paused and played again so the new speed is passed to the
+				// squawker. A paused or stopped list stays as it is.
+				if (autoApply && playing)
 				{
 					Pause();
 					speed = value;

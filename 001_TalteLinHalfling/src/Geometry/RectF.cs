@@ -1,4 +1,7 @@
+using System;
 using System.Drawing;
+using System.Xml;
+using TalteLin.Utilities.Xml;
 
 namespace TalteLin.Halfling.Geometry
 {
@@ -194,6 +197,27 @@ namespace TalteLin.Halfling.Geometry
             return new RectF(r.x - x, r.y - y, r.width + 2 * x, r.height + 2 * y);
         }
 
+        public static XmlObjectReader XmlObjectReader
+        {
+            get
+            {
+                XmlObjectReader x = new XmlObjectReader();
+                x.CheckTypeMatch += new TypeReaderRetBoolDelegate(RectF.xmlCheck);
+                x.ReadFromXml += new ReaderNodeTypeRetObjectDelegate(RectF.xmlRead);
+                return x;
+            }
+        }
+        public static XmlObjectWriter XmlObjectWriter
+        {
+            get
+            {
+                XmlObjectWriter x = new XmlObjectWriter();
+                x.CheckTypeMatch += new TypeWriterRetBoolDelegate(RectF.xmlCheck);
+                x.WriteToXml += new WriterNodeObjectDelegate(RectF.xmlWrite);
+                return x;
+            }
+        }
+
         #endregion
 
         #region Operator Overloads
@@ -218,5 +242,62 @@ namespace TalteLin.Halfling.Geometry
         private float height;
 
         #endregion
+
+        private static bool xmlCheck(Type t, XmlDataReader reader)
+        {
+            return t == typeof(RectF);
+        }
+        /// <summary>
+        /// Accepts the layouts Rect reads, tried in order: X/Y/Width/Height, then
+        /// Left/Right/Top/Bottom, then Location/Size.
+        /// </summary>
+        private static object xmlRead(XmlDataReader r, XmlNode n, Type t)
+        {
+            RectF rect = new RectF();
+            try
+            {
+                rect.X = (float)r.ReadObject(n, "X", typeof(float));
+                rect.Y = (float)r.ReadObject(n, "Y", typeof(float));
+                rect.Width = (float)r.ReadObject(n, "Width", typeof(float));
+                rect.Height = (float)r.ReadObject(n, "Height", typeof(float));
+            }
+            catch
+            {
+                try
+                {
+                    rect.Left = (float)r.ReadObject(n, "Left", typeof(float));
+                    rect.Right = (float)r.ReadObject(n, "Right", typeof(float));
+                    rect.Top = (float)r.ReadObject(n, "Top", typeof(float));
+                    rect.Bottom = (float)r.ReadObject(n, "Bottom", typeof(float));
+                }
+                catch
+                {
+                    try
+                    {
+                        rect.Location = (PointF)r.ReadObject(n, "Location", typeof(PointF));
+                        rect.Size = (SizeF)r.ReadObject(n, "Size", typeof(SizeF));
+                    }
+                    catch
+                    {
+                        throw new XmlReadException("Cannot read RectF from XmlNode \"" + n.Name + "\".");
+                    }
+                }
+            }
+            return rect;
+        }
+        private static bool xmlCheck(Type t, XmlDataWriter writer)
+        {
+            return t == typeof(RectF);
+        }
+        private static void xmlWrite(XmlDataWriter w, XmlNode n, object o)
+        {
+            RectF rect = (RectF)o;
+            // Only the X/Y/Width/Height layout is written.
+            n.RemoveAll();
+            w.WriteObject(n, "X", rect.X);
+            w.WriteObject(n, "Y", rect.Y);
+            w.WriteObject(n, "Width", rect.Width);
+            w.WriteObject(n, "Height", rect.Height);
+        }
     }
 }

@@ -139,19 +139,19 @@ namespace TalteLin.Halfling.Graphics
         public string SaveNumberedScreenShot(string format)
         {
             // Numbering starts at 0, so with the format "shot{0}.png" the first free name from
-            // shot0.png upward is used.
+            // shot0.png upward is used. The display may add ".bmp" to the name it saves, so a
+            // number is taken when either name exists.
             int num = 0;
             while (true)
             {
                 // The format must contain {0}; without it every attempt gives the same name and
                 // the loop never finds a free one if that file exists.
                 string fn = string.Format(format, num);
-                if (!File.Exists(fn))
+                if (!File.Exists(fn) && !File.Exists(fn + ".bmp"))
                 {
                     // The file check and the save are separate steps, so another writer could
                     // create the file in between.
-                    SaveScreenShot(fn);
-                    return fn;
+                    return SaveScreenShot(fn);
                 }
                 num++;
             }

@@ -58,7 +58,7 @@ namespace TalteLin.Halfling.Text
 			if ( fullCharacterSet )
 			{
 				charLow = (char)0;
-				charHigh = (char)255;
+				charHigh = (char)256;
 			}
 			else
 			{
@@ -185,9 +185,9 @@ namespace TalteLin.Halfling.Text
 				if ( d == '\n' )
 					d = ' ';
 				loc1.X = loc1.Right;
+				loc1.Width = this.widths[d-this.charLow]*xscale;
 				if ( loc1.Right > locb.Right )
 					locb.Right = loc1.Right;
-				loc1.Width = this.widths[d-this.charLow]*xscale;
 				this.ren.DrawQuad( loc1, depth, italics ? ItalicsXBend : 0, 0, 0.0f, new PointF(0.5f,0.5f), col, this.image, this.charRects[d-this.charLow] );
 				if ( c == '\n' )
 				{

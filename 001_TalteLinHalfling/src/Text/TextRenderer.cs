@@ -102,10 +102,10 @@ namespace TalteLin.Halfling.Text
 				this.ren.PushState();
 				this.ren.State.View = Matrix.Identity;
 				this.ren.State.Projection = Matrix.ProjectionOrthogonal(this.ren.Display);
-				// The clip rect is truncated to ints and intersected with the current clipper, so
-				// it can only shrink clipping. It works only in the orthogonal path.
+				// The clip rect is truncated to ints and intersected with the current clipper, if
+				// any, so it can only shrink clipping. It works only in the orthogonal path.
 				if ( this.clip )
-					this.ren.State.Clipper = Rect.Intersect( this.ren.State.Clipper, new Rect( (int)this.position.X, (int)this.position.Y, (int)this.position.Width, (int)this.position.Height ) );
+					this.ren.State.IntersectClippers( new Rect( (int)this.position.X, (int)this.position.Y, (int)this.position.Width, (int)this.position.Height ) );
 			}
 			// The draw order is highlight, then glyphs, then underline, so the underline and text
 			// sit above the background.

@@ -169,6 +169,7 @@ namespace TalteLin.Halfling.Graphics {
     
     // Clears the screen
     public override void Clear(Drw.Color backBufferColor, float zBufferDepth) {
+      checkState();
       // A non-empty clipper limits the clear to that rectangle. Otherwise the whole target is
       // cleared.
       if(State.Clipper != R.Empty)
@@ -182,6 +183,7 @@ namespace TalteLin.Halfling.Graphics {
     
     // Clears the back buffer of the screen
     public override void ClearBackBuffer(Drw.Color backBufferColor) {
+      checkState();
       if(State.Clipper != R.Empty)
         dev.Clear(D3d.ClearFlags.Target, backBufferColor, 0f, 0,
                   new Drw.Rectangle[]{(Drw.Rectangle)State.Clipper});
@@ -191,6 +193,7 @@ namespace TalteLin.Halfling.Graphics {
     
     // Clears the z buffer of the screen
     public override void ClearZBuffer(float zBufferDepth) {
+      checkState();
       if(State.Clipper != R.Empty)
         dev.Clear(D3d.ClearFlags.ZBuffer, 0, zBufferDepth, 0,
                   new Drw.Rectangle[]{(Drw.Rectangle)State.Clipper});
@@ -201,9 +204,10 @@ namespace TalteLin.Halfling.Graphics {
     // Draws a single triangle
     public override void DrawTriangle(Triangle triangle, Image image,
         ITransform transform) {
-      Win32D3DImage img = (Win32D3DImage)image;
-      if(img != null) img.PrepareForRendering();
-      prepareDeviceState((Win32D3DImage)image, null,
+      if(image is Win32D3DRenderTarget)
+        ((Win32D3DRenderTarget)image).PrepareForRendering();
+      else if(image != null) ((Win32D3DImage)image).PrepareForRendering();
+      prepareDeviceState(image, null,
                          transform.GetMatrix());
       dev.DrawUserPrimitives(D3d.PrimitiveType.TriangleList, 1, triangle);
       incrementTriangleCount(1);
@@ -215,11 +219,12 @@ namespace TalteLin.Halfling.Graphics {
         ITransform transform) {
       // An empty buffer is skipped, so the image and the transform are not read.
       if(buffer.Size == 0) return;
-      Win32D3DImage img = (Win32D3DImage)image;
       Win32D3DTriangleBuffer sBuf = (Win32D3DTriangleBuffer)buffer;
       sBuf.PrepareForRendering();
-      if(image != null) img.PrepareForRendering();
-      prepareDeviceState((Win32D3DImage)image,
+      if(image is Win32D3DRenderTarget)
+        ((Win32D3DRenderTarget)image).PrepareForRendering();
+      else if(image != null) ((Win32D3DImage)image).PrepareForRendering();
+      prepareDeviceState(image,
                          sBuf.VertexBuffer,
                          transform.GetMatrix());
       // The start vertex is firstIndex * 3 because each triangle uses three vertices. The index
@@ -233,9 +238,10 @@ namespace TalteLin.Halfling.Graphics {
     // Draws a line from start to end on the screen
     public override void DrawLine(Vertex start, Vertex end, Image image,
         ITransform transform) {
-      Win32D3DImage img = (Win32D3DImage)image;
-      if(img != null) img.PrepareForRendering();
-      prepareDeviceState((Win32D3DImage)image, null, transform.GetMatrix());
+      if(image is Win32D3DRenderTarget)
+        ((Win32D3DRenderTarget)image).PrepareForRendering();
+      else if(image != null) ((Win32D3DImage)image).PrepareForRendering();
+      prepareDeviceState(image, null, transform.GetMatrix());
       dev.DrawUserPrimitives(D3d.PrimitiveType.LineList, 1,
                              new Vertex[] {start, end});
       // A line is counted as one triangle in the per-frame statistics.
@@ -475,11 +481,13 @@ namespace TalteLin.Halfling.Graphics {
     /// redundant state changes. The cache is valid only while the device keeps its state, which is
     /// why restorePreparedState exists.
     /// </summary>
-    private void prepareDeviceState(Win32D3DImage image,
+    private void prepareDeviceState(Image image,
                                     D3d.VertexBuffer stream,
                                     Matrix worldTransform) {
       checkState();
-      D3d.Texture texture = image != null ? image.Texture : null;
+      D3d.Texture texture = image is Win32D3DRenderTarget ?
+        ((Win32D3DRenderTarget)image).Texture :
+        image != null ? ((Win32D3DImage)image).Texture : null;
       if(texture != curTexture) {
         dev.SetTexture(0, texture);
         curTexture = texture;

@@ -177,11 +177,12 @@ namespace TalteLin.Utilities.Ini
 		/// <param name="sec">The section to remove.</param>
 		public void RemoveSection(Section sec)
 		{
-			// Its header and key lines are dropped too, so Print no longer writes them.
+			// Every line from its header up to the next section is dropped too, so Print no
+			// longer writes its keys, comments or blank lines.
+			int i = getLineIndex(sec);
+			do lines.RemoveAt(i);
+			while (i < lines.Count && !(lines[i] is Section));
 			sections.Remove(sec);
-			lines.Remove(sec);
-			foreach (Key key in sec.Keys)
-				lines.Remove(key);
 			invokeSectionRemoved(sec);
 		}
 

@@ -96,7 +96,7 @@ namespace TalteLin.Utilities.Xml
         public void AddDefaultObjectWriters()
         {
             // Order matters only where two checks could accept the same type; here each check
-            // tests an exact type except IsEnum and IsArray, which test subclassing.
+            // tests an exact type except IsXmlNode, IsEnum and IsArray, which test subclassing.
             XmlObjectWriter w;
             w = new XmlObjectWriter();
             w.CheckTypeMatch += new TypeWriterRetBoolDelegate(XmlDataWriter.IsXmlNode);
@@ -277,7 +277,7 @@ namespace TalteLin.Utilities.Xml
 
         public static bool IsXmlNode(Type t, XmlDataWriter w)
         {
-            return (t == typeof(XmlNode));
+            return typeof(XmlNode).IsAssignableFrom(t);
         }
         public static void WriteXmlNode(XmlDataWriter w, XmlNode n, object o)
         {
@@ -291,9 +291,9 @@ namespace TalteLin.Utilities.Xml
         }
         public static void WriteString(XmlDataWriter w, XmlNode n, object o)
         {
-            // Leading and trailing whitespace is trimmed. The text is assigned as markup, so it
-            // must be well-formed XML.
-            n.InnerXml = ((string) o).Trim();
+            // Leading and trailing whitespace is trimmed. The text is escaped as needed, so any
+            // characters may be written.
+            n.InnerText = ((string) o).Trim();
         }
         /// <summary>
         /// Wraps the text in double quotes and escapes quote, backslash and control characters in C
