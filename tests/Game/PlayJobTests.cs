@@ -59,15 +59,18 @@ namespace TalteLin.Tests.Game
             AIPlayer bottom = new AIPlayer(game, Color.Blue, Team.Bottom, 8, game.Rules.AIEasy);
             game.PlayerManager.AddPlayer(top);
             game.PlayerManager.AddPlayer(bottom);
-            Play.Frames(game, 45);
-
+            // The easy player may first walk most of the map's width (8 frames a column): frames
+            // run until both have launched.
             ArrayList owners = new ArrayList();
-            foreach (Patch p in game.PatchManager.Patches)
+            for (int i = 0; i < 100 && !(owners.Contains(top) && owners.Contains(bottom)); i++)
             {
-                Player owner = p.Blocks[0].Owner;
-                owners.Add(owner);
-                Assert.Equal(owner == top ? 1 : -1, System.Math.Sign(p.LastVelocity));
+                Play.Frames(game, 1);
+                owners.Clear();
+                foreach (Patch p in game.PatchManager.Patches)
+                    owners.Add(p.Blocks[0].Owner);
             }
+            foreach (Patch p in game.PatchManager.Patches)
+                Assert.Equal(p.Blocks[0].Owner == top ? 1 : -1, System.Math.Sign(p.LastVelocity));
             Assert.True(owners.Contains(top));
             Assert.True(owners.Contains(bottom));
             Play.Draw(game);
