@@ -204,9 +204,6 @@ namespace TalteLin.Halfling.Graphics {
     // Draws a single triangle
     public override void DrawTriangle(Triangle triangle, Image image,
         ITransform transform) {
-      if(image is Win32D3DRenderTarget)
-        ((Win32D3DRenderTarget)image).PrepareForRendering();
-      else if(image != null) ((Win32D3DImage)image).PrepareForRendering();
       prepareDeviceState(image, null,
                          transform.GetMatrix());
       dev.DrawUserPrimitives(D3d.PrimitiveType.TriangleList, 1, triangle);
@@ -221,9 +218,6 @@ namespace TalteLin.Halfling.Graphics {
       if(buffer.Size == 0) return;
       Win32D3DTriangleBuffer sBuf = (Win32D3DTriangleBuffer)buffer;
       sBuf.PrepareForRendering();
-      if(image is Win32D3DRenderTarget)
-        ((Win32D3DRenderTarget)image).PrepareForRendering();
-      else if(image != null) ((Win32D3DImage)image).PrepareForRendering();
       prepareDeviceState(image,
                          sBuf.VertexBuffer,
                          transform.GetMatrix());
@@ -238,9 +232,6 @@ namespace TalteLin.Halfling.Graphics {
     // Draws a line from start to end on the screen
     public override void DrawLine(Vertex start, Vertex end, Image image,
         ITransform transform) {
-      if(image is Win32D3DRenderTarget)
-        ((Win32D3DRenderTarget)image).PrepareForRendering();
-      else if(image != null) ((Win32D3DImage)image).PrepareForRendering();
       prepareDeviceState(image, null, transform.GetMatrix());
       dev.DrawUserPrimitives(D3d.PrimitiveType.LineList, 1,
                              new Vertex[] {start, end});
@@ -484,10 +475,17 @@ namespace TalteLin.Halfling.Graphics {
     private void prepareDeviceState(Image image,
                                     D3d.VertexBuffer stream,
                                     Matrix worldTransform) {
+      // A render target and an image share no type that holds a texture; each is prepared
+      // (unlocked) before it is drawn.
+      D3d.Texture texture = null;
+      if(image is Win32D3DRenderTarget) {
+        ((Win32D3DRenderTarget)image).PrepareForRendering();
+        texture = ((Win32D3DRenderTarget)image).Texture;
+      } else if(image != null) {
+        ((Win32D3DImage)image).PrepareForRendering();
+        texture = ((Win32D3DImage)image).Texture;
+      }
       checkState();
-      D3d.Texture texture = image is Win32D3DRenderTarget ?
-        ((Win32D3DRenderTarget)image).Texture :
-        image != null ? ((Win32D3DImage)image).Texture : null;
       if(texture != curTexture) {
         dev.SetTexture(0, texture);
         curTexture = texture;
