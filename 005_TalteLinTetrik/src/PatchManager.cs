@@ -211,6 +211,7 @@ namespace TalteLin.Tetrik
 		public PatchManager Clone()
 		{
 			PatchManager pm = new PatchManager(game);
+			pm.lastActiveFrame = lastActiveFrame;
 			foreach (Patch p in patches)
 			{
 				Patch clone = p.Clone();

@@ -157,6 +157,7 @@ namespace TalteLin.Utilities
 			// hid it.
 			Cursor.Show();
 			box.ShowDialog();
+			box.Dispose();
 		}
 
 		public static void Show(string message)
@@ -165,7 +166,7 @@ namespace TalteLin.Utilities
 		}
 
 		/// <summary>
-		/// Example: "a\nb" becomes "a\r\nb"; all other characters are copied unchanged.
+		/// Example: "a\nb" becomes "a\r\nb"; "a\r\nb" and all other characters are copied unchanged.
 		/// </summary>
 		private string addStringCarriageReturns(string s)
 		{
@@ -173,7 +174,7 @@ namespace TalteLin.Utilities
 
 			foreach (char c in s)
 			{
-				if (c == '\n')
+				if (c == '\n' && (buf.Length == 0 || buf[buf.Length - 1] != '\r'))
 				{
 					buf.Append("\r\n");
 				}

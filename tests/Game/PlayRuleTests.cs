@@ -106,6 +106,12 @@ namespace TalteLin.Tests.Game
             Assert.Equal(2, game.State.Round);
             Play.Frames(game, 1);
             Play.Draw(game);
+
+            // A copy of a board that has just moved, as the computer player makes, calls no tie.
+            Play.Add(game, Play.Human(game, Color.Red, Team.Top), O, 0, 1, 100, 0);
+            game.PatchManager.SetPatchMoved();
+            game.PatchManager.Clone().Update();
+            Assert.False(game.State.RoundOver);
         }
 
         [Fact]

@@ -21,6 +21,7 @@ namespace TalteLin.Tests.Utilities
             public Sample() { }
             public Sample(int count) { Count = count; }
             public Size Area { get; set; }
+            public string Note { get; set; }
             public int Twice { get { return Count * 2; } }
         }
 
@@ -62,6 +63,7 @@ namespace TalteLin.Tests.Utilities
                 Assert.Equal("x \"y\"", r.Name);
                 Assert.Equal(s.Tint.ToArgb(), r.Tint.ToArgb());
                 Assert.Equal(new Size(3, 4), r.Area);
+                Assert.Equal("", r.Note);
                 Spot p = (Spot)back.FillObject("Data/Spot", new Spot(), true, true);
                 Assert.Equal(new PointF(1.5f, 2), p.At);
                 Assert.Equal("s", p.Label);

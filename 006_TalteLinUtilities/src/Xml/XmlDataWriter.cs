@@ -264,9 +264,11 @@ namespace TalteLin.Utilities.Xml
                     if (onlyWritable == false || pi.CanWrite)
                     {
                         XmlNode subNode = XmlDataWriter.FindWritableNode(n, pi.Name);
-                        // Unlike fields, a property that returns null is passed to WriteObject and
-                        // throws.
-                        writer.WriteObject(subNode, pi.GetValue(obj, null));
+                        // As for fields, a null value is written as an empty string.
+                        if (pi.GetValue(obj, null) != null)
+                            writer.WriteObject(subNode, pi.GetValue(obj, null));
+                        else
+                            XmlDataWriter.WriteString(writer, subNode, "");
                     }
                 }
             }
