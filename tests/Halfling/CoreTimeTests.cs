@@ -61,7 +61,7 @@ namespace TalteLin.Tests.Halfling
             t.Time = 1050;
             Assert.False(terp.Sync());
             Assert.Equal(3.5f, f.Interpolate(), 3);
-            Assert.Equal(0.1f, terp.GetDeltaTime(), 3);
+            Assert.Equal(0.25f, terp.GetDeltaTime(), 3);
         }
     }
 }

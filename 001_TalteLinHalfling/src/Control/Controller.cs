@@ -675,14 +675,14 @@ namespace TalteLin.Halfling.Control
 			// Invoke the draw.
 			curCallSet.InvokeDraw(this);
 
+			// Draw the debug text.
+			drawDebugText();
+
 			// Render any pending data.
 			if (renderer != null) { renderer.Flush(); }
 
 			// Reset the refresher for the next frame.
 			if (refresher != null) { refresher.Reset(); }
-
-			// Draw the debug text.
-			drawDebugText();
 
 			// End the frame.
 			if (display != null) { display.EndFrame(); }

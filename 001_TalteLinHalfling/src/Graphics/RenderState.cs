@@ -58,11 +58,13 @@ namespace TalteLin.Halfling.Graphics {
 
 		/// <summary>
 		/// An empty clipper means no clipping yet, so the new clipper is taken as is instead of
-		/// intersecting to nothing.
+		/// intersecting to nothing. Clippers that do not overlap give a zero-size clipper off the
+		/// origin, which clips everything and stays apart from Rect.Empty.
 		/// </summary>
 		public Rect IntersectClippers(Rect newClipper) {
 			if(Clipper != Rect.Empty) {
-				return Clipper = Rect.Intersect(Clipper, newClipper);
+				Rect r = Rect.Intersect(Clipper, newClipper);
+				return Clipper = (r != Rect.Empty) ? r : new Rect(-1, -1, 0, 0);
 			} else {
 				return Clipper = newClipper;
 			}

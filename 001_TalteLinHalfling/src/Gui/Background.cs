@@ -35,11 +35,14 @@ namespace TalteLin.Halfling.Gui {
 		/// </summary>
 		public override IParent Parent {
 			set {
-				// The base setter runs first so that parent already holds the new value before the
+				// The old frame's handler is removed first, so each assignment leaves exactly one
+				// subscription, on the current frame.
+				if (parent is Frame) {
+					(parent as Frame).OrderChanged -= onParentOrderChanged;
+				}
+				// The base setter runs next so that parent already holds the new value before the
 				// frame is asked to lower this control.
 				base.Parent = value;
-				// Because the handler is subscribed on every assignment, setting the same frame
-				// twice attaches it twice.
 				if (parent is Frame) {
 					(parent as Frame).LowerChild(this);
 					(parent as Frame).OrderChanged += onParentOrderChanged;

@@ -69,7 +69,8 @@ namespace TalteLin.Halfling.Gui {
 		/// </summary>
 		public virtual Mode ChildrenMode {
 			get { return childrenMode; }
-			set { childrenMode = value; }
+			// The frame is recalculated so children shown again are laid out for where it is now.
+			set { childrenMode = value; needCalc = true; }
 		}
 
 		#endregion
@@ -285,8 +286,10 @@ namespace TalteLin.Halfling.Gui {
 		}
 		
 		protected virtual void calcChildren() {
-			foreach (IGui g in guis) {
-				g.Calc();
+			if (childrenMode != Mode.Invisible) {
+				foreach (IGui g in guis) {
+					g.Calc();
+				}
 			}
 		}
 

@@ -182,7 +182,7 @@ namespace TalteLin.Halfling.Gui {
 				gs.Renderer.PushState();
 				// The background is clipped to the list box and the renderer state is restored
 				// afterwards.
-				gs.Renderer.State.Clipper = Rect.Intersect(gs.Renderer.State.Clipper, listBox.AbsolutePosition);
+				gs.Renderer.State.IntersectClippers(listBox.AbsolutePosition);
 				background.Draw();
 				gs.Renderer.PopState();
 			}

@@ -113,8 +113,9 @@ namespace TalteLin.Halfling.Interpolation {
 		/// <returns>The number of milliseconds since the last update calculated
 		/// using the given frame interval.</returns>
 		public float GetDeltaTime(int frameInterval) {
-			// This always divides by MAX_ATIMES, even when fewer gaps have been recorded.
-			return ((float)totalATimes / MAX_ATIMES) / frameInterval;
+			// This divides by the number of gaps recorded so far, at most MAX_ATIMES; with none
+			// recorded yet the delta is 0.
+			return ((float)totalATimes / (aTimes.Count > 0 ? aTimes.Count : 1)) / frameInterval;
 		}
 
 		/// <summary>Resets the Interpolator.</summary>

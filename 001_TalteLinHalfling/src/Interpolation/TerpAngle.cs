@@ -17,7 +17,9 @@ namespace TalteLin.Halfling.Interpolation {
 			this.terp = terp;
 
 			curValue = val;
-			curTime = terp.UpdateTime;
+			// Without an interpolator, the time stays 0, which makes Interpolate return the raw
+			// value.
+			curTime = (terp != null) ? terp.UpdateTime : 0;
 
 			lastValue = (Angle)0;
 			lastTime = 0;

@@ -355,6 +355,9 @@ namespace TalteLin.Halfling.Text
 				g.DrawString( c.ToString(), font, Brushes.White, loc.Location, StringFormat.GenericTypographic );
 			}
 			this.image = this.ren.Display.CreateImage( map );
+			// The image holds its own copy of the pixels, so the drawing surface is released.
+			g.Dispose();
+			map.Dispose();
 		}
 
 		/// <summary>
@@ -399,15 +402,21 @@ namespace TalteLin.Halfling.Text
 					loc.Width = charwidth*3/2;
 					if ( loc.Right > s.Width )
 					{
+						g.Dispose();
+						map.Dispose();
 						return false;
 					}
 					loc.Y += this.height;
 					if ( loc.Bottom > s.Height )
 					{
+						g.Dispose();
+						map.Dispose();
 						return false;
 					}
 				}
 			}
+			g.Dispose();
+			map.Dispose();
 			return true;
 		}
 

@@ -542,7 +542,7 @@ namespace TalteLin.Halfling.Text
 			// Calculate triangles.
 			int offset = 0;
 			// The extremes are seeded so the first placed character sets every edge. With no
-			// characters the rectangle keeps these seed values.
+			// characters the rectangle becomes an empty one at the position after the loop.
 			this.boundingRect = new RectF();
 			this.boundingRect.Left = float.MaxValue;
 			this.boundingRect.Right = float.MinValue;
@@ -607,6 +607,8 @@ namespace TalteLin.Halfling.Text
 				// the unrounded height.
 				root.Y += (int)(this.font.FontHeight*this.yScale);
 			}
+			if ( offset == 0 )
+				this.boundingRect = new RectF( this.position.X, this.position.Y, 0, 0 );
             this.position = origPosition;
     		this.needCalc = false;
 		}
