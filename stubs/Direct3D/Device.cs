@@ -232,6 +232,22 @@ namespace Microsoft.DirectX.Direct3D
 		}
 
 		/// <summary>
+		/// Copies the pixels of a render target into a surface of the same size.
+		/// </summary>
+		public void GetRenderTargetData(Surface renderTarget, Surface destSurface)
+		{
+			Array.Copy(renderTarget.Pixels, destSurface.Pixels, destSurface.Pixels.Length);
+		}
+
+		/// <summary>
+		/// Copies the pixels of a surface into another of the same size.
+		/// </summary>
+		public void UpdateSurface(Surface sourceSurface, Surface destinationSurface)
+		{
+			Array.Copy(sourceSurface.Pixels, destinationSurface.Pixels, destinationSurface.Pixels.Length);
+		}
+
+		/// <summary>
 		/// Raises DeviceLost, makes the buffers anew for the parameters, then raises DeviceReset.
 		/// </summary>
 		public void Reset(params PresentParameters[] presentationParameters)

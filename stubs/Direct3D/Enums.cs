@@ -10,7 +10,7 @@ namespace Microsoft.DirectX.Direct3D
 	[Flags] public enum CreateFlags { SoftwareVertexProcessing = 0x20, HardwareVertexProcessing = 0x40, MultiThreaded = 0x4 }
 	[Flags] public enum ClearFlags { Target = 1, ZBuffer = 2 }
 	public enum PrimitiveType { LineList = 2, TriangleList = 4 }
-	public enum Pool { Default = 0, Managed = 1, Scratch = 3 }
+	public enum Pool { Default = 0, Managed = 1, SystemMemory = 2, Scratch = 3 }
 	public enum ImageFileFormat { Bmp = 0 }
 	public enum MultiSampleType { None = 0 }
 	public enum PresentInterval { One = 1, Immediate = unchecked((int)0x80000000) }

@@ -91,16 +91,16 @@ namespace Microsoft.DirectX.Direct3D
 		}
 
 		/// <summary>
-		/// Returns a copy of the pixels of level 0 as an array [x, y] (the ranks are Width, Height);
-		/// its writes reach the texture at UnlockRectangle.
+		/// Returns a copy of the pixels of level 0 as a two-rank array of the given ranks, filled
+		/// in memory order (ranks Height, Width give [y, x]); its writes reach the texture at
+		/// UnlockRectangle.
 		/// </summary>
 		public Array LockRectangle(Type typeLock, int level, LockFlags flags, params int[] ranks)
 		{
 			Surface s = Level0;
-			lockedInts = new int[s.Width, s.Height];
-			for (int y = 0; y < s.Height; y++)
-				for (int x = 0; x < s.Width; x++)
-					lockedInts[x, y] = s.Pixels[y * s.Width + x];
+			lockedInts = new int[ranks[0], ranks[1]];
+			for (int i = 0; i < s.Pixels.Length && i < lockedInts.Length; i++)
+				lockedInts[i / ranks[1], i % ranks[1]] = s.Pixels[i];
 			return lockedInts;
 		}
 
@@ -110,9 +110,9 @@ namespace Microsoft.DirectX.Direct3D
 			if (lockedInts != null)
 			{
 				Surface s = Level0;
-				for (int y = 0; y < s.Height; y++)
-					for (int x = 0; x < s.Width; x++)
-						s.Pixels[y * s.Width + x] = lockedInts[x, y];
+				int columns = lockedInts.GetLength(1);
+				for (int i = 0; i < s.Pixels.Length && i < lockedInts.Length; i++)
+					s.Pixels[i] = lockedInts[i / columns, i % columns];
 				lockedInts = null;
 			}
 		}

@@ -57,7 +57,7 @@ namespace TalteLin.Tests.Halfling
         }
 
         // A clear after switching to a render target clears the target, which then draws as an
-        // image; the template's depth counter puts each later quad in front of the earlier ones;
+        // image with a pixel written at (x, y) in its place; the template's depth counter puts each later quad in front of the earlier ones;
         // numbered screenshots in any format take the next free number.
         [Fact]
         public void TargetsDepthCounterAndNumberedShots()
@@ -70,13 +70,15 @@ namespace TalteLin.Tests.Halfling
                 ren.State.RenderTarget = rt;
                 ren.Clear(Color.Red, 1f);
                 ren.State.RenderTarget = null;
+                rt.WritePixel(1, 0, Color.Yellow);
                 ren.DrawQuad(new RectF(10, 10, 32, 32), rt, Color.White);
                 float back = dc.Next();
                 ren.DrawQuad(new RectF(100, 10, 40, 40), dc.Next(), 0, 0, 0, new PointF(0.5f, 0.5f), Color.Lime, null, RectF.Empty);
                 ren.DrawQuad(new RectF(120, 30, 40, 40), back, 0, 0, 0, new PointF(0.5f, 0.5f), Color.Blue, null, RectF.Empty);
             });
             Rectangle all = new Rectangle(0, 0, 320, 240);
-            Assert.Equal(32 * 32, CoreDisplayFixture.Count(shot, all, Color.Red));
+            Assert.Equal(32 * 32 - 1, CoreDisplayFixture.Count(shot, all, Color.Red));
+            Assert.Equal(1, CoreDisplayFixture.Count(shot, new Rectangle(11, 10, 1, 1), Color.Yellow));
             Assert.Equal(1600, CoreDisplayFixture.Count(shot, all, Color.Lime));
             Assert.Equal(1200, CoreDisplayFixture.Count(shot, all, Color.Blue));
             string format = Path.Combine(Path.GetTempPath(), "CoreNum" + Guid.NewGuid().ToString("N") + "{0}.png");

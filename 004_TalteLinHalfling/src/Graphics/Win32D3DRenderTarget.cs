@@ -21,6 +21,7 @@ namespace TalteLin.Halfling.Graphics
 
 		private Device dev;
 		private Texture texture;
+		private Texture lockTexture;
 		private Surface depthSurface;
 		private bool hasAlpha;
 		private Size size;
@@ -64,9 +65,9 @@ namespace TalteLin.Halfling.Graphics
 		{
 			if (!locked) lockTex();
 
-			// The locked array is laid out as [x, y], matching the Width, Height order passed to
-			// LockRectangle, so the pitch does not matter here.
-			return Color.FromArgb(lockedInts[x, y]);
+			// The locked array is filled row after row, so it is laid out as [y, x], matching the
+			// Height, Width order passed to LockRectangle.
+			return Color.FromArgb(lockedInts[y, x]);
 		}
 
 		/// <summary>
@@ -79,7 +80,7 @@ namespace TalteLin.Halfling.Graphics
 		{
 			if (!locked) lockTex();
 
-			lockedInts[x, y] = col.ToArgb();
+			lockedInts[y, x] = col.ToArgb();
 		}
 
 		/// <summary>
@@ -169,9 +170,12 @@ namespace TalteLin.Halfling.Graphics
 		{
 			if (locked) throw new HalflingException(this, "Image cannot be locked because it is already locked.");
 
-			// Asks Direct3D for a Width x Height int array over mip level 0, so each element is
-			// one 32-bit X8R8G8B8 pixel.
-			lockedInts = (int[,])texture.LockRectangle(typeof(int), 0, LockFlags.None, size.Width, size.Height);
+			// A default-pool render target cannot be locked, so mip level 0 is copied into a
+			// system-memory texture, which is locked instead. Direct3D gives a Height x Width int
+			// array over it, so each element is one 32-bit X8R8G8B8 pixel.
+			lockTexture = new Texture(dev, size.Width, size.Height, 1, 0, Format.X8R8G8B8, Pool.SystemMemory);
+			dev.GetRenderTargetData(texture.GetSurfaceLevel(0), lockTexture.GetSurfaceLevel(0));
+			lockedInts = (int[,])lockTexture.LockRectangle(typeof(int), 0, LockFlags.None, size.Height, size.Width);
 			locked = true;
 		}
 
@@ -185,7 +189,11 @@ namespace TalteLin.Halfling.Graphics
 			// UnlockRectangle. The flag stops the scan from starting another scan.
 			if (!scanningForAlpha) hasAlpha = scanForAlpha();
 
-			texture.UnlockRectangle(0);
+			// The copy, with any pixels written to it, goes back into the render target.
+			lockTexture.UnlockRectangle(0);
+			dev.UpdateSurface(lockTexture.GetSurfaceLevel(0), texture.GetSurfaceLevel(0));
+			lockTexture.Dispose();
+			lockTexture = null;
 			lockedInts = null;
 			locked = false;
 		}
