@@ -55,9 +55,9 @@ namespace TalteLin.Tests.Halfling
         }
 
         // Job 18: keys and buttons sent to the window read as down, pressed and released over the
-        // frames, alone and in combinations; lock keys give their lock, not the key held; the
-        // mouse gives its place in the window, its movement, wheel turns and buttons, and stays in
-        // the window while trapped.
+        // frames, alone and in combinations; lock keys give their lock now and before, not the key
+        // held; the mouse gives its place in the window, its movement, wheel turns and buttons, and
+        // stays in the window while trapped.
         [Fact]
         public void KeyboardAndMouseFollowTheWindowsInput()
         {
@@ -88,6 +88,8 @@ namespace TalteLin.Tests.Halfling
                 bool locked = System.Windows.Forms.Control.IsKeyLocked(Keys.CapsLock);
                 Assert.Equal(locked, kb.KeyDown(Key.CapsLock));
                 Assert.Equal(locked, kb.KeyDown(Key.Capital));
+                frame();
+                Assert.False(kb.KeyPressed(Key.Capital) || kb.KeyReleased(Key.Capital));
 
                 Point at = win.ClientToScreen(new Point(40, 30));
                 Cursor.Position = at;

@@ -37,9 +37,11 @@ namespace TalteLin.Halfling.Audio {
             DSound.SecondaryBuffer p = getUnplayingBuffer();
 
             p.Volume = attenuation;
+            // The speed is set before playing, so the start does not play at the buffer's last
+            // frequency.
+            p.Frequency = (int)(normalFrequency * speed);
             // Plays from the buffer's current position, so a paused buffer picked here resumes.
             p.Play(0, (loop)?DSound.BufferPlayFlags.Looping:DSound.BufferPlayFlags.Default);
-            p.Frequency = (int)(normalFrequency * speed);
             invokePlaying();
         }
         public void Stop() {

@@ -24,7 +24,7 @@ namespace TalteLin.Halfling.Graphics {
       resetting = false;
       
       // Record desktop color format
-      desktopFormat = D3d.Manager.Adapters[0].CurrentDisplayMode.Format;
+      desktopFormat = D3d.Manager.Adapters[adapter].CurrentDisplayMode.Format;
       
       // Record settings
       this.screen = screen;
@@ -261,6 +261,8 @@ namespace TalteLin.Halfling.Graphics {
                  filename + ".bmp";
       D3d.SurfaceLoader.Save(filename, D3d.ImageFileFormat.Bmp,
                              surface, (Drw.Rectangle)loc);
+      surface.Dispose();
+      bmp.Dispose();
       return filename;
     }
     
@@ -531,12 +533,12 @@ namespace TalteLin.Halfling.Graphics {
     /// DeviceReset events, and window resizes, do not run the reset handlers twice.
     /// </summary>
     private void reset() {
+      // Test compatibility
+      testCompatibility();
+      
       // Invoke before-reset methods
       beforeReset();
       resetting = true;
-      
-      // Test compatibility
-      testCompatibility();
       
       // Create parameters
       D3d.PresentParameters pp = createPresentParameters();
@@ -740,8 +742,9 @@ namespace TalteLin.Halfling.Graphics {
     /// <summary>
     /// Blocks the frame while the device is lost. Every 100 ms it pumps window messages so the
     /// application stays responsive, then asks the device again. It leaves the loop only when the
-    /// device reports that it can be reset, and then rebuilds it with reset(). Painting is
-    /// suppressed while this runs; if an exception escapes, SuppressPaint stays true.
+    /// device reports that it can be reset, and then rebuilds it with reset(); a device that can
+    /// already be reset at the first ask is rebuilt at once. Painting is suppressed while this
+    /// runs; if an exception escapes, SuppressPaint stays true.
     /// </summary>
     private void handleLostDevice() {
       window.SuppressPaint = true;
@@ -765,6 +768,9 @@ namespace TalteLin.Halfling.Graphics {
             throw e;
           }
         } while(loop);
+      }
+      catch(D3d.DeviceNotResetException) {
+        reset();
       }
       catch(Exception e) {
         throw e;

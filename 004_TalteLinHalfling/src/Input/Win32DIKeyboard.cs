@@ -253,6 +253,8 @@ namespace TalteLin.Halfling.Input
 			{
 				case(Key.CapsLock):
 					return wasCapsLock;
+				case(Key.Capital):
+					return wasCapsLock;
 				case(Key.Scroll):
 					return wasScrollLock;
 				case(Key.NumLock):

@@ -71,9 +71,9 @@ namespace TalteLin.Halfling.Input {
             else if (loc.X < 0 || loc.X >= window.Size.Width
                     || loc.Y < 0 || loc.Y >= window.Size.Height) {
                 if (hidden) {
-                    // Show is repeated so the cursor reappears even if the display count went down
-                    // several times.
-                    for (int i=0;i<1000;i++) SWCursor.Show();
+                    // One Show undoes the one Hide made on entry, so the display count goes back
+                    // to where it was.
+                    SWCursor.Show();
                     hidden = false;
                 }
             }
@@ -99,9 +99,9 @@ namespace TalteLin.Halfling.Input {
             this.Trap(new HRect(new Point(0,0),window.Size));
         }
         public override void Trap(HRect area) {
-            // A second Trap without Untrap saves the first trap area, and Untrap then restores
-            // that one.
-            untrapArea = SWCursor.Clip;
+            // Only a Trap while untrapped saves the clip, so after a second Trap, Untrap still
+            // restores the area from before the first.
+            if (clip == untrapArea) untrapArea = SWCursor.Clip;
             // The area is in client coordinates; only its corner is moved to the screen, and its
             // size stays.
             area.Location = window.ClientToScreen(area.Location);

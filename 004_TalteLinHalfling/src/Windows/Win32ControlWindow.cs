@@ -163,7 +163,7 @@ namespace TalteLin.Halfling.Windows
 				formMinimized = true;
 				invokeMinimized();
 			}
-			else if(formMinimized)
+			else if(formMinimized && form.WindowState!=FormWindowState.Minimized)
 			{
 				formMinimized = false;
 				invokeRestored();

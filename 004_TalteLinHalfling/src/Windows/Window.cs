@@ -172,13 +172,13 @@ namespace TalteLin.Halfling.Windows {
         }
 
         private void onFormResized(object sender, EventArgs e) {
-            // The flag makes the minimized event fire once. Once flagged, the next Resize is
-            // reported as a restore.
+            // The flag makes the minimized event fire once. Once flagged, the first Resize that
+            // finds the form no longer minimized is reported as a restore.
             if (form.WindowState == FormWindowState.Minimized && !formMinimized) {
                 formMinimized = true;
                 invokeMinimized();
             }
-            else if (formMinimized) {
+            else if (formMinimized && form.WindowState != FormWindowState.Minimized) {
                 formMinimized = false;
                 invokeRestored();
             }
