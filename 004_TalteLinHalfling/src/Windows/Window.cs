@@ -19,7 +19,8 @@ namespace TalteLin.Halfling.Windows {
                            string iconFile) : base() {
             this.resizable = resizable;
 
-            form = new Form();
+            // The form is a ScreensaverFilter, which sees the system commands sent to it.
+            form = new ScreensaverFilter();
             // Manual placement is needed for form.Location to take effect.
             form.StartPosition = FormStartPosition.Manual;
             form.Text = caption;
@@ -47,14 +48,12 @@ namespace TalteLin.Halfling.Windows {
             form.Deactivate += new EventHandler(onFormDeactivated);
             form.SizeChanged += new EventHandler(onFormSizing);
             form.Paint += new PaintEventHandler(onFormPainting);
-
-            // Each window adds its own filter. A filter only sees messages pumped through
-            // Application, as in DoEvents.
-            Application.AddMessageFilter(new ScreensaverFilter());
         }
 
         ~Win32Window() {
-            form.Close();
+            // The finalizer runs on its own thread, so the close is posted to the form's thread,
+            // and only while the form still has its handle.
+            if (form.IsHandleCreated) form.BeginInvoke(new MethodInvoker(form.Close));
         }
 
         public override void DoEvents() {
@@ -220,22 +219,25 @@ namespace TalteLin.Halfling.Windows {
     }
 
     /// <summary>
-    /// Keeps the screensaver and monitor power-off from starting while this application pumps
-    /// messages.
+    /// A form that keeps the screensaver and monitor power-off from starting. The system sends
+    /// these commands to the window rather than posting them, so only the window's own message
+    /// handling sees them, and a message filter would not.
     /// </summary>
-    internal class ScreensaverFilter : IMessageFilter {
+    internal class ScreensaverFilter : Form {
         private const int WM_SYSCOMMAND = 0x0112;
         private const int SC_SCREENSAVE = 0xF140;
         private const int SC_MONITORPOWER = 0xF170;
 
-        public bool PreFilterMessage(ref Message m) {
+        protected override void WndProc(ref Message m) {
             if (m.Msg == WM_SYSCOMMAND) {
-                if (m.WParam.ToInt32() == SC_SCREENSAVE || m.WParam.ToInt32() == SC_MONITORPOWER) {
-                    // Returning true swallows the message so Windows never acts on it.
-                    return true;
+                // The low four bits of the command are the system's own, so they are masked off.
+                int command = m.WParam.ToInt32() & 0xFFF0;
+                if (command == SC_SCREENSAVE || command == SC_MONITORPOWER) {
+                    // Not passing the message on swallows it, so Windows never acts on it.
+                    return;
                 }
             }
-            return false;
+            base.WndProc(ref m);
         }
     }
 
