@@ -19,8 +19,7 @@ namespace TalteLin.Halfling.Windows {
                            string iconFile) : base() {
             this.resizable = resizable;
 
-            // The form is a ScreensaverFilter, which sees the system commands sent to it.
-            form = new ScreensaverFilter();
+            form = new Form();
             // Manual placement is needed for form.Location to take effect.
             form.StartPosition = FormStartPosition.Manual;
             form.Text = caption;
@@ -48,6 +47,10 @@ namespace TalteLin.Halfling.Windows {
             form.Deactivate += new EventHandler(onFormDeactivated);
             form.SizeChanged += new EventHandler(onFormSizing);
             form.Paint += new PaintEventHandler(onFormPainting);
+
+            // Each window adds its own filter. A filter only sees messages pumped through
+            // Application, as in DoEvents.
+            Application.AddMessageFilter(new ScreensaverFilter());
         }
 
         ~Win32Window() {
@@ -219,25 +222,24 @@ namespace TalteLin.Halfling.Windows {
     }
 
     /// <summary>
-    /// A form that keeps the screensaver and monitor power-off from starting. The system sends
-    /// these commands to the window rather than posting them, so only the window's own message
-    /// handling sees them, and a message filter would not.
+    /// Keeps the screensaver and monitor power-off from starting while this application pumps
+    /// messages.
     /// </summary>
-    internal class ScreensaverFilter : Form {
+    internal class ScreensaverFilter : IMessageFilter {
         private const int WM_SYSCOMMAND = 0x0112;
         private const int SC_SCREENSAVE = 0xF140;
         private const int SC_MONITORPOWER = 0xF170;
 
-        protected override void WndProc(ref Message m) {
+        public bool PreFilterMessage(ref Message m) {
             if (m.Msg == WM_SYSCOMMAND) {
                 // The low four bits of the command are the system's own, so they are masked off.
                 int command = m.WParam.ToInt32() & 0xFFF0;
                 if (command == SC_SCREENSAVE || command == SC_MONITORPOWER) {
-                    // Not passing the message on swallows it, so Windows never acts on it.
-                    return;
+                    // Returning true swallows the message so Windows never acts on it.
+                    return true;
                 }
             }
-            base.WndProc(ref m);
+            return false;
         }
     }
 
