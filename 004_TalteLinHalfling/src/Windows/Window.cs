@@ -54,7 +54,9 @@ namespace TalteLin.Halfling.Windows {
         }
 
         ~Win32Window() {
-            form.Close();
+            // The finalizer runs on its own thread, so the close is posted to the form's thread,
+            // and only while the form still has its handle.
+            if (form.IsHandleCreated) form.BeginInvoke(new MethodInvoker(form.Close));
         }
 
         public override void DoEvents() {
@@ -172,13 +174,13 @@ namespace TalteLin.Halfling.Windows {
         }
 
         private void onFormResized(object sender, EventArgs e) {
-            // The flag makes the minimized event fire once. Once flagged, the next Resize is
-            // reported as a restore.
+            // The flag makes the minimized event fire once. Once flagged, the first Resize that
+            // finds the form no longer minimized is reported as a restore.
             if (form.WindowState == FormWindowState.Minimized && !formMinimized) {
                 formMinimized = true;
                 invokeMinimized();
             }
-            else if (formMinimized) {
+            else if (formMinimized && form.WindowState != FormWindowState.Minimized) {
                 formMinimized = false;
                 invokeRestored();
             }
@@ -230,7 +232,9 @@ namespace TalteLin.Halfling.Windows {
 
         public bool PreFilterMessage(ref Message m) {
             if (m.Msg == WM_SYSCOMMAND) {
-                if (m.WParam.ToInt32() == SC_SCREENSAVE || m.WParam.ToInt32() == SC_MONITORPOWER) {
+                // The low four bits of the command are the system's own, so they are masked off.
+                int command = m.WParam.ToInt32() & 0xFFF0;
+                if (command == SC_SCREENSAVE || command == SC_MONITORPOWER) {
                     // Returning true swallows the message so Windows never acts on it.
                     return true;
                 }
