@@ -57,8 +57,9 @@ namespace TalteLin.Tests.Halfling
         }
 
         // A clear after switching to a render target clears the target, which then draws as an
-        // image with a pixel written at (x, y) in its place; the template's depth counter puts each later quad in front of the earlier ones;
-        // numbered screenshots in any format take the next free number.
+        // image with a pixel written at (x, y) in its place; the template's depth counter puts
+        // each later quad in front of the earlier ones; numbered screenshots in any format take
+        // the next free number.
         [Fact]
         public void TargetsDepthCounterAndNumberedShots()
         {
