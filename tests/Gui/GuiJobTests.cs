@@ -95,6 +95,9 @@ namespace TalteLin.Tests.Gui
             s.Run(s.Click(In(one, 80, 20)), s.Click(In(two, 80, 20)), Do(delegate { }));
             Assert.Equal(new IItem[] { two }, group.SelectedItems);
             Assert.False(one.Selected);
+            group.MaxSelectedItems = 2;
+            group.SelectItem(two);
+            Assert.Equal(new IItem[] { two }, group.SelectedItems);
         }
 
         [Fact]
@@ -211,6 +214,11 @@ namespace TalteLin.Tests.Gui
             Assert.Equal(s.Gs.WindowTitleBarHeight, form.WindowTitleBarHeight);
             Assert.Same(s.Gs.Renderer, form.Renderer);
             Assert.Same(s.Gs.TextFont[0], form.TextFont[0]);
+            // An image written with a colour key other than magenta reads back with that key.
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.LoadXml("<I/>");
+            fx.App.XmlDataWriter.WriteObject(doc.DocumentElement, fx.App.ResourceController.CreateImage(form.TilePicture[0, 4].Image.Filename, Color.Lime));
+            Assert.Equal(Color.Lime.ToArgb(), ((TalteLin.Halfling.Graphics.Image)fx.App.XmlDataReader.ReadObject(doc.DocumentElement, typeof(TalteLin.Halfling.Graphics.Image))).ColorKey.ToArgb());
         }
         [Fact]
         public void ListBoxSelectsScrollsAndArrangesItsItems()

@@ -61,8 +61,8 @@ namespace TalteLin.Tests.Gui
                 }), s.Press(), s.Release(), Do(() => Assert.Equal(1, n)));
         }
 
-        // At the limit the oldest selection goes; a limit of zero selects nothing, yet every
-        // call reports a change.
+        // At the limit the oldest selection goes, and an item selected again is held once; a
+        // limit of zero selects nothing, yet every call reports a change.
         [Theory]
         [InlineData(2, new int[] { 1, 2 })]
         [InlineData(0, new int[0])]
@@ -75,8 +75,9 @@ namespace TalteLin.Tests.Gui
             int changes = 0;
             list.SelectionChanged += delegate { changes++; };
             foreach (ListItem i in items) i.Select();
+            items[2].Select();
             Assert.Equal(left.Select(i => (IItem)items[i]).ToArray(), list.SelectedItems);
-            Assert.Equal(3, changes);
+            Assert.Equal(4, changes);
             Assert.Throws<HalflingException>(() => list.MaxSelectedItems = -1);
         }
 
@@ -116,7 +117,7 @@ namespace TalteLin.Tests.Gui
         }
 
         // Values are held to the range whether set, stepped or left outside by a new bound;
-        // only a real change is reported.
+        // only a real change is reported; a reversed bar keeps its value.
         [Fact]
         public void ScrollbarKeepsItsValueInItsRange()
         {
@@ -137,11 +138,14 @@ namespace TalteLin.Tests.Gui
             bar.MaxValue = 5;
             Assert.Equal(5, bar.Value);
             Assert.Equal(4, changes);
+            bar.ReverseDirection = true;
+            Assert.Equal(5, bar.Value);
             Assert.Throws<HalflingException>(() => bar.PaddleSize = 0);
             Assert.Throws<HalflingException>(() => bar.IncrementCount = 0);
         }
 
-        // Each orientation draws its own paddle picture from the settings.
+        // Each orientation draws its own paddle picture from the settings; on a bar shorter
+        // than its two buttons they share its length.
         [Fact]
         public void ScrollbarsDrawThePaddlePictureOfTheirOrientation()
         {
@@ -149,14 +153,19 @@ namespace TalteLin.Tests.Gui
             gs.HorizontalScrollbarPaddlePicture = s.Gs.CheckButtonSelectedPicture;
             s.Add(new HorizontalScrollbar(gs), 350, 350, 300, 80).MaxValue = 10;
             s.Add(new VerticalScrollbar(gs), 50, 50, 80, 600).MaxValue = 10;
+            VerticalScrollbar low = s.Add(new VerticalScrollbar(gs), 850, 50, 80, 60);
             Bitmap shot = null;
             s.Run(Do(() => shot = s.Shot()));
+            Rect less = ((IItem)Play.Field(low, "buttonLess")).AbsolutePosition, more = ((IItem)Play.Field(low, "buttonMore")).AbsolutePosition;
+            Assert.Equal(less.Bottom, more.Top);
+            Assert.InRange(less.Bottom, less.Top + 1, more.Bottom - 1);
+            Assert.InRange(more.Bottom, less.Top, low.AbsolutePosition.Bottom);
             Assert.Equal(Grey(gs.HorizontalScrollbarPaddlePicture[0]), Grey(shot, 333, 234));
             Assert.Equal(Grey(gs.VerticalScrollbarPaddlePicture[0]), Grey(shot, 70, 95));
         }
 
         // A refused close leaves the form open; closing reports once; moving and sizing keep
-        // to the bounds and the minimum size.
+        // to the bounds and the minimum size, and a maximum size of width 0 leaves the width free.
         [Fact]
         public void FormKeepsToItsBoundsSizeAndClosingAnswer()
         {
@@ -165,6 +174,7 @@ namespace TalteLin.Tests.Gui
             form.Sizable = true;
             form.Bounds = new RectF(50, 0, 950, 1000);
             form.MinSize = new SizeF(300, 200);
+            form.MaxSize = new SizeF(0, 800);
             bool allow = false;
             int closed = 0;
             form.Closing += f => allow;

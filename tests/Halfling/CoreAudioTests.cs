@@ -51,7 +51,8 @@ namespace TalteLin.Tests.Halfling
 
         // Job 19: the play list plays its tracks in order, going on to the next when one ends
         // and back to the first after the last; pause resumes the same track, stop starts over;
-        // a new speed or volume leaves a paused or stopped list as it was.
+        // a new speed or volume leaves a paused or stopped list as it was; a shuffled list of one
+        // track plays that track.
         [Fact]
         public void PlayListGoesOnToTheNextTrack()
         {
@@ -73,9 +74,16 @@ namespace TalteLin.Tests.Halfling
             Assert.Equal("abaa", played);
             Assert.Same(a, pl.CurrentTrack);
             pl.Stop();
+            PlayList one = new PlayList(squawker);
+            one.AddTrack(b);
+            one.Shuffle = true;
+            one.Play();
+            Assert.Same(b, one.CurrentTrack);
+            one.Stop();
         }
 
-        // Removing the playing track starts the next one once, and it stays the current track.
+        // Removing the playing track starts the next one once, and it stays the current track;
+        // removing the paused track starts nothing, and the next play starts the list afresh.
         [Fact]
         public void RemovingThePlayingTrackStartsTheNextOnly()
         {
@@ -91,6 +99,12 @@ namespace TalteLin.Tests.Halfling
             Assert.Equal(new Sound[] { b, c }, pl.Tracks);
             squawker.BeginFrame();
             Assert.Contains("Playing Sounds: 1", squawker.DebugText);
+            pl.Pause();
+            pl.RemoveTrack(b);
+            Assert.Null(pl.CurrentTrack);
+            pl.Play();
+            Assert.Equal("abc", played);
+            Assert.Same(c, pl.CurrentTrack);
             pl.Stop();
         }
     }

@@ -1,6 +1,7 @@
 using System.Drawing;
 using TalteLin.Halfling.Cursors;
 using TalteLin.Halfling.Geometry;
+using TalteLin.Halfling.Interpolation;
 using TalteLin.Halfling.Particles;
 using Xunit;
 using Image = TalteLin.Halfling.Graphics.Image;
@@ -19,7 +20,8 @@ namespace TalteLin.Tests.Halfling
 
         // Job 21: a default cursor given only an image and source, as StandardApplication makes
         // the arrow, is drawn by the cursor manager at its location until hidden; fading image and
-        // text particles are drawn in their colour for the time and removed once dead.
+        // text particles are drawn in their colour for the time and removed once dead; a moving
+        // particle is dead once its time runs out.
         [Fact]
         public void CursorAndFadingParticlesDrawUntilHiddenOrDead()
         {
@@ -72,6 +74,14 @@ namespace TalteLin.Tests.Halfling
             t.Time = 451;
             shot = fx.Shoot(delegate { ps.Update(); ps.Draw(); });
             Assert.Equal(0, CoreDisplayFixture.Count(shot, all, Color.Yellow));
+            ImageParticle moving = new ImageParticle(fx.Renderer, new Interpolator(t, 10));
+            moving.Time = 1;
+            moving.Alpha.Value = 255;
+            moving.VA = -100;
+            moving.Update();
+            Assert.False(moving.IsDead());
+            moving.Update();
+            Assert.True(moving.IsDead());
         }
     }
 }

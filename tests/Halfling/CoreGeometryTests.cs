@@ -31,7 +31,8 @@ namespace TalteLin.Tests.Halfling
             near((float)(System.Math.PI / 2), new Angle(System.Math.PI * 2.5));
         }
 
-        // The inverse undoes a transform, and a singular matrix is refused rather than inverted.
+        // The inverse undoes a transform, and a singular matrix is refused rather than inverted;
+        // a number over a vector is divided by each component.
         [Fact]
         public void InverseUndoesTransformAndRefusesSingular()
         {
@@ -48,6 +49,9 @@ namespace TalteLin.Tests.Halfling
                     near(i == j ? 1 : 0, id[i, j]);
             near(8, m.Determinant);
             Assert.Throws<HalflingException>(() => Matrix.Scaling(1, 0, 1).Invert());
+            Assert.Equal(new Vector2D(0.5f, 0.25f), 2 / new Vector2D(4, 8));
+            Vector3D over = 2 / new Vector3D(4, 8, 0.5f);
+            near(0.5f, over.X); near(0.25f, over.Y); near(4, over.Z);
         }
 
         // The perspective projection scales the larger side by the aspect ratio and divides by

@@ -31,7 +31,8 @@ namespace TalteLin.Tests.Halfling
         }
 
         // Job 15: the AutoBatcher draws a coloured quad and a bitmap file's image, whose colour
-        // key pixels stay transparent, and the display's screenshot shows them.
+        // key pixels stay transparent, and the display's screenshot shows them; a state changed
+        // in place after a clear moves only the later quads. An oval fills the rect it is given.
         [Fact]
         public void BatcherDrawsQuadsAndColorKeyedImage()
         {
@@ -48,12 +49,23 @@ namespace TalteLin.Tests.Halfling
             Bitmap shot = fx.Shoot(delegate
             {
                 fx.Renderer.DrawQuad(new RectF(10, 10, 50, 50), null, Color.Red);
+                fx.Renderer.ClearZBuffer(1f);
+                fx.Renderer.DrawQuad(new RectF(10, 70, 20, 20), null, Color.Blue);
+                fx.Renderer.State.View = Matrix.Translation(0, 100, 0);
+                fx.Renderer.DrawQuad(new RectF(10, 70, 20, 20), null, Color.Blue);
+                fx.Renderer.State.View = Matrix.Identity;
                 fx.Renderer.DrawQuad(new RectF(100, 10, 64, 64), img, Color.White);
             });
             Assert.Equal(new Size(320, 240), shot.Size);
             Assert.Equal(2500, CoreDisplayFixture.Count(shot, new Rectangle(0, 0, 90, 90), Color.Red));
+            Assert.Equal(400, CoreDisplayFixture.Count(shot, new Rectangle(0, 60, 90, 40), Color.Blue));
+            Assert.Equal(800, CoreDisplayFixture.Count(shot, new Rectangle(0, 0, 320, 240), Color.Blue));
             Assert.Equal(0, CoreDisplayFixture.Count(shot, new Rectangle(100, 10, 32, 64), Color.Magenta));
             Assert.Equal(32 * 64, CoreDisplayFixture.Count(shot, new Rectangle(100, 0, 100, 100), Color.Lime));
+            PixelMap map = new PixelMap(fx.Renderer, fx.Display, new Size(20, 20), new Size(20, 20));
+            PixelMap.FillOval(map, new Rect(0, 0, 10, 10), Color.Red);
+            Assert.Equal(Color.Red.ToArgb(), map[5, 5].ToArgb());
+            Assert.NotEqual(Color.Red.ToArgb(), map[14, 5].ToArgb());
         }
 
         // A clear after switching to a render target clears the target, which then draws as an

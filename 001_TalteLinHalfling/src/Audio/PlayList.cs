@@ -56,11 +56,15 @@ namespace TalteLin.Halfling.Audio
 			// The handler is unsubscribed, so a removed track no longer drives the playlist.
 			track.Stopped -= new SoundDelegate(onTrackFinished);
 
-			// If the track being removed is the current one, playback moves on to another track
-			// before it is taken out of the list.
+			// If the track being removed is the current one, a playing list moves on to another
+			// track before it is taken out of the list; a paused or stopped list, or one losing its
+			// last track, lets it go, so the next Play starts afresh.
 			if (currentTrack == track)
 			{
-				playNextTrack();
+				if (playing && tracks.Count > 1)
+					playNextTrack();
+				else
+					currentTrack = null;
 			}
 
 			tracks.Remove(track);
@@ -293,10 +297,10 @@ namespace TalteLin.Halfling.Audio
 		{
 			Sound newTrack = currentTrack;
 
-			// With one track or none the current track is returned as it is. Otherwise the loop
-			// rerolls until a different track comes up, so the same track never plays twice in a
-			// row.
-			if (tracks.Count > 1)
+			// With one track or none the current track is returned as it is, unless there is no
+			// current track yet. Otherwise the loop rerolls until a different track comes up, so
+			// the same track never plays twice in a row.
+			if (tracks.Count > 1 || currentTrack == null)
 			{
 				while (newTrack == currentTrack)
 				{

@@ -130,8 +130,8 @@ namespace TalteLin.Halfling.Control
 		/// <returns>An instance of the Image class.</returns>
 		public Image CreateImage(XmlDataReader reader, XmlNode node)
 		{
-			// Reads a filename string from the node and loads it through the cache, so images read
-			// from XML are shared with CreateImage(string).
+			// Reads a filename string (and any ColorKey attribute) from the node and loads it
+			// through the cache, so images read from XML are shared with CreateImage.
 			return (Image) xmlReadImage(reader, node, typeof(Image));
 		}
 
@@ -409,6 +409,13 @@ namespace TalteLin.Halfling.Control
 
 		private object xmlReadImage(XmlDataReader r, XmlNode n, Type t)
 		{
+			// A color key other than magenta comes back from the ColorKey attribute.
+			XmlAttribute key = n.Attributes["ColorKey"];
+			if (key != null)
+			{
+				return CreateImage((string)r.ReadObject(n, typeof(string)),
+					SD.Color.FromArgb(int.Parse(key.Value, System.Globalization.NumberStyles.HexNumber)));
+			}
 			return CreateImage((string)r.ReadObject(n, typeof(string)));
 		}
 
@@ -430,14 +437,18 @@ namespace TalteLin.Halfling.Control
 		private void xmlWriteImage(XmlDataWriter w, XmlNode n, object o)
 		{
 			Image image = (Image) o;
-			// Only the filename is written. An image with no file behind it cannot be saved to
-			// XML.
+			// The filename is written, and a color key other than magenta as the ColorKey
+			// attribute (ARGB in hex). An image with no file behind it cannot be saved to XML.
 			if (image.Filename == "")
 			{
 				throw new HalflingException(this, "Cannot write the image "
 					+ "because it has no filename.");
 			}
 			w.WriteObject(n, (string)image.Filename);
+			if (image.ColorKey != SD.Color.Magenta)
+			{
+				((XmlElement)n).SetAttribute("ColorKey", image.ColorKey.ToArgb().ToString("X8"));
+			}
 		}
 
 		private void xmlWriteSound(XmlDataWriter w, XmlNode n, object o)

@@ -217,10 +217,9 @@ namespace TalteLin.Halfling.Geometry
         public static Vector2D operator *(float f, Vector2D v) { return new Vector2D(v.X * f, v.Y * f); }
         public static Vector2D operator /(Vector2D v, float f) { return new Vector2D(v.X / f, v.Y / f); }
         /// <summary>
-        /// This divides the vector's components by f, not f by the components, so it gives the same
-        /// result as v / f.
+        /// This divides f by each of the vector's components, so 2 / (4, 8) gives (0.5, 0.25).
         /// </summary>
-        public static Vector2D operator /(float f, Vector2D v) { return new Vector2D(v.X / f, v.Y / f); }
+        public static Vector2D operator /(float f, Vector2D v) { return new Vector2D(f / v.X, f / v.Y); }
 
         public static implicit operator Vector2D(PointF p) { return new Vector2D(p); }
         public static implicit operator Vector2D(SizeF s) { return new Vector2D(s); }

@@ -209,9 +209,9 @@ namespace TalteLin.Halfling.Geometry
         public static Vector3D operator *(float f, Vector3D v) { return new Vector3D(v.X * f, v.Y * f, v.Z * f); }
         public static Vector3D operator /(Vector3D v, float f) { return new Vector3D(v.X / f, v.Y / f, v.Z / f); }
         /// <summary>
-        /// This divides the vector's components by f, so the result matches v / f.
+        /// This divides f by each of the vector's components.
         /// </summary>
-        public static Vector3D operator /(float f, Vector3D v) { return new Vector3D(v.X / f, v.Y / f, v.Z / f); }
+        public static Vector3D operator /(float f, Vector3D v) { return new Vector3D(f / v.X, f / v.Y, f / v.Z); }
 
         /// <summary>
         /// Explicit because Z is discarded.

@@ -76,9 +76,10 @@ namespace TalteLin.Halfling.Graphics
         {
             // Pending triangles are drawn first so they keep their order relative to this buffer.
             flushCurBatch();
-            // The batcher's state is handed on so the forwarded draw uses the same state as
-            // batched triangles would.
-            ren.State = State;
+            // A copy of the batcher's state is handed on so the forwarded draw uses the same state
+            // as batched triangles would, and a later change made to State in place still ends the
+            // next batch.
+            ren.State = State.Clone();
             ren.DrawTriangleBuffer(buffer, firstIndex, lastIndex, image, transform);
         }
 
@@ -94,7 +95,7 @@ namespace TalteLin.Halfling.Graphics
             // Flush, then pass the state on, as for triangle buffers, so draw order and state stay
             // in step.
             flushCurBatch();
-            ren.State = State;
+            ren.State = State.Clone();
             ren.DrawLine(start, end, image, transform);
         }
 
@@ -106,7 +107,7 @@ namespace TalteLin.Halfling.Graphics
         {
             // Objects are drawn directly, after the pending triangles.
             flushCurBatch();
-            ren.State = State;
+            ren.State = State.Clone();
             ren.DrawObject(obj);
         }
 
@@ -119,7 +120,7 @@ namespace TalteLin.Halfling.Graphics
         {
             // Pending triangles are drawn before the clear; otherwise they would land after it.
             flushCurBatch();
-            ren.State = State;
+            ren.State = State.Clone();
             ren.Clear(backBufferColor, zBufferDepth);
         }
 
@@ -130,7 +131,7 @@ namespace TalteLin.Halfling.Graphics
         public override void ClearBackBuffer(System.Drawing.Color backBufferColor)
         {
             flushCurBatch();
-            ren.State = State;
+            ren.State = State.Clone();
             ren.ClearBackBuffer(backBufferColor);
         }
 
@@ -141,7 +142,7 @@ namespace TalteLin.Halfling.Graphics
         public override void ClearZBuffer(float zBufferDepth)
         {
             flushCurBatch();
-            ren.State = State;
+            ren.State = State.Clone();
             ren.ClearZBuffer(zBufferDepth);
         }
 

@@ -515,8 +515,9 @@ namespace TalteLin.Halfling.Graphics
             // The current state object itself is pushed, not a copy; PopState later restores that
             // same object.
             stateStack.Push(curState);
-            // Goes through the State setter, so this push does not raise StateChanged.
+            // The State setter itself raises nothing, so the push raises StateChanged.
             State = rs;
+            invokeStateChanged();
         }
 
         /// <summary>
@@ -557,6 +558,7 @@ namespace TalteLin.Halfling.Graphics
             RenderState ret = State;
 
             State = (RenderState)stateStack.Pop();
+            invokeStateChanged();
 
             return ret;
         }
@@ -573,6 +575,7 @@ namespace TalteLin.Halfling.Graphics
             // After every flush the state becomes the display default, so states set during a
             // frame do not carry over; the push stack is left as it is.
             resetState();
+            invokeStateChanged();
         }
 
         /// <summary>

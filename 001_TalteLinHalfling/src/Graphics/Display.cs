@@ -89,8 +89,8 @@ namespace TalteLin.Halfling.Graphics
         /// <returns>The image created from the XML.</returns>
         public Image CreateImage(XmlDataReader reader, XmlNode node)
         {
-            // The XML holds only a filename, and the image is loaded from that file with the
-            // magenta color key.
+            // The XML holds a filename, and the image is loaded from that file with the color key
+            // of its ColorKey attribute, or else with magenta.
             return (Image)xmlRead(reader, node, typeof(Image));
         }
 
@@ -346,7 +346,7 @@ namespace TalteLin.Halfling.Graphics
         {
             get
             {
-                // A new writer is built on each get; it writes only the image's filename.
+                // A new writer is built on each get; it writes the image's filename and color key.
                 XmlObjectWriter writer = new XmlObjectWriter();
                 writer.CheckTypeMatch += new TypeWriterRetBoolDelegate(xmlCheck);
                 writer.WriteToXml += new WriterNodeObjectDelegate(xmlWrite);
@@ -422,8 +422,12 @@ namespace TalteLin.Halfling.Graphics
 
         private object xmlRead(XmlDataReader r, System.Xml.XmlNode n, System.Type t)
         {
-            // The node must hold a string filename, and the image is loaded with the default
-            // magenta key.
+            // The node must hold a string filename, and the image is loaded with the key of its
+            // ColorKey attribute, or else with the default magenta key.
+            XmlAttribute key = n.Attributes["ColorKey"];
+            if (key != null)
+                return CreateImage((string)r.ReadObject(n, typeof(string)),
+                    Color.FromArgb(int.Parse(key.Value, System.Globalization.NumberStyles.HexNumber)));
             return CreateImage((string)r.ReadObject(n, typeof(string)));
         }
 
@@ -440,9 +444,11 @@ namespace TalteLin.Halfling.Graphics
             if (i.Filename == "")
                 throw new HalflingException(this, "Cannot write the image because it has no filename.");
 
-            // Only the path is stored; pixels written with WritePixel and a custom color key are
-            // not saved.
+            // Only the path and a color key other than magenta (the ColorKey attribute, ARGB in
+            // hex) are stored; pixels written with WritePixel are not saved.
             w.WriteObject(n, i.Filename);
+            if (i.ColorKey != Color.Magenta)
+                ((XmlElement)n).SetAttribute("ColorKey", i.ColorKey.ToArgb().ToString("X8"));
         }
 
         #endregion

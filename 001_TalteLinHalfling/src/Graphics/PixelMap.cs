@@ -235,11 +235,11 @@ namespace TalteLin.Halfling.Graphics {
 			}
 		}
 		/// <summary>
-		/// Passes the full rect width and height, which FillOval uses as half-extents, so the
-		/// filled oval spans twice the rect in each direction.
+		/// Passes half the rect width and height, which FillOval uses as half-extents, so the
+		/// filled oval fits the rect.
 		/// </summary>
 		public static void FillOval(IPixelMap map, Rect area, Color col) {
-			FillOval(map, area.Center, area.Width, area.Height, col);
+			FillOval(map, area.Center, area.Width / 2, area.Height / 2, col);
 		}
 	}
 }

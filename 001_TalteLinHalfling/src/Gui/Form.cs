@@ -322,7 +322,7 @@ namespace TalteLin.Halfling.Gui {
 					// Width limits move the dragged left edge while the right edge stays fixed;
 					// bounds are applied last and take priority.
 					if (!minSize.IsEmpty && pos.Width < minSize.Width) pos.Left = pos.Right - minSize.Width;	//Reapply constraint.
-					if (!maxSize.IsEmpty && pos.Width > maxSize.Width) pos.Left = pos.Right - maxSize.Width;	//Reapply constraint.
+					if (maxSize.Width > 0 && pos.Width > maxSize.Width) pos.Left = pos.Right - maxSize.Width;	//Reapply constraint.
 					if (!bounds.IsEmpty && pos.Left < bounds.Left) pos.Left = bounds.Left;					//Restrain.
 					needCalc = true;
 				}
@@ -362,7 +362,7 @@ namespace TalteLin.Halfling.Gui {
 					}
 					pos.Right = absToPosX(absLoc);
 					if (!minSize.IsEmpty && pos.Width < minSize.Width) pos.Right = pos.Left + minSize.Width;	//Reapply constraint.
-					if (!maxSize.IsEmpty && pos.Width > maxSize.Width) pos.Right = pos.Left + maxSize.Width;	//Reapply constraint.
+					if (maxSize.Width > 0 && pos.Width > maxSize.Width) pos.Right = pos.Left + maxSize.Width;	//Reapply constraint.
 					if (!bounds.IsEmpty && pos.Right > bounds.Right) pos.Right = bounds.Right;					//Restrain.
 					needCalc = true;
 				}
@@ -402,7 +402,7 @@ namespace TalteLin.Halfling.Gui {
 					}
 					pos.Top = absToPosY(absLoc);
 					if (!minSize.IsEmpty && pos.Height < minSize.Height) pos.Top = pos.Bottom - minSize.Height;	//Reapply constraint.
-					if (!maxSize.IsEmpty && pos.Height > maxSize.Height) pos.Top = pos.Bottom - maxSize.Height;	//Reapply constraint.
+					if (maxSize.Height > 0 && pos.Height > maxSize.Height) pos.Top = pos.Bottom - maxSize.Height;	//Reapply constraint.
 					if (!bounds.IsEmpty && pos.Top < bounds.Top) pos.Top = bounds.Top;						//Restrain.
 					needCalc = true;
 				}
@@ -448,7 +448,7 @@ namespace TalteLin.Halfling.Gui {
 					}
 					pos.Bottom = absToPosY(absLoc);
 					if (!minSize.IsEmpty && pos.Height < minSize.Height) pos.Bottom = pos.Top + minSize.Height;	//Reapply constraint.
-					if (!maxSize.IsEmpty && pos.Height > maxSize.Height) pos.Bottom = pos.Top + maxSize.Height;	//Reapply constraint.
+					if (maxSize.Height > 0 && pos.Height > maxSize.Height) pos.Bottom = pos.Top + maxSize.Height;	//Reapply constraint.
 					if (!bounds.IsEmpty && pos.Bottom > bounds.Bottom) pos.Bottom = bounds.Bottom;				//Restrain.
 					needCalc = true;
 				}

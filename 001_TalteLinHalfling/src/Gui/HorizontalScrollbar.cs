@@ -49,11 +49,11 @@ namespace TalteLin.Halfling.Gui {
 			if (buttonLess.Position.Width + buttonMore.Position.Width
 				> absInnerPos.Width) {
 				r = buttonLess.Position;
-				r.Right = absInnerPos.Width / 2;
+				r.Right = absInnerPos.Width / 2 - absInnerPos.Height;
 				buttonLess.Position = r;
 
 				r = buttonMore.Position;
-				r.Left = absInnerPos.Width / 2;
+				r.Left = absInnerPos.Width / 2 - absInnerPos.Height;
 				buttonMore.Position = r;
 			}
 		}

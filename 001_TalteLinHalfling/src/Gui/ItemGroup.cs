@@ -55,6 +55,8 @@ namespace TalteLin.Halfling.Gui {
 			}
 			// With MaxSelectedItems 0 nothing is ever selected, yet SelectionChanged still fires.
 			if (maxSelectedItems > 0) {
+				// An item selected again moves to the end instead of being held twice.
+				selectedItems.Remove(item);
 				if (selectedItems.Count >= maxSelectedItems) {
 					// Drops only one entry, so lowering MaxSelectedItems below the current count
 					// does not trim the older ones.

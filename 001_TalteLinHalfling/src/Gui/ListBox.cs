@@ -275,6 +275,9 @@ namespace TalteLin.Halfling.Gui  {
 			// limit is reached the oldest selection, at index 0, is dropped first, so
 			// selectedItems stays in the order of selection.
 			if (maxSelectedItems > 0) {
+				// an item selected again moves to the end instead of being held twice
+				selectedItems.Remove (item);
+
 				// remove element if too many elements are selected
 				if (selectedItems.Count >= maxSelectedItems)
 					selectedItems.RemoveAt (0);
@@ -1011,9 +1014,9 @@ namespace TalteLin.Halfling.Gui  {
 			if (autoShrink) {
 				Rect rect = clientPos;
 				// Extents are turned back from scrolled screen positions into content positions by
-				// adding the scroll offset.
-				rect.Right = rightmostItemPos + scrollbar.Value;
-				rect.Bottom = bottommostItemPos + scrollbar.Value;
+				// adding the scroll offset on the scrolled axis.
+				rect.Right = rightmostItemPos + (scrollMode == ScrollMode.Horizontal ? scrollbar.Value : 0);
+				rect.Bottom = bottommostItemPos + (scrollMode == ScrollMode.Vertical ? scrollbar.Value : 0);
 
 				shrink (rect);
 			}

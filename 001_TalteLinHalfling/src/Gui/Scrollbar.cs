@@ -124,9 +124,9 @@ namespace TalteLin.Halfling.Gui {
 		public virtual int Value {
 			get {
 				if (this.reverseDirection) {
-					// Mirrors inside the range only when minVal is 1: with min 1, max 10, internal
-					// 3 reads as 8, but with min 0 and max 10, internal 0 reads as 11.
-					return maxVal - val + 1;
+					// Mirrors inside the range: with min 1, max 10, internal 3 reads as 8, and with
+					// min 0 and max 10, internal 0 reads as 10.
+					return maxVal - val + minVal;
 				} else {
 					return val;
 				}
@@ -136,7 +136,7 @@ namespace TalteLin.Halfling.Gui {
 				if (this.reverseDirection) {
 					// The same mapping as the getter, applied in reverse; boundValue then clamps
 					// the stored value.
-					val = maxVal - value + 1;
+					val = maxVal - value + minVal;
 				} else {
 					val = value;
 				}

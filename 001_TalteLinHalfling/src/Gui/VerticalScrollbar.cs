@@ -23,14 +23,14 @@ namespace TalteLin.Halfling.Gui {
 
 		/// <summary>Calculates the relative positions of the buttons.</summary>
 		protected override void calcButtonPositions() {
-			// Positions are relative to the inner area, and each button is a square whose side
-			// equals the bar's width.
+			// Positions are relative to the track, which starts one width below the inner area's
+			// top, and each button is a square whose side equals the bar's width.
 			RectF newPos = new RectF();
 
 			newPos.Left = 0;
 			newPos.Right = absInnerPos.Width;
-			// The top edge is negative, so this rectangle sits one width above the origin. For
-			// example, with width 16 it spans Top -16 to Bottom 0.
+			// The top edge is negative, so this rectangle sits one width above the track, at the
+			// top of the inner area. For example, with width 16 it spans Top -16 to Bottom 0.
 			newPos.Top = -absInnerPos.Width;
 			newPos.Bottom = 0;
 
@@ -38,8 +38,9 @@ namespace TalteLin.Halfling.Gui {
 
 			newPos.Left = 0;
 			newPos.Right = absInnerPos.Width;
-			// This places the button one width up from the bottom. For example, with height 100
-			// and width 16 it spans 68 to 84.
+			// This places the button below the track, at the bottom of the inner area. For
+			// example, with height 100 and width 16 it spans 68 to 84, that is 84 to 100 of the
+			// inner area.
 			newPos.Top = absInnerPos.Height - (absInnerPos.Width * 2);
 			newPos.Bottom = absInnerPos.Height - absInnerPos.Width;
 
@@ -50,11 +51,11 @@ namespace TalteLin.Halfling.Gui {
 			if(buttonLess.Position.Height + buttonMore.Position.Height
 			   > absInnerPos.Height) {
 				newPos = buttonLess.Position;
-				newPos.Bottom = (absInnerPos.Height) / 2;
+				newPos.Bottom = (absInnerPos.Height) / 2 - absInnerPos.Width;
 				buttonLess.Position = newPos;
 
 				newPos = buttonMore.Position;
-				newPos.Top = (absInnerPos.Height) / 2;
+				newPos.Top = (absInnerPos.Height) / 2 - absInnerPos.Width;
 				buttonMore.Position = newPos;
 			}
 		}

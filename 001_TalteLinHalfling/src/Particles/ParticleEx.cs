@@ -59,8 +59,8 @@ namespace TalteLin.Halfling.Particles {
 
 		/// <summary>Changes the particle 1 frame.</summary>
 		public override void Update() {
-			// Time counts down once per update. Once it goes below 0, movement stops, but the
-			// particle is only dead when alpha reaches 0.
+			// Time counts down once per update. Once it goes below 0, movement stops and the
+			// particle is dead, as it is when alpha reaches 0.
 			Time--;
 			if(Time < 0) {
 				return;
@@ -83,9 +83,8 @@ namespace TalteLin.Halfling.Particles {
 		}
 		/// <summary>Checks if the particle should be removed.</summary>
 		public override bool IsDead() {
-			// Only alpha ends the particle. A particle whose alpha never falls stays in the
-			// system.
-			return (Alpha.Value <= 0);
+			// Running out of time or of alpha ends the particle.
+			return (Time < 0 || Alpha.Value <= 0);
 		}
 	}
 }

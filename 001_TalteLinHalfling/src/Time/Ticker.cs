@@ -138,14 +138,15 @@ namespace TalteLin.Halfling.Time
 				{
 					if ( value == true )
 					{
+						// Set before the loop starts, so the loop cannot read it as still false.
+						this.running = true;
 						VoidDelegate del = new VoidDelegate(this.runAsync);
 						// BeginInvoke runs the loop on a thread-pool thread. It calls Tick with no
 						// pause until running is set false.
 						del.BeginInvoke(null,null);
 					}
 				}
-				// This is set after BeginInvoke. The loop may read running before it is set, so it
-				// can end at once.
+				// Setting false ends the loop after its current Tick.
 				this.running = value;
 			}
 		}
