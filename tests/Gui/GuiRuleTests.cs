@@ -100,6 +100,21 @@ namespace TalteLin.Tests.Gui
                 }));
         }
 
+        // A shrinking list keeps to the width of its items when it is scrolled down.
+        [Fact]
+        public void ShrinkingListKeepsItsWidthWhenScrolled()
+        {
+            ListBox list = s.Add(new ListBox(s.Gs), 50, 50, 700, 300);
+            list.Stretch = false;
+            list.AutoShrink = true;
+            ListItem[] items = new ListItem[10];
+            for (int i = 0; i < items.Length; i++) list.AddItem(items[i] = new ListItem(s.Gs));
+            int width = 0;
+            s.Run(Do(delegate { width = list.AbsolutePosition.Width; items[9].Select(); }), Do(() => list.AutoShrink = true), Do(delegate { }));
+            Assert.False(list.ItemIsShown(items[0]));
+            Assert.Equal(width, list.AbsolutePosition.Width);
+        }
+
         // Items that fit start at the list's top left corner with no scrollbar, whichever way
         // they are arranged.
         [Theory]
