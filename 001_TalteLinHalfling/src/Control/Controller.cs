@@ -305,8 +305,8 @@ namespace TalteLin.Halfling.Control
 		/// <summary>
 		/// Sets the control state.
 		/// </summary>
-		/// <param name="gs">The control state to set to continue in.</param>
-		public void SetControlState(IControlState gs)
+		/// <param name="state">The control state to set to continue in.</param>
+		public void SetControlState(IControlState state)
 		{
 			// Pop the ending game interface.
 			if (callSetStack.Count > 0)
@@ -317,7 +317,7 @@ namespace TalteLin.Halfling.Control
 			}
 
 			// Push the next game interface.
-			callSetStack.Push(gs.GetCallSet());
+			callSetStack.Push(state.GetCallSet());
 		}
 
 		/// <summary>
