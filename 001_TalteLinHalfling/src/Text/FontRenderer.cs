@@ -152,50 +152,50 @@ namespace TalteLin.Halfling.Text
 			// drawn, so no highlight quad covers text.
 			if ( bc.A > 0 )
 			{
-				RectF loc2 = new RectF( loc.X, loc.Y, 0, this.height*yscale );
+				RectF backCell = new RectF( loc.X, loc.Y, 0, this.height*yscale );
 				foreach ( char c in text )
 				{
-					char d = c;
-					if ( d == '\n' )
-						d = ' ';
+					char glyph = c;
+					if ( glyph == '\n' )
+						glyph = ' ';
 					// Each cell starts where the last one ended. Width begins at 0, so the first
 					// character sits exactly at loc.X.
-					loc2.X = loc2.Right;
+					backCell.X = backCell.Right;
 					// The scaled advance for this character comes from its measured width.
-					loc2.Width = this.widths[d-this.charLow]*xscale;
-					this.ren.DrawQuad( loc2, depth, italics ? ItalicsXBend : 0, 0,0, new PointF(0.5f,0.5f), bc, null, this.charRects[d-this.charLow] );
+					backCell.Width = this.widths[glyph-this.charLow]*xscale;
+					this.ren.DrawQuad( backCell, depth, italics ? ItalicsXBend : 0, 0,0, new PointF(0.5f,0.5f), bc, null, this.charRects[glyph-this.charLow] );
 					// The newline has already been drawn as a space. Afterwards the cursor goes
 					// back to loc.X one scaled line lower, with zero width.
 					if ( c == '\n' )
 					{
-						loc2.Y += this.height*yscale;
-						loc2.X = loc.X;
-						loc2.Width = 0;
+						backCell.Y += this.height*yscale;
+						backCell.X = loc.X;
+						backCell.Width = 0;
 					}
 				}
 			}
 
-			// locb starts as the first line's rectangle and only grows, right and down, as glyphs
+			// bounds starts as the first line's rectangle and only grows, right and down, as glyphs
 			// and newlines are placed. It is the returned extent.
-			RectF loc1 = new RectF( loc.X, loc.Y, 0, this.height*yscale );
-			RectF locb = loc1;
+			RectF cell = new RectF( loc.X, loc.Y, 0, this.height*yscale );
+			RectF bounds = cell;
 			foreach ( char c in text )
 			{
-				char d = c;
-				if ( d == '\n' )
-					d = ' ';
-				loc1.X = loc1.Right;
-				loc1.Width = this.widths[d-this.charLow]*xscale;
-				if ( loc1.Right > locb.Right )
-					locb.Right = loc1.Right;
-				this.ren.DrawQuad( loc1, depth, italics ? ItalicsXBend : 0, 0, 0.0f, new PointF(0.5f,0.5f), col, this.image, this.charRects[d-this.charLow] );
+				char glyph = c;
+				if ( glyph == '\n' )
+					glyph = ' ';
+				cell.X = cell.Right;
+				cell.Width = this.widths[glyph-this.charLow]*xscale;
+				if ( cell.Right > bounds.Right )
+					bounds.Right = cell.Right;
+				this.ren.DrawQuad( cell, depth, italics ? ItalicsXBend : 0, 0, 0.0f, new PointF(0.5f,0.5f), col, this.image, this.charRects[glyph-this.charLow] );
 				if ( c == '\n' )
 				{
-					loc1.Y += this.height*yscale;
-					loc1.X = loc.X;
-					loc1.Width = 0;
-					if ( loc1.Bottom > locb.Bottom )
-						locb.Bottom = loc1.Bottom;
+					cell.Y += this.height*yscale;
+					cell.X = loc.X;
+					cell.Width = 0;
+					if ( cell.Bottom > bounds.Bottom )
+						bounds.Bottom = cell.Bottom;
 				}
 			}
 
@@ -203,21 +203,21 @@ namespace TalteLin.Halfling.Text
 			// character.
 			if ( underlined )
 			{
-				loc1 = new RectF( loc.X, loc.Y, 0, this.height*yscale );
+				cell = new RectF( loc.X, loc.Y, 0, this.height*yscale );
 				foreach ( char c in text )
 				{
-					char d = c;
-					if ( d == '\n' )
-						d = ' ';
-					loc1.X = loc1.Right;
-					loc1.Width = this.widths[d-this.charLow]*xscale;
-					this.ren.DrawQuad( loc1, depth, italics ? ItalicsXBend : 0, 0, 0.0f, new PointF(0.5f,0.5f), col, this.image,
+					char glyph = c;
+					if ( glyph == '\n' )
+						glyph = ' ';
+					cell.X = cell.Right;
+					cell.Width = this.widths[glyph-this.charLow]*xscale;
+					this.ren.DrawQuad( cell, depth, italics ? ItalicsXBend : 0, 0, 0.0f, new PointF(0.5f,0.5f), col, this.image,
 						this.charRects['_'-this.charLow]);
 					if ( c == '\n' )
 					{
-						loc1.Y += this.height*yscale;
-						loc1.X = loc.X;
-						loc1.Width = 0;
+						cell.Y += this.height*yscale;
+						cell.X = loc.X;
+						cell.Width = 0;
 					}
 				}
 			}
@@ -227,7 +227,7 @@ namespace TalteLin.Halfling.Text
 				this.ren.PopState();
 			}
 
-			return locb;
+			return bounds;
 		}
 
 		/// <summary>
