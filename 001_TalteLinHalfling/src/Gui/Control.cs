@@ -477,7 +477,7 @@ namespace TalteLin.Halfling.Gui {
 		protected virtual void drawCenterTile() {
 			// The center tile covers clientPos rather than absInnerPos, so subclasses that shrink
 			// the client area also shrink the center tile.
-			drawTile(clientPos, 4);
+			drawTile(clientPos, TileLocation.Center);
 		}
 
 		/// <summary>
