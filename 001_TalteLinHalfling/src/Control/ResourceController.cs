@@ -444,7 +444,7 @@ namespace TalteLin.Halfling.Control
 				throw new HalflingException(this, "Cannot write the image "
 					+ "because it has no filename.");
 			}
-			w.WriteObject(n, (string)image.Filename);
+			w.WriteObject(n, image.Filename);
 			if (image.ColorKey != SD.Color.Magenta)
 			{
 				((XmlElement)n).SetAttribute("ColorKey", image.ColorKey.ToArgb().ToString("X8"));
@@ -459,7 +459,7 @@ namespace TalteLin.Halfling.Control
 				throw new HalflingException(this, "Cannot write the sound "
 					+ "because it has not filename.");
 			}
-			w.WriteObject(n, (string)sound.Filename);
+			w.WriteObject(n, sound.Filename);
 		}
 
 		#endregion

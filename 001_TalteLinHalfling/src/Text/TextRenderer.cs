@@ -696,7 +696,7 @@ namespace TalteLin.Halfling.Text
 					{
 						// Removes the width of the last character of the previous word, normally
 						// its trailing space, so that space does not count toward alignment.
-						tline.Width -= this.font.GetCharWidth(((Word)(tline.Words[tline.Words.Count-1])).Text[((Word)(tline.Words[tline.Words.Count-1])).Text.Length-1])*this.xScale;
+						tline.Width -= this.font.GetCharWidth(((Word)tline.Words[tline.Words.Count-1]).Text[((Word)tline.Words[tline.Words.Count-1]).Text.Length-1])*this.xScale;
 						lines.Add(tline);
 						tline = new Line();
 						tline.Words = new ArrayList();
