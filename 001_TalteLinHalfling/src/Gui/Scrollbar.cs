@@ -299,13 +299,13 @@ namespace TalteLin.Halfling.Gui {
 				// Calculate the new value when the paddle is being held down:
 				float sectionLength = getSectionLength();
 
-				// The imaginary top and bottom of the scrollbar
+				// The imaginary top and length of the scrollbar
 				int scrollbarLower = getScrollOffset() + (int)(sectionLength * (paddleSize - 1) / 2.0f);
-				int scrollbarUpper = getScrollLength() - (int)(sectionLength * (paddleSize - 1));
+				int scrollbarLength = getScrollLength() - (int)(sectionLength * (paddleSize - 1));
 
 				// Linear mapping: mouse 100px past scrollbarLower over a 200px span with range 0
 				// to 9 gives 0.5 * 10 = 5; boundValue clamps anything outside.
-				val = (int)((float)(getMousePosition() - scrollbarLower) / (float)scrollbarUpper * (maxVal - minVal + 1)) + minVal;
+				val = (int)((float)(getMousePosition() - scrollbarLower) / (float)scrollbarLength * (maxVal - minVal + 1)) + minVal;
 				boundValue();
 				needPaddleCalc = true;
 			}
