@@ -9,10 +9,10 @@ namespace TalteLin.Halfling.Gui {
 		protected override void drawTiles() {
 			// Picks a tile set by selection and disabled state: 0 normal, 1 selected and disabled,
 			// 2 selected, 3 disabled.
-			int tempIndex;
+			int savedStateIndex;
 
 			// save index
-			tempIndex = stateIndex;
+			savedStateIndex = stateIndex;
 
 			// calculate index
 			if(selected == true) {
@@ -33,7 +33,7 @@ namespace TalteLin.Halfling.Gui {
 			base.drawTiles();
 
 			// restore index
-			stateIndex = tempIndex;
+			stateIndex = savedStateIndex;
 		}
 	}
 }
