@@ -478,11 +478,11 @@ namespace TalteLin.Utilities.Ini
 		/// </summary>
 		/// <param name="sectionName">Name of the section.</param>
 		/// <param name="keyName">Name of the key.</param>
-		/// <param name="comment">String to write.</param>
-		public void WriteString(string sectionName, string keyName, string comment)
+		/// <param name="val">String to write.</param>
+		public void WriteString(string sectionName, string keyName, string val)
 		{
 			// The value is trimmed before writing, matching ReadString, which trims when reading.
-			WriteValue(sectionName, keyName, comment.Trim());
+			WriteValue(sectionName, keyName, val.Trim());
 		}
 
 		/// <summary>
