@@ -181,9 +181,9 @@ namespace TalteLin.Utilities.Xml
                 return n;
             // The whole path is tried first, so an existing target is returned without creating
             // anything.
-            XmlNode n2 = n.SelectSingleNode(xpath);
-            if (n2 != null)
-                return n2;
+            XmlNode existing = n.SelectSingleNode(xpath);
+            if (existing != null)
+                return existing;
             // The path is split at the first '/', e.g. "a/b/c" gives "a" and "b/c"; a path with no
             // slash gives itself and "".
             string thisNode = XmlDataWriter.getFirstXPathNode(xpath);
@@ -191,9 +191,9 @@ namespace TalteLin.Utilities.Xml
 
             // If the first step already exists, descend into it and resolve the rest of the path
             // from there.
-            n2 = n.SelectSingleNode(thisNode);
-            if (n2 != null)
-                return XmlDataWriter.FindWritableNode(n2, restOfPath);
+            existing = n.SelectSingleNode(thisNode);
+            if (existing != null)
+                return XmlDataWriter.FindWritableNode(existing, restOfPath);
 
             XmlElement el;
             // An XmlDocument has no OwnerDocument, so it must create the element itself.
