@@ -65,8 +65,7 @@ namespace TalteLin.Utilities.Xml
         {
             // Missing elements along the XPath are created first, so writing never fails for lack
             // of a target node.
-            XmlNode n = XmlDataWriter.FindWritableNode(node, xpath);
-            WriteObject(n, obj);
+            WriteObject(XmlDataWriter.FindWritableNode(node, xpath), obj);
         }
         /// <summary>
         /// Writes a new type of object to the given node.
@@ -467,8 +466,7 @@ namespace TalteLin.Utilities.Xml
                     if (((int) (object) e & i) == i)
                         set.Add(Enum.GetName(e.GetType(), i));
                 }
-                string[] list = (string[]) set.ToArray(typeof(string));
-                w.WriteObject(n, list);
+                w.WriteObject(n, set.ToArray(typeof(string)));
             }
             else
             {
