@@ -176,7 +176,7 @@ namespace TalteLin.Halfling.Game {
 			
 			foreach (IBspObject obj in this.objects) {
 				// Distance is measured to the object's center, not to its nearest edge.
-				if (((Vector2D)loc - (Vector2D)obj.Position.Center).Magnitude <= range)
+				if ((loc - (Vector2D)obj.Position.Center).Magnitude <= range)
 					found.Add(obj);
 			}
 		}

@@ -134,8 +134,8 @@ namespace TalteLin.Halfling.Graphics {
 			double ang = (double)Math.PointsToAngle(center, p);
 
 			// Sin goes with X and Cos with Y, matching the angle convention of PointsToAngle.
-			p.X = center.X + (float)(len * ManagedMath.Sin((double)ang - (double)rot));
-			p.Y = center.Y + (float)(len * ManagedMath.Cos((double)ang - (double)rot));
+			p.X = center.X + (float)(len * ManagedMath.Sin(ang - (double)rot));
+			p.Y = center.Y + (float)(len * ManagedMath.Cos(ang - (double)rot));
 		}
 		private static bool xmlCheck(Type t, XmlDataReader reader) {
 			return t == typeof(Triangle);
