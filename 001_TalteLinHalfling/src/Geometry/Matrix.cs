@@ -129,19 +129,19 @@ namespace TalteLin.Halfling.Geometry
 			{
 				for(int j = 0; j < 4; j++)
 				{
-					float[,] temp = new float[3,3];
+					float[,] minor = new float[3,3];
 					for(int k = 0; k < 3; k++)
 					{
 						for(int l = 0; l < 3; l++)
 						{
 							// Builds the minor by skipping row i and column j; index k or l at or
 							// beyond the removed index shifts by one.
-							temp[k, l] = m[k >= i ? k + 1 : k, l >= j ? l + 1 : l];
+							minor[k, l] = m[k >= i ? k + 1 : k, l >= j ? l + 1 : l];
 						}
 					}
 					// The cofactor divided by the determinant gives the adjugate entry; the
 					// transpose below completes the adjugate, so inverse = adjugate / det.
-					inv[i, j] = (getDeterminant(temp) / det * (float)Math.Pow(-1, (i + j)));
+					inv[i, j] = (getDeterminant(minor) / det * (float)Math.Pow(-1, (i + j)));
 				}
 			}
 			return new Matrix(getTranspose(inv));

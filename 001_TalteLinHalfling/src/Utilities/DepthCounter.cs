@@ -43,7 +43,7 @@ namespace TalteLin.Halfling.Utilities
 		/// <returns>The current depth value, before advancing.</returns>
 		public float Next()
 		{
-			float tmp = this.cur;
+			float depth = this.cur;
 			if ( this.mode == DepthMode.Increasing )
 				this.cur += DepthCounter.increment;
 			else
@@ -52,7 +52,7 @@ namespace TalteLin.Halfling.Utilities
 			// even though the value it would return is in range.
 			if ( this.cur < 0 || this.cur > 1.0f )
 				throw new HalflingException(this,"Depth is out of bounds.");
-			return tmp;
+			return depth;
 		}
 		/// <summary>
 		/// Resets the depth counter so further depth generation starts over.
