@@ -21,7 +21,7 @@ namespace Microsoft.DirectX.Direct3D
 	public enum Compare { Greater = 5 }
 	public enum Blend { SourceAlpha = 5, InvSourceAlpha = 6 }
 	public enum BlendOperation { Add = 1 }
-	public enum TextureArgument { Diffuse = 0, Texture = 2 }
+	public enum TextureArgument { Diffuse = 0, TextureColor = 2 }
 	public enum TextureOperation { Modulate = 4 }
 	public enum TextureTransform { Count2 = 2 }
 	[Flags] public enum VertexFormats { Position = 2, Diffuse = 0x40, Texture1 = 0x100 }

@@ -716,7 +716,7 @@ namespace TalteLin.Halfling.Graphics {
       dev.RenderState.SourceBlend = D3d.Blend.SourceAlpha;
       dev.RenderState.DestinationBlend = D3d.Blend.InvSourceAlpha;
       dev.RenderState.BlendOperation = D3d.BlendOperation.Add;
-      dev.TextureState[0].AlphaArgument1 = D3d.TextureArgument.Texture;
+      dev.TextureState[0].AlphaArgument1 = D3d.TextureArgument.TextureColor;
       dev.TextureState[0].AlphaArgument2 = D3d.TextureArgument.Diffuse;
       dev.TextureState[0].AlphaOperation = D3d.TextureOperation.Modulate;
       dev.RenderState.ZBufferEnable = true;
