@@ -6,7 +6,6 @@ using HSound = TalteLin.Halfling.Audio.Sound;
 using HSquawker = TalteLin.Halfling.Audio.Squawker;
 using Win32BaseWindow = TalteLin.Halfling.Windows.Win32BaseWindow;
 using SWMessageBox = System.Windows.Forms.MessageBox;
-using HMath = System.Math;
 
 namespace TalteLin.Halfling.Audio {
     /// <summary>
@@ -130,7 +129,7 @@ namespace TalteLin.Halfling.Audio {
             Win32DSSound realSound = (Win32DSSound)sound;
             // Converts linear volume to hundredths of a decibel: 0.5 gives -602 and 1.0 gives 0.
             // Values above 1 are clamped to 0 by Play.
-            int attenuation = (int)(2000.0 * HMath.Log10(volume));
+            int attenuation = (int)(2000.0 * Math.Log10(volume));
             realSound.Play(loop,attenuation,speed);
             // Contains keeps each sound in the list only once, however many buffers play it.
             if (!playingSounds.Contains(realSound)) playingSounds.Add(realSound);
