@@ -44,35 +44,35 @@ namespace TalteLin.Halfling.Audio {
             invokePlaying();
         }
         public void Stop() {
-            bool f = false;
+            bool wasPlaying = false;
             foreach (DSound.SecondaryBuffer p in bufs) {
-                if (p.Status.Playing) f = true;
+                if (p.Status.Playing) wasPlaying = true;
                 p.Stop();
                 // Rewinding marks the buffer as stopped rather than paused for CheckPlaying.
                 p.SetCurrentPosition(0);
             }
             // Events fire only if some buffer was actually playing.
-            if (f) invokeStopped();
+            if (wasPlaying) invokeStopped();
         }
         public void Pause() {
-            bool f = false;
+            bool wasPlaying = false;
             foreach (DSound.SecondaryBuffer p in bufs) {
-                if (p.Status.Playing) f = true;
+                if (p.Status.Playing) wasPlaying = true;
                 p.Stop();
             }
-            if (f) invokePaused();
+            if (wasPlaying) invokePaused();
         }
         /// <summary>
         /// Returns true at once if any buffer plays. Otherwise a buffer left mid-way means paused,
         /// all at zero means stopped, and the matching event fires.
         /// </summary>
         public bool CheckPlaying() {
-            bool stopped=false;
+            bool paused=false;
             foreach (DSound.SecondaryBuffer p in bufs) {
                 if (p.Status.Playing) return true;
-                if (p.PlayPosition != 0) stopped=true;
+                if (p.PlayPosition != 0) paused=true;
             }
-            if (stopped) invokePaused();
+            if (paused) invokePaused();
             else invokeStopped();
             return isPlaying();
         }
