@@ -119,8 +119,7 @@ namespace TalteLin.Halfling.Audio {
         public override void EndFrame() {}
 
         public override HSound CreateSound(string filename) {
-            Win32DSSound ret = new Win32DSSound(this, filename);
-            return ret;
+            return new Win32DSSound(this, filename);
         }
 
         public override void PlaySound(HSound sound, bool loop, double volume, double speed) {
