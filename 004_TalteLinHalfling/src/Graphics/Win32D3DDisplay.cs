@@ -175,7 +175,7 @@ namespace TalteLin.Halfling.Graphics {
       if(State.Clipper != R.Empty)
         dev.Clear(D3d.ClearFlags.Target | D3d.ClearFlags.ZBuffer,
                   backBufferColor, zBufferDepth, 0,
-                  new Drw.Rectangle[]{(Drw.Rectangle)State.Clipper});
+                  new Drw.Rectangle[]{State.Clipper});
       else
         dev.Clear(D3d.ClearFlags.Target | D3d.ClearFlags.ZBuffer,
                   backBufferColor, zBufferDepth, 0);
@@ -186,7 +186,7 @@ namespace TalteLin.Halfling.Graphics {
       checkState();
       if(State.Clipper != R.Empty)
         dev.Clear(D3d.ClearFlags.Target, backBufferColor, 0f, 0,
-                  new Drw.Rectangle[]{(Drw.Rectangle)State.Clipper});
+                  new Drw.Rectangle[]{State.Clipper});
       else
         dev.Clear(D3d.ClearFlags.Target, backBufferColor, 0f, 0);
     }
@@ -196,7 +196,7 @@ namespace TalteLin.Halfling.Graphics {
       checkState();
       if(State.Clipper != R.Empty)
         dev.Clear(D3d.ClearFlags.ZBuffer, 0, zBufferDepth, 0,
-                  new Drw.Rectangle[]{(Drw.Rectangle)State.Clipper});
+                  new Drw.Rectangle[]{State.Clipper});
       else
         dev.Clear(D3d.ClearFlags.ZBuffer, 0, zBufferDepth, 0);
     }
@@ -260,7 +260,7 @@ namespace TalteLin.Halfling.Graphics {
       filename = filename.ToLower().EndsWith(".bmp") ? filename :
                  filename + ".bmp";
       D3d.SurfaceLoader.Save(filename, D3d.ImageFileFormat.Bmp,
-                             surface, (Drw.Rectangle)loc);
+                             surface, loc);
       surface.Dispose();
       bmp.Dispose();
       return filename;
@@ -431,12 +431,12 @@ namespace TalteLin.Halfling.Graphics {
     private void setClipper(R clipper) {
       curClipper = clipper;
       if(clipper == R.Empty)
-        dev.ScissorRectangle = (Drw.Rectangle)new R(0, 0, ScreenSize.Width,
+        dev.ScissorRectangle = new R(0, 0, ScreenSize.Width,
                                                     ScreenSize.Height);
       else {
         R none = new R(new P(), ScreenSize);
         R dclip = R.Intersect(none, clipper);
-        dev.ScissorRectangle = (Drw.Rectangle)dclip;
+        dev.ScissorRectangle = dclip;
       }
     }
     
@@ -780,7 +780,7 @@ namespace TalteLin.Halfling.Graphics {
     
     private R getDevClipper() {
       R devClip;
-      devClip = (R)dev.ScissorRectangle;
+      devClip = dev.ScissorRectangle;
       // Shrinks width and height by twice the offset, so a rectangle that starts at (10, 10) with
       // size 800 x 600 comes back as 780 x 580. Only a rectangle at the origin with the full
       // screen size counts as "no clipper" and yields R.Empty.

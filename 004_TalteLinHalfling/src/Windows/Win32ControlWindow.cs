@@ -203,7 +203,7 @@ namespace TalteLin.Halfling.Windows
 		{
 			// SuppressPaint drops engine painting; the control's own painting still runs.
 			if(!suppressPaint)
-				invokePainting((Rect)e.ClipRectangle);
+				invokePainting(e.ClipRectangle);
 		}
 		#endregion
 	}
