@@ -118,7 +118,7 @@ namespace TalteLin.Halfling.Utilities
                 {
                     // The squawker is bound to the window, so the window must be created first and
                     // must be a Win32 window.
-                    return new Win32DSSquawker(((Win32BaseWindow) win));
+                    return new Win32DSSquawker((Win32BaseWindow) win);
                 }
                 default:
                 {
