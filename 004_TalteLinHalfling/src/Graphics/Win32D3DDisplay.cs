@@ -497,9 +497,9 @@ namespace TalteLin.Halfling.Graphics {
         Dx.Matrix texTransform = image != null ?
           Dx.Matrix.Scaling(1.0f / (float)image.Size.Width,
                             1.0f / (float)image.Size.Height, 1.0f) : Dx.Matrix.Identity;
-        if(texTransform != curTextTransform) {
+        if(texTransform != curTextureTransform) {
           dev.Transform.Texture0 = texTransform;
-          curTextTransform = texTransform;
+          curTextureTransform = texTransform;
         }
       }
       // A null stream means the draw passes its vertices directly to the device, so the bound
@@ -516,7 +516,7 @@ namespace TalteLin.Halfling.Graphics {
     
     private void restorePreparedState() {
       dev.SetTexture(0, curTexture);
-      dev.Transform.Texture0 = curTextTransform;
+      dev.Transform.Texture0 = curTextureTransform;
       dev.SetStreamSource(0, curStreamSource, 0);
       dev.Transform.World = hgmToDxm(curWorldTransform);
     }
@@ -844,7 +844,7 @@ namespace TalteLin.Halfling.Graphics {
     D3d.Texture curTexture;
     D3d.VertexBuffer curStreamSource;
     Matrix curWorldTransform;
-    Dx.Matrix curTextTransform;
+    Dx.Matrix curTextureTransform;
     ITransform curViewTransform;
     ITransform curProjectionTransform;
     Win32D3DRenderTarget curRenderTarget;
