@@ -175,7 +175,7 @@ namespace TalteLin.Halfling.Graphics {
       if(State.Clipper != R.Empty)
         dev.Clear(D3d.ClearFlags.Target | D3d.ClearFlags.ZBuffer,
                   backBufferColor, zBufferDepth, 0,
-                  new Drw.Rectangle[]{(Drw.Rectangle)State.Clipper});
+                  new Drw.Rectangle[]{State.Clipper});
       else
         dev.Clear(D3d.ClearFlags.Target | D3d.ClearFlags.ZBuffer,
                   backBufferColor, zBufferDepth, 0);
@@ -186,7 +186,7 @@ namespace TalteLin.Halfling.Graphics {
       checkState();
       if(State.Clipper != R.Empty)
         dev.Clear(D3d.ClearFlags.Target, backBufferColor, 0f, 0,
-                  new Drw.Rectangle[]{(Drw.Rectangle)State.Clipper});
+                  new Drw.Rectangle[]{State.Clipper});
       else
         dev.Clear(D3d.ClearFlags.Target, backBufferColor, 0f, 0);
     }
@@ -196,7 +196,7 @@ namespace TalteLin.Halfling.Graphics {
       checkState();
       if(State.Clipper != R.Empty)
         dev.Clear(D3d.ClearFlags.ZBuffer, 0, zBufferDepth, 0,
-                  new Drw.Rectangle[]{(Drw.Rectangle)State.Clipper});
+                  new Drw.Rectangle[]{State.Clipper});
       else
         dev.Clear(D3d.ClearFlags.ZBuffer, 0, zBufferDepth, 0);
     }
@@ -260,7 +260,7 @@ namespace TalteLin.Halfling.Graphics {
       filename = filename.ToLower().EndsWith(".bmp") ? filename :
                  filename + ".bmp";
       D3d.SurfaceLoader.Save(filename, D3d.ImageFileFormat.Bmp,
-                             surface, (Drw.Rectangle)loc);
+                             surface, loc);
       surface.Dispose();
       bmp.Dispose();
       return filename;
@@ -431,12 +431,12 @@ namespace TalteLin.Halfling.Graphics {
     private void setClipper(R clipper) {
       curClipper = clipper;
       if(clipper == R.Empty)
-        dev.ScissorRectangle = (Drw.Rectangle)new R(0, 0, ScreenSize.Width,
+        dev.ScissorRectangle = new R(0, 0, ScreenSize.Width,
                                                     ScreenSize.Height);
       else {
         R none = new R(new P(), ScreenSize);
         R dclip = R.Intersect(none, clipper);
-        dev.ScissorRectangle = (Drw.Rectangle)dclip;
+        dev.ScissorRectangle = dclip;
       }
     }
     
@@ -497,9 +497,9 @@ namespace TalteLin.Halfling.Graphics {
         Dx.Matrix texTransform = image != null ?
           Dx.Matrix.Scaling(1.0f / (float)image.Size.Width,
                             1.0f / (float)image.Size.Height, 1.0f) : Dx.Matrix.Identity;
-        if(texTransform != curTextTransform) {
+        if(texTransform != curTextureTransform) {
           dev.Transform.Texture0 = texTransform;
-          curTextTransform = texTransform;
+          curTextureTransform = texTransform;
         }
       }
       // A null stream means the draw passes its vertices directly to the device, so the bound
@@ -516,7 +516,7 @@ namespace TalteLin.Halfling.Graphics {
     
     private void restorePreparedState() {
       dev.SetTexture(0, curTexture);
-      dev.Transform.Texture0 = curTextTransform;
+      dev.Transform.Texture0 = curTextureTransform;
       dev.SetStreamSource(0, curStreamSource, 0);
       dev.Transform.World = hgmToDxm(curWorldTransform);
     }
@@ -716,7 +716,7 @@ namespace TalteLin.Halfling.Graphics {
       dev.RenderState.SourceBlend = D3d.Blend.SourceAlpha;
       dev.RenderState.DestinationBlend = D3d.Blend.InvSourceAlpha;
       dev.RenderState.BlendOperation = D3d.BlendOperation.Add;
-      dev.TextureState[0].AlphaArgument1 = D3d.TextureArgument.Texture;
+      dev.TextureState[0].AlphaArgument1 = D3d.TextureArgument.TextureColor;
       dev.TextureState[0].AlphaArgument2 = D3d.TextureArgument.Diffuse;
       dev.TextureState[0].AlphaOperation = D3d.TextureOperation.Modulate;
       dev.RenderState.ZBufferEnable = true;
@@ -780,7 +780,7 @@ namespace TalteLin.Halfling.Graphics {
     
     private R getDevClipper() {
       R devClip;
-      devClip = (R)dev.ScissorRectangle;
+      devClip = dev.ScissorRectangle;
       // Shrinks width and height by twice the offset, so a rectangle that starts at (10, 10) with
       // size 800 x 600 comes back as 780 x 580. Only a rectangle at the origin with the full
       // screen size counts as "no clipper" and yields R.Empty.
@@ -844,7 +844,7 @@ namespace TalteLin.Halfling.Graphics {
     D3d.Texture curTexture;
     D3d.VertexBuffer curStreamSource;
     Matrix curWorldTransform;
-    Dx.Matrix curTextTransform;
+    Dx.Matrix curTextureTransform;
     ITransform curViewTransform;
     ITransform curProjectionTransform;
     Win32D3DRenderTarget curRenderTarget;

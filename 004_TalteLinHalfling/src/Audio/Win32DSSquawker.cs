@@ -6,7 +6,6 @@ using HSound = TalteLin.Halfling.Audio.Sound;
 using HSquawker = TalteLin.Halfling.Audio.Squawker;
 using Win32BaseWindow = TalteLin.Halfling.Windows.Win32BaseWindow;
 using SWMessageBox = System.Windows.Forms.MessageBox;
-using HMath = System.Math;
 
 namespace TalteLin.Halfling.Audio {
     /// <summary>
@@ -45,35 +44,35 @@ namespace TalteLin.Halfling.Audio {
             invokePlaying();
         }
         public void Stop() {
-            bool f = false;
+            bool wasPlaying = false;
             foreach (DSound.SecondaryBuffer p in bufs) {
-                if (p.Status.Playing) f = true;
+                if (p.Status.Playing) wasPlaying = true;
                 p.Stop();
                 // Rewinding marks the buffer as stopped rather than paused for CheckPlaying.
                 p.SetCurrentPosition(0);
             }
             // Events fire only if some buffer was actually playing.
-            if (f) invokeStopped();
+            if (wasPlaying) invokeStopped();
         }
         public void Pause() {
-            bool f = false;
+            bool wasPlaying = false;
             foreach (DSound.SecondaryBuffer p in bufs) {
-                if (p.Status.Playing) f = true;
+                if (p.Status.Playing) wasPlaying = true;
                 p.Stop();
             }
-            if (f) invokePaused();
+            if (wasPlaying) invokePaused();
         }
         /// <summary>
         /// Returns true at once if any buffer plays. Otherwise a buffer left mid-way means paused,
         /// all at zero means stopped, and the matching event fires.
         /// </summary>
         public bool CheckPlaying() {
-            bool stopped=false;
+            bool paused=false;
             foreach (DSound.SecondaryBuffer p in bufs) {
                 if (p.Status.Playing) return true;
-                if (p.PlayPosition != 0) stopped=true;
+                if (p.PlayPosition != 0) paused=true;
             }
-            if (stopped) invokePaused();
+            if (paused) invokePaused();
             else invokeStopped();
             return isPlaying();
         }
@@ -120,8 +119,7 @@ namespace TalteLin.Halfling.Audio {
         public override void EndFrame() {}
 
         public override HSound CreateSound(string filename) {
-            Win32DSSound ret = new Win32DSSound(this, filename);
-            return ret;
+            return new Win32DSSound(this, filename);
         }
 
         public override void PlaySound(HSound sound, bool loop, double volume, double speed) {
@@ -130,7 +128,7 @@ namespace TalteLin.Halfling.Audio {
             Win32DSSound realSound = (Win32DSSound)sound;
             // Converts linear volume to hundredths of a decibel: 0.5 gives -602 and 1.0 gives 0.
             // Values above 1 are clamped to 0 by Play.
-            int attenuation = (int)(2000.0 * HMath.Log10(volume));
+            int attenuation = (int)(2000.0 * Math.Log10(volume));
             realSound.Play(loop,attenuation,speed);
             // Contains keeps each sound in the list only once, however many buffers play it.
             if (!playingSounds.Contains(realSound)) playingSounds.Add(realSound);
