@@ -336,10 +336,10 @@ namespace TalteLin.Tetrik
 						{
 							// Rotates about center with columns and rows swapped; the results are
 							// passed to AddBlock as (column, row) in that order.
-							int newCol = (int)(center.Y + block.Column.Index - center.X);
-							int newRow = (int)(center.X + center.Y - block.Row);
+							int newRow = (int)(center.Y + block.Column.Index - center.X);
+							int newCol = (int)(center.X + center.Y - block.Row);
 
-							AddBlock(block, newRow, newCol);
+							AddBlock(block, newCol, newRow);
 						}
 
 						if (pm == game.PatchManager)
@@ -374,11 +374,11 @@ namespace TalteLin.Tetrik
 
 						foreach (Block block in b)
 						{
-							int newCol = (int)
+							int newRow = (int)
 								(center.Y + center.X - block.Column.Index);
-							int newRow = (int)(center.X + block.Row - center.Y);
+							int newCol = (int)(center.X + block.Row - center.Y);
 
-							AddBlock(block, newRow, newCol);
+							AddBlock(block, newCol, newRow);
 						}
 
 						if (pm == game.PatchManager)
@@ -921,20 +921,20 @@ namespace TalteLin.Tetrik
 		{
 			foreach (Block block in Blocks)
 			{
-				int newCol = (int)(center.Y + block.Column.Index - center.X);
-				int newRow = (int)(center.X + center.Y - block.Row);
+				int newRow = (int)(center.Y + block.Column.Index - center.X);
+				int newCol = (int)(center.X + center.Y - block.Row);
 
-				// newRow is the target column index, checked against the map width.
-				if (newRow < 0 || newRow >= game.Map.Columns)
+				// newCol is the target column index, checked against the map width.
+				if (newCol < 0 || newCol >= game.Map.Columns)
 				{
 					return false;
 				}
 
 				if (pm.HasBlock(
-					newRow,
-					y.Value + newCol * game.Rules.BlockSize.Height +
+					newCol,
+					y.Value + newRow * game.Rules.BlockSize.Height +
 					game.Rules.RotationTolerance,
-					y.Value + (newCol + 1) * game.Rules.BlockSize.Height -
+					y.Value + (newRow + 1) * game.Rules.BlockSize.Height -
 					game.Rules.RotationTolerance,
 					this))
 				{
@@ -949,20 +949,20 @@ namespace TalteLin.Tetrik
 		{
 			foreach (Block block in Blocks)
 			{
-				int newCol = (int)
+				int newRow = (int)
 					(center.Y + center.X - block.Column.Index);
-				int newRow = (int)(center.X + block.Row - center.Y);
+				int newCol = (int)(center.X + block.Row - center.Y);
 
-				if (newRow < 0 || newRow >= game.Map.Columns)
+				if (newCol < 0 || newCol >= game.Map.Columns)
 				{
 					return false;
 				}
 
 				if (pm.HasBlock(
-					newRow,
-					y.Value + newCol * game.Rules.BlockSize.Height +
+					newCol,
+					y.Value + newRow * game.Rules.BlockSize.Height +
 					game.Rules.RotationTolerance,
-					y.Value + (newCol + 1) * game.Rules.BlockSize.Height -
+					y.Value + (newRow + 1) * game.Rules.BlockSize.Height -
 					game.Rules.RotationTolerance,
 					this))
 				{
