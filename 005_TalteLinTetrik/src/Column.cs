@@ -45,12 +45,12 @@ namespace TalteLin.Tetrik
                 for (int rowDO = rowBottom; rowDO >= rowTop; rowDO--)
                 {
                     // Only blocks with an empty row above them are leading edges when moving up.
-                    if (blocks.ContainsKey((int)rowDO) && !blocks.ContainsKey((int)(rowDO - 1)))
+                    if (blocks.ContainsKey(rowDO) && !blocks.ContainsKey(rowDO - 1))
                     {
                         foreach (Patch p in patches)
                             if (p != patch)
                             {
-                                float top = ((Block)blocks[(int)rowDO]).Top;
+                                float top = ((Block)blocks[rowDO]).Top;
                                 float closest = p.GetClosestAbove(top, index);
                                 if (closest > top + vel)
                                     vel = closest - top;
@@ -61,12 +61,12 @@ namespace TalteLin.Tetrik
             else
                 for (int rowUO = rowTop; rowUO <= rowBottom; rowUO++)
                 {
-                    if (blocks.ContainsKey((int)rowUO) && !blocks.ContainsKey((int)(rowUO + 1)))
+                    if (blocks.ContainsKey(rowUO) && !blocks.ContainsKey(rowUO + 1))
                     {
                         foreach (Patch p in patches)
                             if (p != patch)
                             {
-                                float bottom = ((Block)blocks[(int)rowUO]).Bottom;
+                                float bottom = ((Block)blocks[rowUO]).Bottom;
                                 float closest = p.GetClosestBelow(bottom, index);
                                 if (closest < bottom + vel)
                                     vel = closest - bottom;
@@ -82,18 +82,18 @@ namespace TalteLin.Tetrik
         {
             for (int row = rowTop; row <= rowBottom; row++)
             {
-                if (blocks.ContainsKey((int)row))
+                if (blocks.ContainsKey(row))
                 {
-                    if (!blocks.ContainsKey((int)(row - 1)))
+                    if (!blocks.ContainsKey(row - 1))
                     {
-                        float top = ((Block)blocks[(int)row]).Top;
+                        float top = ((Block)blocks[row]).Top;
                         float closest = col.GetClosestAbove(top);
                         if (closest - top >= tolerance)
                             return true;
                     }
-                    if (!blocks.ContainsKey((int)(row + 1)))
+                    if (!blocks.ContainsKey(row + 1))
                     {
-                        float bottom = ((Block)blocks[(int)row]).Bottom;
+                        float bottom = ((Block)blocks[row]).Bottom;
                         float closest = col.GetClosestBelow(bottom);
                         if (closest - bottom <= -tolerance)
                             return true;
@@ -111,8 +111,8 @@ namespace TalteLin.Tetrik
             int row = patch.YToRow(y - 1);
             for (int rw = row; rw >= rowTop; rw--)
             {
-                if (blocks.ContainsKey((int)rw))
-                    return ((Block)blocks[(int)rw]).Bottom;
+                if (blocks.ContainsKey(rw))
+                    return ((Block)blocks[rw]).Bottom;
             }
             return int.MinValue;
         }
@@ -124,8 +124,8 @@ namespace TalteLin.Tetrik
             int row = patch.YToRow(y + 1);
             for (int rw = row; rw <= rowBottom; rw++)
             {
-                if (blocks.ContainsKey((int)rw))
-                    return ((Block)blocks[(int)rw]).Top;
+                if (blocks.ContainsKey(rw))
+                    return ((Block)blocks[rw]).Top;
             }
             return int.MaxValue;
         }
@@ -134,7 +134,7 @@ namespace TalteLin.Tetrik
         /// </summary>
         public void MarkUninfestable(int row)
         {
-            ((Block)blocks[(int)row]).Infestable = false;
+            ((Block)blocks[row]).Infestable = false;
         }
         /// <summary>
         /// Top team blocks search downward through increasing rows, and the other team searches
@@ -143,7 +143,7 @@ namespace TalteLin.Tetrik
         /// </summary>
         public void PerformInfestation(int row)
         {
-            Block b = (Block)blocks[(int)row];
+            Block b = (Block)blocks[row];
 
             int increment;
             if (b.Owner.Team == Team.Top)
@@ -182,12 +182,12 @@ namespace TalteLin.Tetrik
         }
         public void RemoveBlock(int row)
         {
-            blocks.Remove((int)row);
+            blocks.Remove(row);
             calcBounds();
         }
         public Block GetBlock(int row)
         {
-            return (Block)blocks[(int)row];
+            return (Block)blocks[row];
         }
 
         public bool HasBlock(int row)
@@ -207,8 +207,8 @@ namespace TalteLin.Tetrik
         /// Top and Bottom need a non-empty column, because rowTop has no entry when the column is
         /// empty.
         /// </summary>
-        public float Top { get { return ((Block)blocks[(int)rowTop]).Top; } }
-        public float Bottom { get { return ((Block)blocks[(int)rowBottom]).Bottom; } }
+        public float Top { get { return ((Block)blocks[rowTop]).Top; } }
+        public float Bottom { get { return ((Block)blocks[rowBottom]).Bottom; } }
         public float TotalForce
         {
             get { float force = 0.0f;
@@ -224,7 +224,7 @@ namespace TalteLin.Tetrik
         /// </summary>
         private void addBlock(Block b)
         {
-            blocks.Add((int)b.Row, b);
+            blocks.Add(b.Row, b);
             if (b.Row < rowTop)
                 rowTop = b.Row;
             if (b.Row > rowBottom)
