@@ -42,15 +42,15 @@ namespace TalteLin.Tetrik
             Patch[] patches = patch.PatchManager.GetContainsColumn(index);
             if (vel < 0)
             {
-                for (int rowDO = rowBottom; rowDO >= rowTop; rowDO--)
+                for (int row = rowBottom; row >= rowTop; row--)
                 {
                     // Only blocks with an empty row above them are leading edges when moving up.
-                    if (blocks.ContainsKey(rowDO) && !blocks.ContainsKey(rowDO - 1))
+                    if (blocks.ContainsKey(row) && !blocks.ContainsKey(row - 1))
                     {
                         foreach (Patch p in patches)
                             if (p != patch)
                             {
-                                float top = ((Block)blocks[rowDO]).Top;
+                                float top = ((Block)blocks[row]).Top;
                                 float closest = p.GetClosestAbove(top, index);
                                 if (closest > top + vel)
                                     vel = closest - top;
@@ -59,14 +59,14 @@ namespace TalteLin.Tetrik
                 }
             }
             else
-                for (int rowUO = rowTop; rowUO <= rowBottom; rowUO++)
+                for (int row = rowTop; row <= rowBottom; row++)
                 {
-                    if (blocks.ContainsKey(rowUO) && !blocks.ContainsKey(rowUO + 1))
+                    if (blocks.ContainsKey(row) && !blocks.ContainsKey(row + 1))
                     {
                         foreach (Patch p in patches)
                             if (p != patch)
                             {
-                                float bottom = ((Block)blocks[rowUO]).Bottom;
+                                float bottom = ((Block)blocks[row]).Bottom;
                                 float closest = p.GetClosestBelow(bottom, index);
                                 if (closest < bottom + vel)
                                     vel = closest - bottom;
