@@ -30,10 +30,7 @@ namespace TalteLin.Tetrik
 			base.Reset();
 
 			// The AI moves and turns at fixed intervals with no initial delay, counted in frames.
-			int initInterval = data.MoveInterval;
-			int normInterval = data.MoveInterval;
-
-			movementTicker = new Ticker(game.Runner, initInterval, normInterval);
+			movementTicker = new Ticker(game.Runner, data.MoveInterval, data.MoveInterval);
 			rotationTicker = new Ticker(game.Runner, data.RotationInterval, data.RotationInterval);
 			targetted = false;
 		}
