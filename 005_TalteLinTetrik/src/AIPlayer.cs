@@ -105,14 +105,14 @@ namespace TalteLin.Tetrik
 			int bestPoints = minPoints;
 			// Scores against a copy with all patches settled towards the opposing edge, so the
 			// real board is untouched.
-			PatchManager pmB = game.PatchManager.Clone();
+			PatchManager settledManager = game.PatchManager.Clone();
 			if(Team == Team.Top)
 			{
-				pmB.FallDown();
+				settledManager.FallDown();
 			}
 			else
 			{
-				pmB.FallUp();
+				settledManager.FallUp();
 			}
 		
 			for(int r = 0; r < 4; ++r)
@@ -122,7 +122,7 @@ namespace TalteLin.Tetrik
 
 				for(int c = firstCol; c <= lastCol; ++c)
 				{
-					int curPoints = getScore(pmB, c, r);
+					int curPoints = getScore(settledManager, c, r);
 					if(curPoints > bestPoints)
 					{
 						bestRot = r;
@@ -142,9 +142,9 @@ namespace TalteLin.Tetrik
 			int points = 0;
 
 			Patch patchTest = createTestPatch(pm, col, rot);
-			Patch patchTestCol = createTestPatch(game.PatchManager, col, rot);
+			Patch livePatchTest = createTestPatch(game.PatchManager, col, rot);
 			// Collision is checked on the live board, since a spawn there would fail now.
-			if(patchTestCol.DetectCollision(0.0F))
+			if(livePatchTest.DetectCollision(0.0F))
 			{
 				return minPoints + getDistancePoints(col);
 			}
@@ -163,7 +163,7 @@ namespace TalteLin.Tetrik
 			points += getOpenAirPoints(pm, patchTest);
 			points += getDistancePoints(col);
 			points += getWallPoints(patchTest);
-			points += getThreatPoints(patchTestCol);
+			points += getThreatPoints(livePatchTest);
 			points += getRandomPoints();
 
 			return points;
@@ -253,12 +253,12 @@ namespace TalteLin.Tetrik
 
 		private int getThreatPoints(Patch p)
 		{
-			Patch[] pArr = game.PatchManager.GetIntersectsWith(p.ColLeft, p.ColRight);
+			Patch[] patches = game.PatchManager.GetIntersectsWith(p.ColLeft, p.ColRight);
 
 			float verticalForce = 0.0F;
-			foreach(Patch pInt in pArr)
+			foreach(Patch patch in patches)
 			{
-				verticalForce += pInt.LastVelocity;
+				verticalForce += patch.LastVelocity;
 			}
 
 			if(Team == Team.Top && verticalForce < 0.0F)
