@@ -58,7 +58,7 @@ namespace TalteLin.Tetrik
 
       Matrix m = Matrix.Identity;
       // The angle grows by 0.001 per timer unit, so 1000 units turn it by 1.
-      m.AppendTransform(Matrix.RotationXY((Angle)(float)(app.Timer.Time * rotSpeed)));
+      m.AppendTransform(Matrix.RotationXY((Angle)(app.Timer.Time * rotSpeed)));
       // Scaling by 3 makes the triangle's inscribed circle radius 1.5, so it covers the whole -1
       // to 1 screen square at any angle.
       m.AppendTransform(Matrix.Scaling(3, 3, 1));

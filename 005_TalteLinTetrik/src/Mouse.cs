@@ -25,7 +25,7 @@ namespace TalteLin.Tetrik
 			// Sub-column movement accumulates, so slow mouse motion still moves a column
 			// eventually: with 20-wide blocks, moves of 15 and 10 give one column with 5 left
 			// over.
-			totalMovement += (int) game.App.Mouse.RelativePos.X;
+			totalMovement += game.App.Mouse.RelativePos.X;
 			int colChange = totalMovement / (int) game.Rules.BlockSize.Width;
 			// Remainder keeps the sign of the total, so leftover motion in either direction
 			// carries into the next frame.
