@@ -4,7 +4,6 @@ namespace TalteLin.Tetrik
     using TalteLin.Halfling.Gui;
     using TalteLin.Halfling.Input;
     using TalteLin.Halfling.Geometry;
-    using Controller = TalteLin.Halfling.Control.Controller;
 
     /// <summary>
     /// Popup that edits the scale-view setting and the debug overlay mode. The debug mode is
