@@ -304,12 +304,12 @@ namespace TalteLin.Tetrik
 
 				// Blocks are copied before removal because removing the last block of a column
 				// deletes that column.
-				Block[] b = Blocks;
-				foreach (Block block in b)
+				Block[] blocks = Blocks;
+				foreach (Block block in blocks)
 				{
 					removeBlock(block);
 				}
-				foreach (Block block in b)
+				foreach (Block block in blocks)
 				{
 					AddBlock(block, block.Column.Index + Math.Sign(i), block.Row);
 				}
@@ -326,13 +326,13 @@ namespace TalteLin.Tetrik
 					// Verify that we can in fact rotate right
 					if (canRotateRight())
 					{
-						Block[] b = Blocks;
-						foreach (Block block in b)
+						Block[] blocks = Blocks;
+						foreach (Block block in blocks)
 						{
 							removeBlock(block);
 						}
 
-						foreach (Block block in b)
+						foreach (Block block in blocks)
 						{
 							// Rotates about center with columns and rows swapped; the results are
 							// passed to AddBlock as (column, row) in that order.
@@ -366,13 +366,13 @@ namespace TalteLin.Tetrik
 					// Verify that we can in fact rotate left
 					if (canRotateLeft())
 					{
-						Block[] b = Blocks;
-						foreach (Block block in b)
+						Block[] blocks = Blocks;
+						foreach (Block block in blocks)
 						{
 							removeBlock(block);
 						}
 
-						foreach (Block block in b)
+						foreach (Block block in blocks)
 						{
 							int newRow = (int)
 								(center.Y + center.X - block.Column.Index);
@@ -418,12 +418,12 @@ namespace TalteLin.Tetrik
 		public int CompareTo(Patch p)
 		{
 			// Orders patches by Top, higher on screen first.
-			float i = p.Top - Top;
-			if (i < 0)
+			float diff = p.Top - Top;
+			if (diff < 0)
 			{
 				return 1;
 			}
-			else if (i > 0)
+			else if (diff > 0)
 			{
 				return -1;
 			}
