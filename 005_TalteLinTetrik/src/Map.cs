@@ -31,7 +31,7 @@ namespace TalteLin.Tetrik
 
 				// Alternating colours stripe the columns so they are easy to tell apart.
 				game.App.Renderer.DrawQuad(rect, 0f, 0f, 0f, (Angle)0f, new PointF(),
-					(i % 2 == 0) ? color1 : color2, null, Halfling.Geometry.Rect.Empty, Halfling.Geometry.Matrix.Identity);
+					(i % 2 == 0) ? evenColumnColor : oddColumnColor, null, Halfling.Geometry.Rect.Empty, Halfling.Geometry.Matrix.Identity);
 			}
 		}
 
@@ -59,7 +59,7 @@ namespace TalteLin.Tetrik
 		private ArrayList[] columns;
 		private int rows;
 
-		private readonly Color color1 = Color.FromArgb(95, 255, 255, 255);
-		private readonly Color color2 = Color.FromArgb(95, 200, 200, 200);
+		private readonly Color evenColumnColor = Color.FromArgb(95, 255, 255, 255);
+		private readonly Color oddColumnColor = Color.FromArgb(95, 200, 200, 200);
 	}
 }
