@@ -138,11 +138,11 @@ namespace TalteLin.Tetrik
             paceList.UseAbsoluteScrollbarCoordinates = true;
             paceList.AutoShrink = true;
             paceList.DrawFlags = DrawFlags.All & ~DrawFlags.Dimmer;
-            EnumItem[] eni = EnumItem.GenerateEnumItems(app.GuiSettings,
+            EnumItem[] paceItems = EnumItem.GenerateEnumItems(app.GuiSettings,
                 typeof(PaceSetting));
-            paceList.AddItems(eni);
+            paceList.AddItems(paceItems);
             // Selecting the first item ensures SelectedItems[0] exists when start reads it.
-            eni[0].Select();
+            paceItems[0].Select();
             root.AddChild(paceList);
             paceDropper.TargetListBox = paceList;
         }
