@@ -47,16 +47,16 @@ namespace TalteLin.Tetrik
             Color color = owner.Color;
 
             // The flash fades linearly from flashColor back to the owner colour over
-            // BlockFlashDuration. For example, with a duration of 400 and 100 elapsed, a1 is 0.25,
-            // so the colour is 25% owner and 75% flash.
+            // BlockFlashDuration. For example, with a duration of 400 and 100 elapsed, ownerWeight
+            // is 0.25, so the colour is 25% owner and 75% flash.
             if ((game.App.Timer.Time - flashTime) < game.Media.BlockFlashDuration)
             {
-                float a1 = (float)(game.App.Timer.Time - flashTime) / (float)game.Media.BlockFlashDuration;
-                float a2 = 1.0f - a1;
-                float a = (color.A * a1) + (flashColor.A * a2);
-                float r = (color.R * a1) + (flashColor.R * a2);
-                float g = (color.G * a1) + (flashColor.G * a2);
-                float b = (color.B * a1) + (flashColor.B * a2);
+                float ownerWeight = (float)(game.App.Timer.Time - flashTime) / (float)game.Media.BlockFlashDuration;
+                float flashWeight = 1.0f - ownerWeight;
+                float a = (color.A * ownerWeight) + (flashColor.A * flashWeight);
+                float r = (color.R * ownerWeight) + (flashColor.R * flashWeight);
+                float g = (color.G * ownerWeight) + (flashColor.G * flashWeight);
+                float b = (color.B * ownerWeight) + (flashColor.B * flashWeight);
                 color = Color.FromArgb((int)a, (int)r, (int)g, (int)b);
             }
 
