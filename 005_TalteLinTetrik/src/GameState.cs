@@ -55,7 +55,6 @@ namespace TalteLin.Tetrik
 		{
 			roundOver = true;
 			wasTie = true;
-			victor = victor;
 
 			game.ParticleSystem.AddScoreParticle(topScore, Team.Top);
 			game.ParticleSystem.AddScoreParticle(bottomScore, Team.Bottom);
