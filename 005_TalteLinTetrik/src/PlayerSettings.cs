@@ -210,33 +210,33 @@ namespace TalteLin.Tetrik
 			}
 			Player player;
 			if (typeHumanItem.Selected) {
-				InputMethod input;
+				InputMethod inputMethod;
 				if (inputKeyboardItem.Selected) {
-					input = new Keyboard(g);
+					inputMethod = new Keyboard(g);
 				} else if (inputMouseItem.Selected) {
-					input = new Mouse(g);
+					inputMethod = new Mouse(g);
 				} else {
 					throw new HalflingException(this, "Unknown input type.");
 				}
 				// The first selected colour item is used. The colour list must therefore have a
 				// selection and must hold only ColorItem entries, or the index or the cast fails.
-				player = new HumanPlayer(g, ((ColorItem) colorList.SelectedItems[0]).Color, team, initColumn, input);
+				player = new HumanPlayer(g, ((ColorItem) colorList.SelectedItems[0]).Color, team, initColumn, inputMethod);
 			} else if (typeComputerItem.Selected) {
-				AIData d;
+				AIData aiData;
 				if (diffEasyItem.Selected) {
 					// The difficulty chooses one of the game rules' AI data sets. The list item
 					// itself does not carry the data.
-					d = g.Rules.AIEasy;
+					aiData = g.Rules.AIEasy;
 				} else if (diffNormalItem.Selected) {
-					d = g.Rules.AINormal;
+					aiData = g.Rules.AINormal;
 				} else if (diffHardItem.Selected) {
-					d = g.Rules.AIHard;
+					aiData = g.Rules.AIHard;
 				} else {
 					throw new HalflingException(this, "Unknown difficulty setting.");
 				}
 				// Computer players ignore the input setting, and human players ignore the
 				// difficulty setting.
-				player = new AIPlayer(g, ((ColorItem) colorList.SelectedItems[0]).Color, team, initColumn, d);
+				player = new AIPlayer(g, ((ColorItem) colorList.SelectedItems[0]).Color, team, initColumn, aiData);
 			} else {
 				throw new HalflingException(this, "Unknown player type.");
 			}
