@@ -836,10 +836,10 @@ namespace TalteLin.Tetrik
 		{
 			ArrayList list = new ArrayList();
 
-			IEnumerator i = columns.Values.GetEnumerator();
+			IEnumerator enumerator = columns.Values.GetEnumerator();
 			// Assumes at least one column exists, which the loop in performFloodspawn ensures.
-			i.MoveNext();
-			Column c = (Column)i.Current;
+			enumerator.MoveNext();
+			Column c = (Column)enumerator.Current;
 
 			Block b = c.Blocks[0];
 
