@@ -304,12 +304,12 @@ namespace TalteLin.Tetrik
 
 				// Blocks are copied before removal because removing the last block of a column
 				// deletes that column.
-				Block[] b = Blocks;
-				foreach (Block block in b)
+				Block[] blocks = Blocks;
+				foreach (Block block in blocks)
 				{
 					removeBlock(block);
 				}
-				foreach (Block block in b)
+				foreach (Block block in blocks)
 				{
 					AddBlock(block, block.Column.Index + Math.Sign(i), block.Row);
 				}
@@ -326,20 +326,20 @@ namespace TalteLin.Tetrik
 					// Verify that we can in fact rotate right
 					if (canRotateRight())
 					{
-						Block[] b = Blocks;
-						foreach (Block block in b)
+						Block[] blocks = Blocks;
+						foreach (Block block in blocks)
 						{
 							removeBlock(block);
 						}
 
-						foreach (Block block in b)
+						foreach (Block block in blocks)
 						{
 							// Rotates about center with columns and rows swapped; the results are
 							// passed to AddBlock as (column, row) in that order.
-							int newCol = (int)(center.Y + block.Column.Index - center.X);
-							int newRow = (int)(center.X + center.Y - block.Row);
+							int newRow = (int)(center.Y + block.Column.Index - center.X);
+							int newCol = (int)(center.X + center.Y - block.Row);
 
-							AddBlock(block, newRow, newCol);
+							AddBlock(block, newCol, newRow);
 						}
 
 						if (pm == game.PatchManager)
@@ -366,19 +366,19 @@ namespace TalteLin.Tetrik
 					// Verify that we can in fact rotate left
 					if (canRotateLeft())
 					{
-						Block[] b = Blocks;
-						foreach (Block block in b)
+						Block[] blocks = Blocks;
+						foreach (Block block in blocks)
 						{
 							removeBlock(block);
 						}
 
-						foreach (Block block in b)
+						foreach (Block block in blocks)
 						{
-							int newCol = (int)
+							int newRow = (int)
 								(center.Y + center.X - block.Column.Index);
-							int newRow = (int)(center.X + block.Row - center.Y);
+							int newCol = (int)(center.X + block.Row - center.Y);
 
-							AddBlock(block, newRow, newCol);
+							AddBlock(block, newCol, newRow);
 						}
 
 						if (pm == game.PatchManager)
@@ -418,12 +418,12 @@ namespace TalteLin.Tetrik
 		public int CompareTo(Patch p)
 		{
 			// Orders patches by Top, higher on screen first.
-			float i = p.Top - Top;
-			if (i < 0)
+			float diff = p.Top - Top;
+			if (diff < 0)
 			{
 				return 1;
 			}
-			else if (i > 0)
+			else if (diff > 0)
 			{
 				return -1;
 			}
@@ -836,10 +836,10 @@ namespace TalteLin.Tetrik
 		{
 			ArrayList list = new ArrayList();
 
-			IEnumerator i = columns.Values.GetEnumerator();
+			IEnumerator enumerator = columns.Values.GetEnumerator();
 			// Assumes at least one column exists, which the loop in performFloodspawn ensures.
-			i.MoveNext();
-			Column c = (Column)i.Current;
+			enumerator.MoveNext();
+			Column c = (Column)enumerator.Current;
 
 			Block b = c.Blocks[0];
 
@@ -921,20 +921,20 @@ namespace TalteLin.Tetrik
 		{
 			foreach (Block block in Blocks)
 			{
-				int newCol = (int)(center.Y + block.Column.Index - center.X);
-				int newRow = (int)(center.X + center.Y - block.Row);
+				int newRow = (int)(center.Y + block.Column.Index - center.X);
+				int newCol = (int)(center.X + center.Y - block.Row);
 
-				// newRow is the target column index, checked against the map width.
-				if (newRow < 0 || newRow >= game.Map.Columns)
+				// newCol is the target column index, checked against the map width.
+				if (newCol < 0 || newCol >= game.Map.Columns)
 				{
 					return false;
 				}
 
 				if (pm.HasBlock(
-					newRow,
-					y.Value + newCol * game.Rules.BlockSize.Height +
+					newCol,
+					y.Value + newRow * game.Rules.BlockSize.Height +
 					game.Rules.RotationTolerance,
-					y.Value + (newCol + 1) * game.Rules.BlockSize.Height -
+					y.Value + (newRow + 1) * game.Rules.BlockSize.Height -
 					game.Rules.RotationTolerance,
 					this))
 				{
@@ -949,20 +949,20 @@ namespace TalteLin.Tetrik
 		{
 			foreach (Block block in Blocks)
 			{
-				int newCol = (int)
+				int newRow = (int)
 					(center.Y + center.X - block.Column.Index);
-				int newRow = (int)(center.X + block.Row - center.Y);
+				int newCol = (int)(center.X + block.Row - center.Y);
 
-				if (newRow < 0 || newRow >= game.Map.Columns)
+				if (newCol < 0 || newCol >= game.Map.Columns)
 				{
 					return false;
 				}
 
 				if (pm.HasBlock(
-					newRow,
-					y.Value + newCol * game.Rules.BlockSize.Height +
+					newCol,
+					y.Value + newRow * game.Rules.BlockSize.Height +
 					game.Rules.RotationTolerance,
-					y.Value + (newCol + 1) * game.Rules.BlockSize.Height -
+					y.Value + (newRow + 1) * game.Rules.BlockSize.Height -
 					game.Rules.RotationTolerance,
 					this))
 				{
